@@ -2455,7 +2455,7 @@ public class GenerateGrid
     {
         string ObjectSearchText = "";
         bool IsObjectFoundString = true;
-        HiddenField IsObjectSearchString = (HiddenField)frmObj.FindControl("ctl00$ContentPlaceHolder3$hfObjectSearch");
+        HiddenField IsObjectSearchString = (HiddenField)frmObj.Page.FindControl("ctl00$ContentPlaceHolder3$hfObjectSearch");
         if (IsObjectSearchString != null)
         {
             IsObjectFoundString = (IsObjectSearchString.Value.ToString() == "search");
@@ -2463,7 +2463,7 @@ public class GenerateGrid
 
         if (!IsObjectFoundString) return "";
 
-        TextBox txtSearchString = (TextBox)frmObj.FindControl("ctl00$ContentPlaceHolder3$txtObjectSearch");
+        TextBox txtSearchString = (TextBox)frmObj.Page.FindControl("ctl00$ContentPlaceHolder3$txtObjectSearch");
         if (txtSearchString != null)
         {
             ObjectSearchText = txtSearchString.Text;
@@ -2474,11 +2474,11 @@ public class GenerateGrid
         string strPageSql = getObjectSearchSQL(dtaPageSearch, dtaPageControls, dtaPage, ObjectSearchText);
         if (strPageSql.Length > 0)
         {
-            LinkButton lnkViewAll = (LinkButton)frmObj.FindControl("ctl00$ContentPlaceHolder3$lnkBtnViewAll");
+            LinkButton lnkViewAll = (LinkButton)frmObj.Page.FindControl("ctl00$ContentPlaceHolder3$lnkBtnViewAll");
             if (lnkViewAll != null)
             {
                 lnkViewAll.Visible = true;
-                Button btnAllRemove = (Button)frmObj.FindControl("ctl00$ContentPlaceHolder3$btnfilter");
+                Button btnAllRemove = (Button)frmObj.Page.FindControl("ctl00$ContentPlaceHolder3$btnfilter");
                 if (btnAllRemove != null)
                 {
                     btnAllRemove.Visible = false;
@@ -2487,7 +2487,7 @@ public class GenerateGrid
                 PlaceHolder Qs = (PlaceHolder)DDI.FindControl(frmObj.Controls, "ph_quick_search");
                 Qs.Visible = false;
 
-                Label lblListHeader = (Label)frmObj.FindControl("ctl00$ContentPlaceHolder3$lblListHeader");
+                Label lblListHeader = (Label)frmObj.Page.FindControl("ctl00$ContentPlaceHolder3$lblListHeader");
                 lblListHeader.Text = "Search results for <b>\"" + HttpUtility.HtmlEncode(ObjectSearchText) + "\"</b>";
 
             }
@@ -2617,7 +2617,7 @@ public class GenerateGrid
             string strBindId = drSrch[i]["control_bind_id"].ToString();
 
             string strSearchVal = null;
-            DropDownList ddl = (DropDownList)frmObj.FindControl("ctl00$ContentPlaceHolder3$Quick_Search_" + strPageId + "_" + strSearchId);
+            DropDownList ddl = (DropDownList)frmObj.Page.FindControl("ctl00$ContentPlaceHolder3$Quick_Search_" + strPageId + "_" + strSearchId);
             if (getValueInBothGetandPost(ref frmObj, strPageId, strSearchId) != null)
             {
                 strSearchVal = getValueInBothGetandPost(ref frmObj, strPageId, strSearchId).ToString();
@@ -2842,14 +2842,14 @@ public class GenerateGrid
     {
         if (frmObj != null && ht.Rows.Count > 0)
         {
-            if (frmObj.FindControl("ctl00$lbl_appmaster_nextstep") != null)
+            if (frmObj.Page.FindControl("ctl00$lbl_appmaster_nextstep") != null)
             {
-                Label lblMenu = (Label)frmObj.FindControl("ctl00$lbl_appmaster_nextstep");
+                Label lblMenu = (Label)frmObj.Page.FindControl("ctl00$lbl_appmaster_nextstep");
                 lblMenu.Visible = true;
 
-                if (frmObj.FindControl("ctl00$div_nextstep") != null)
+                if (frmObj.Page.FindControl("ctl00$div_nextstep") != null)
                 {
-                    Control htmlDiv = frmObj.FindControl("ctl00$div_nextstep");
+                    Control htmlDiv = frmObj.Page.FindControl("ctl00$div_nextstep");
                     HtmlGenericControl HGC = (HtmlGenericControl)htmlDiv;
 
                     if (ht.Rows.Count > 0)
@@ -2867,14 +2867,14 @@ public class GenerateGrid
     {
         if (frmObj != null && ht.Rows.Count > 0)
         {
-            if (frmObj.FindControl("ctl00$lbl_appmaster_relatedinfo") != null)
+            if (frmObj.Page.FindControl("ctl00$lbl_appmaster_relatedinfo") != null)
             {
-                Label lblMenu = (Label)frmObj.FindControl("ctl00$lbl_appmaster_relatedinfo");
+                Label lblMenu = (Label)frmObj.Page.FindControl("ctl00$lbl_appmaster_relatedinfo");
                 lblMenu.Visible = true;
 
-                if (frmObj.FindControl("ctl00$div_related") != null)
+                if (frmObj.Page.FindControl("ctl00$div_related") != null)
                 {
-                    Control htmlDiv = frmObj.FindControl("ctl00$div_related");
+                    Control htmlDiv = frmObj.Page.FindControl("ctl00$div_related");
                     HtmlGenericControl HGC = (HtmlGenericControl)htmlDiv;
 
                     if (ht.Rows.Count > 0)

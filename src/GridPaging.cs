@@ -106,7 +106,7 @@ public class GridPaging
                     DataRow[] arrQuickSrch = dtaPageSrch.Select("quick_search= 1");
                     if (arrQuickSrch.Length == 0)
                     {
-                        Control ctrl = frmObj.FindControl("ctl00$ContentPlaceHolder3$btnfilter");
+                        Control ctrl = frmObj.Page.FindControl("ctl00$ContentPlaceHolder3$btnfilter");
                         if (ctrl != null)
                         {
                             Button btnFilter = (Button)ctrl;
@@ -122,9 +122,9 @@ public class GridPaging
 
                     if (frmObj.Page.IsPostBack)
                     {
-                        if (frmObj.FindControl("ctl00$ContentPlaceHolder3$hffilterclick") != null)
+                        if (frmObj.Page.FindControl("ctl00$ContentPlaceHolder3$hffilterclick") != null)
                         {
-                            HiddenField hfFilterClickTrigger = (HiddenField)frmObj.FindControl("ctl00$ContentPlaceHolder3$hffilterclick");
+                            HiddenField hfFilterClickTrigger = (HiddenField)frmObj.Page.FindControl("ctl00$ContentPlaceHolder3$hffilterclick");
                             if (hfFilterClickTrigger != null && hfFilterClickTrigger.Value == "1")
                             {
                                 //re-build the quick search
@@ -138,7 +138,7 @@ public class GridPaging
                         {
                             if (HttpContext.Current.Request.QueryString["flmode"] != null && HttpContext.Current.Request.QueryString["flmode"] == "1")
                             {
-                                HiddenField hfFilterClickTrigger = (HiddenField)frmObj.FindControl("ctl00$ContentPlaceHolder3$hffilterclick");
+                                HiddenField hfFilterClickTrigger = (HiddenField)frmObj.Page.FindControl("ctl00$ContentPlaceHolder3$hffilterclick");
                                 if (hfFilterClickTrigger != null)
                                 {
                                     hfFilterClickTrigger.Value = "1";
@@ -454,7 +454,7 @@ public class GridPaging
                     {
                         if (sAF_Admin_Security != "")
                         {
-                            strPageSelect = strPageSelect + " where " + sAF_Admin_Security;
+                            strPageSelect = strPageSelect + " where " + sAF_Admin_Security + (sJoins != "" ? " and " + sJoins : "");
                         }
                         else if(sJoins != "")
                         {
@@ -577,7 +577,7 @@ public class GridPaging
             else
             {
                 result = iTotalRecords - (iCurrPage * GlobalValues.intNoOfRecordsPerPage);
-                result = (iTotalPages - iCurrPage) * GlobalValues.intNoOfRecordsPerPage + RemainingRecords;
+                result = iTotalRecords - ((iCurrPage - 1) * GlobalValues.intNoOfRecordsPerPage);
             }
         }
         catch
