@@ -2383,7 +2383,7 @@ public class GenerateGrid
                         }
                     }
 
-                    SQL = "Select distinct [" + search_attrib_id + "] as Quick_Search from [" + table_name + "] where " + culroweadmin + " or [af_row_id] in (select report_id from sy_report_acc where role_id = '" + HttpContext.Current.Session["roleid"] + "' and [is_accessible]=1 )";
+                    SQL = "Select distinct [" + search_attrib_id + "] as Quick_Search from [" + table_name + "] where (" + (culroweadmin != "" ? culroweadmin + " or [af_row_id] in (select report_id from sy_report_acc where role_id = '" + HttpContext.Current.Session["roleid"] + "' and [is_accessible]=1 )" : "1 = 1") + ")";
                 }
                 else
                 {
@@ -2393,7 +2393,7 @@ public class GenerateGrid
                 string gridSecuritySql = HDS.GridRowLevelSecuritySqlForQuickSearch(dtaPage);
                 if (gridSecuritySql != "")
                 {
-                    SQL = SQL + " where 1 = 1 " + gridSecuritySql;
+                    SQL = SQL + (SQL.Contains(" where ") ? "" : " where 1 = 1 ") + gridSecuritySql;
                 }
 
                 if (search_attrib_id.ToLower() == "created_by" || search_attrib_id.ToLower() == "modified_by" || search_attrib_id.ToLower() == "owner_id")
