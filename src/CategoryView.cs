@@ -8,7 +8,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using AFVBCSBC;
 using Microsoft.Reporting.WebForms;
 using Infragistics.WebUI.UltraWebGrid;
 using Infragistics.WebUI.UltraWebNavigator;

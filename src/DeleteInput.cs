@@ -272,7 +272,7 @@ using System.CodeDom;
             return strWhereCon;
         }
 
-        private void DeleteRelationRecords(ref ArrayList cmdArrayList, DataRow PageInfo, string KeyValue, ref HDDatabase HDD, DataSet dsPageInfo)
+        internal void DeleteRelationRecords(ref ArrayList cmdArrayList, DataRow PageInfo, string KeyValue, ref HDDatabase HDD, DataSet dsPageInfo)
         { 
             try
             {

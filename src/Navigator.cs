@@ -5,7 +5,6 @@ using System.Web.Security;
 using System.Data;
 using System.Web.UI.WebControls;
 using System.Collections;
-using NP.AFSecurity;
 
 /// <summary>
 /// Summary description for Navigator

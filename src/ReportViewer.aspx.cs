@@ -8,7 +8,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using Infragistics.WebUI.UltraWebGrid;
 using System.Drawing;
-using AF;
 
 /// <summary>
 /// Summary description for Action

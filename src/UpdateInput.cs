@@ -514,7 +514,7 @@ public class UpdateInput
     /// <param name="PageInfo"></param>
     /// <param name="InputInfo"></param>
     /// <param name="cmdArrayList"></param>
-    private void getRelationUpdateCommands(ref DataTable PageInfo, ref DataTable InputInfo, ref ArrayList cmdArrayList)
+    internal void getRelationUpdateCommands(ref DataTable PageInfo, ref DataTable InputInfo, ref ArrayList cmdArrayList)
     {
         HDDatabase HDDDocs = new HDDatabase();
         DataTable dtRelation = HDDDocs.GetDataTable("select * from sy_relation where is_active='1' and operations like '%update%'");
