@@ -20,16 +20,7 @@ public class SecurityTests
     [Fact]
     public void UserSeesOwnAndUnownedRowsOnly()
     {
-        System.Web.SessionState.HttpSessionState session = WebContext.Start();
-        session["roleid"] = "0000000000000001";
-        session["user_afrowid"] = "u1";
-        DataTable dta = new DataTable();
-        dta.Columns.Add("name");
-        dta.Columns.Add("owner_id");
-        dta.Rows.Add("mine", "u1");
-        dta.Rows.Add("other", "u2");
-        dta.Rows.Add("unowned", null);
-
+        DataTable dta = OwnedRows("0000000000000001");
         DataTable filtered = new SecurityFilter().ApplySecurityforDataTable(dta);
 
         Assert.Equal(new[] { "mine", "unowned" }, Names(filtered));
@@ -38,17 +29,26 @@ public class SecurityTests
     [Fact]
     public void AdministratorSeesEveryRow()
     {
+        DataTable dta = OwnedRows("e7029dafbe379f85");
+        DataTable filtered = new SecurityFilter().ApplySecurityforDataTable(dta);
+
+        Assert.Equal(new[] { "mine", "other", "unowned" }, Names(filtered));
+        Assert.Equal("select * from t order by a", new SecurityFilter().applysecurity("select * from t order by a"));
+    }
+
+    // A session of user u1 with the given role, and rows owned by u1, by u2 and by no one.
+    private static DataTable OwnedRows(string roleid)
+    {
         System.Web.SessionState.HttpSessionState session = WebContext.Start();
-        session["roleid"] = "e7029dafbe379f85";
+        session["roleid"] = roleid;
         session["user_afrowid"] = "u1";
         DataTable dta = new DataTable();
         dta.Columns.Add("name");
         dta.Columns.Add("owner_id");
         dta.Rows.Add("mine", "u1");
         dta.Rows.Add("other", "u2");
-
-        Assert.Equal(new[] { "mine", "other" }, Names(new SecurityFilter().ApplySecurityforDataTable(dta)));
-        Assert.Equal("select * from t order by a", new SecurityFilter().applysecurity("select * from t order by a"));
+        dta.Rows.Add("unowned", null);
+        return dta;
     }
 
     private static string[] Names(DataTable dta)
