@@ -1,0 +1,77 @@
+using System;
+using System.Data.SqlClient;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+/// <summary>
+/// Sign-in page (appSettings LoginPage): user id and password, or company id, user id and password.
+/// </summary>
+public class index : Page
+{
+    protected TextBox txtCompanyId;
+    protected TextBox txtUserId;
+    protected TextBox txtPassword;
+    protected Label lblMessage;
+
+    protected void btnLogin_Click(object sender, EventArgs e)
+    {
+        string strCompanyId = txtCompanyId.Text.Trim();
+        string strUserId = txtUserId.Text.Trim();
+        security sec = new security(strUserId);
+        bool blnValid;
+
+        if (strCompanyId != "")
+        {
+            blnValid = sec.SaaSUserAuthenticate(strCompanyId, strUserId, txtPassword.Text);
+        }
+        else
+        {
+            // Passwords saved through the forms are stored encrypted (ControlReader).
+            blnValid = sec.validate_user(security.encrypt(txtPassword.Text));
+        }
+
+        if (!blnValid)
+        {
+            lblMessage.Text = sec.Message;
+            return;
+        }
+
+        // What the classes read later and the sign-in methods leave unset.
+        if (strCompanyId != "")
+        {
+            Session["user_afrowid"] = getValue("select af_row_id from sy_usr where user_id=@value", strUserId);
+        }
+        Session["roleid"] = getValue("select role_id from sy_usr_rol where user_id=@value", Session["user_afrowid"].ToString());
+        Session["custodian"] = getValue("select custodian_filter from sy_usr where af_row_id=@value", Session["user_afrowid"].ToString());
+        if (Session["Theme"].ToString() == "")
+        {
+            Session["Theme"] = GlobalValues.DefaultTheme;
+        }
+
+        new AuditLog().logUserInCompany();
+
+        string strContinue = Request.QueryString["continue"];
+        Response.Redirect(string.IsNullOrEmpty(strContinue) ? new Navigator().getUserHomePage() : strContinue);
+    }
+
+    private string getValue(string strSql, string strValue)
+    {
+        SqlCommand objCmd = new SqlCommand(strSql, new HDDatabase().GetConnection());
+        try
+        {
+            objCmd.Parameters.AddWithValue("@value", strValue);
+            objCmd.Connection.Open();
+            object objValue = objCmd.ExecuteScalar();
+            return objValue == null ? "" : objValue.ToString();
+        }
+        catch (Exception ex)
+        {
+            LogWriter.WriteLog("Sign-in: " + ex.Message);
+            return "";
+        }
+        finally
+        {
+            objCmd.Connection.Close();
+        }
+    }
+}
