@@ -1,7 +1,12 @@
 // Stand-in for AjaxControlToolkit: the extender members PageCommonFunctions.cs, BuildParameters.cs,
 // LoadEditPage.cs, RemovePageRow.cs and Dashboards.cs set. The real extenders only add client
-// script to their target control, so these keep the settings and render nothing.
+// script to their target control, so these keep the settings; the calendar writes its selected
+// date into its target box, the callout shows its validator's message when the server found the
+// value invalid, and the masked-edit validator checks the value on the server.
 using System;
+using System.Globalization;
+using System.Text.RegularExpressions;
+using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
@@ -27,12 +32,32 @@ namespace AjaxControlToolkit
         public string OnClientShowing { get; set; }
         public string OnClientHiding { get; set; }
         public DateTime? SelectedDate { get; set; }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            TextBox target = NamingContainer.FindControl(TargetControlID ?? "") as TextBox;
+            if (target != null && SelectedDate.HasValue)
+            {
+                target.Text = SelectedDate.Value.ToString(string.IsNullOrEmpty(Format) ? "d" : Format);
+            }
+        }
     }
 
     public class ValidatorCalloutExtender : ExtenderControlBase
     {
         public string WarningIconImageUrl { get; set; }
         public string HighlightCssClass { get; set; }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            BaseValidator validator = NamingContainer.FindControl(TargetControlID ?? "") as BaseValidator;
+            if (validator != null && !validator.IsValid && Enabled)
+            {
+                writer.Write("<span class=\"" + HttpUtility.HtmlAttributeEncode(HighlightCssClass) + "\"><img src=\""
+                    + HttpUtility.HtmlAttributeEncode(WarningIconImageUrl) + "\" alt=\"\" />&nbsp;" + HttpUtility.HtmlEncode(validator.ErrorMessage) + "</span>");
+            }
+        }
     }
 
     public class MaskedEditExtender : ExtenderControlBase
@@ -48,7 +73,7 @@ namespace AjaxControlToolkit
         public bool ClearMaskOnLostFocus { get; set; }
     }
 
-    /// <summary>Checks on the client only; on the server every value passes.</summary>
+    /// <summary>Checks the value on the server: empty, expression, minimum and maximum.</summary>
     public class MaskedEditValidator : BaseValidator
     {
         public string ControlExtender { get; set; }
@@ -68,7 +93,34 @@ namespace AjaxControlToolkit
 
         protected override bool EvaluateIsValid()
         {
-            return true;
+            string value = GetControlValidationValue(ControlToValidate) ?? "";
+            double number, limit;
+            string message = null;
+            if (value.Trim() == "")
+            {
+                message = IsValidEmpty ? null : EmptyValueMessage ?? "";
+            }
+            else if (!string.IsNullOrEmpty(ValidationExpression) && !Regex.IsMatch(value, "^(?:" + ValidationExpression + ")$"))
+            {
+                message = InvalidValueMessage ?? "";
+            }
+            else if (double.TryParse(value, NumberStyles.Any, CultureInfo.CurrentCulture, out number))
+            {
+                if (double.TryParse(MinimumValue, NumberStyles.Any, CultureInfo.CurrentCulture, out limit) && number < limit)
+                {
+                    message = MinimumValueMessage ?? "";
+                }
+                else if (double.TryParse(MaximumValue, NumberStyles.Any, CultureInfo.CurrentCulture, out limit) && number > limit)
+                {
+                    message = MaximumValueMessage ?? "";
+                }
+            }
+            if (message == null)
+            {
+                return true;
+            }
+            ErrorMessage = message;
+            return false;
         }
     }
 }

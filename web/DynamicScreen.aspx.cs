@@ -1,0 +1,101 @@
+using System;
+using System.Data;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+
+/// <summary>
+/// Add, view, edit and copy form of a page set: DynamicScreen.aspx?pgs_id=&mn=[&PK=][&CPY=0][&VMODE=1][&MK=]
+/// </summary>
+public class DynamicScreen : System.Web.UI.Page
+{
+    protected HtmlTableCell tdcPage;
+    protected HtmlTableCell tdcDefaultFields;
+    protected Label lblErrorMessage;
+    protected Button btnSave;
+    private DataSet dsePageInfo;
+    private DynamicDisplayI DDI = new DynamicDisplayI();
+
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        string strPgsId = Request.QueryString["pgs_id"];
+        dsePageInfo = new PageInfoLoad().GetPageSetPageCtrlInfo(strPgsId);
+        DDI.Load(strPgsId, Form, ref dsePageInfo, null, null);
+
+        if (!IsPostBack && Request.QueryString["PK"] != null)
+        {
+            global::Master objMaster = new global::Master();
+            if (!objMaster.EditOperation(dsePageInfo, Form, Request.QueryString["PK"]))
+            {
+                lblErrorMessage.Text = HttpUtility.HtmlEncode(objMaster.ErrorMessage);
+            }
+        }
+        if (Request.QueryString["VMODE"] == "1")
+        {
+            DDI.disableControls(tdcPage);
+            btnSave.Visible = false;
+        }
+    }
+
+    protected void btnSave_Click(object sender, EventArgs e)
+    {
+        if (!IsValid)
+        {
+            return;
+        }
+        DataTable dtaPage = dsePageInfo.Tables["Page"];
+        DataTable dtaPageCtrl = dsePageInfo.Tables["PageCtrl"];
+        DataTable dtaPageKeys = dsePageInfo.Tables["PageKeys"];
+        DataTable dtaObjAtt = dsePageInfo.Tables["ObjectAttributes"];
+        DataSet dsInput = new DataSet();
+        ControlReader objCR = new ControlReader();
+
+        for (int intPageSeq = 0; intPageSeq < dtaPage.Rows.Count; intPageSeq++)
+        {
+            DataRow drwPage = dtaPage.Rows[intPageSeq];
+            string strPageId = drwPage["page_id"].ToString();
+            bool blnMultiRecs = Convert.ToBoolean(drwPage["multiple_recs_page"].ToString());
+            int intRows = 1;
+            if (blnMultiRecs)
+            {
+                HtmlInputHidden hihRowCount = (HtmlInputHidden)DDI.FindControl(Form.Controls, "_sys" + strPageId + "_RowCount");
+                intRows = Convert.ToInt32(hihRowCount.Value);
+            }
+            DataRow[] drwCtrls = dtaPageCtrl.Select("page_id='" + drwPage["af_row_id"].ToString() + "'");
+            DataTable dta = new DataTable(strPageId);
+            foreach (DataRow drwCtrl in drwCtrls)
+            {
+                dta.Columns.Add(drwCtrl["control_attrib_id"].ToString());
+            }
+            dsInput.Tables.Add(dta);
+            for (int intRow = 1; intRow <= intRows; intRow++)
+            {
+                DataRow drw = dta.NewRow();
+                foreach (DataRow drwCtrl in drwCtrls)
+                {
+                    string strAttrib = drwCtrl["control_attrib_id"].ToString();
+                    bool blnRequired = dtaObjAtt.Select("attrib_id='" + strAttrib.Replace("'", "''") + "' and is_primary=true").Length > 0;
+                    drw[strAttrib] = objCR.CaptureCtrlData(drwCtrl, dtaPage, dtaPageKeys, Form, dsInput, dtaPageCtrl, intPageSeq, blnMultiRecs, intRow, blnRequired);
+                }
+                dta.Rows.Add(drw);
+            }
+        }
+        if (objCR.errormessage != "")
+        {
+            lblErrorMessage.Text = HttpUtility.HtmlEncode(objCR.errormessage);
+            return;
+        }
+
+        string strOpr = (Request.QueryString["PK"] == null || Request.QueryString["CPY"] != null) ? "INSERT" : "UPDATE";
+        global::Master objMaster = new global::Master();
+        if (objMaster.ProcessOperation(dsePageInfo, dsInput, strOpr))
+        {
+            Response.Redirect("DisplayGrid.aspx?mn=" + HttpUtility.UrlEncode(Request.QueryString["mn"]) + "&pgs_id=" + HttpUtility.UrlEncode(Request.QueryString["pgs_id"]));
+        }
+        else
+        {
+            lblErrorMessage.Text = HttpUtility.HtmlEncode(objMaster.ErrorMessage);
+        }
+    }
+}
