@@ -134,7 +134,8 @@ public class BindControl
                 if (iSelectTopRecords.Trim() != "") {
                     strSQL = "select Top " + iSelectTopRecords + " " + strBindField + " as Fld, " + strBindValue + " as Val " + strAdditionalFields + " from " + strBindTable.Replace("'", "''");
                 }
-            }else
+            }
+            if (strSQL == "")
             strSQL = "select " + strBindField + " as Fld, " + strBindValue + " as Val " + strAdditionalFields + " from " + strBindTable.Replace("'", "''");
             strUserid = objSec.getRowLevelSecurityData(sSecondarytable, sSecondarytable);
             if (strBindParameter != "")
@@ -226,7 +227,8 @@ public class BindControl
                 if (iSelectTopRecords.Trim() != "") {
                     strSQL = "select Top " + iSelectTopRecords + " " + strBindField + " as Fld, " + strBindValue + " as Val " + strAdditionalFields + " from " + strBindTable.Replace("'", "''");
                 }
-            }else
+            }
+            if (strSQL == "")
             strSQL = "select " + strBindField + " as Fld, " + strBindValue + " as Val " + strAdditionalFields + " from " + strBindTable.Replace("'", "''");
             strUserid = objSec.getRowLevelSecurityData(sSecondarytable, sSecondarytable);
             if (strBindParameter != "")

@@ -62,7 +62,7 @@ public class LoadEditPage
             {
                 strPageId = dtaPage.Rows[iCount]["page_id"].ToString();
                 strPageAfId = dtaPage.Rows[iCount]["af_row_id"].ToString();
-                strPageKeys = arrPageKeys[0];
+                strPageKeys = arrPageKeys[iCount];
                 DataRow[] dr2 = null;
                 if (dtaPageKeys.Columns.Count != 0)
                 {
@@ -238,7 +238,7 @@ public class LoadEditPage
         for (jCount = 0; jCount < arrKeys.Length; jCount++)
         {
             strKeyAttrib = "af_row_id";
-            strPageKeyWhere = strPageKeyWhere + "[" + strTableName + "].[" + strKeyAttrib + "] = '" + (arrKeys[jCount]).Replace("'", "''") + @"' ";
+            strPageKeyWhere = strPageKeyWhere + (jCount > 0 ? " or " : "") + "[" + strTableName + "].[" + strKeyAttrib + "] = '" + (arrKeys[jCount]).Replace("'", "''") + @"' ";
         }
         for (iCount = 0; iCount < droPageCtrl.Length; iCount++)
         {
@@ -246,7 +246,7 @@ public class LoadEditPage
             {
                 if (strSeqControlAttribs != "")
                 {
-                    strSeqControlAttribs = strSeqControlAttribs + @", ";
+                    strSeqControlAttribs = strSeqControlAttribs + @"], [";
                 }
                 strSeqControlAttribs = strSeqControlAttribs + ((string)droPageCtrl[iCount]["control_attrib_id"].ToString()).Replace("'", "''");
             }
@@ -374,7 +374,7 @@ public class LoadEditPage
             {
                 //we're just adding this block, so that we can show created_at, and created_by dates, even when it is not visible.
                 HiddenField hf = (HiddenField)ctrlObj;
-                hf.Value = strCtrlValue;
+                hf.Value = (HttpContext.Current.Request.QueryString["CPY"] != null && strCtrlId.Contains("_af_row_id")) ? "" : strCtrlValue;
                 return true;
             }
 
@@ -665,6 +665,9 @@ public class LoadEditPage
                         }
                     }
                     ptb.Text = str;
+                    break;
+                case "HI":
+                    ((HtmlInputHidden)ctrlObj).Value = strCtrlValue;
                     break;
                 default:
                     Label lblCtrl = (Label)ctrlObj;

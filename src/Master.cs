@@ -1431,9 +1431,9 @@ public class Master
                         case "CO":
                             {
                                 if (DRTemp["sy_var_value"].ToString().Length > 0)
-                                    sysVar.Add("{!" + DRTemp["sy_var_name"].ToString() + "}", DRTemp["sy_var_value"]);
+                                    sysVar["{!" + DRTemp["sy_var_name"].ToString() + "}"] = DRTemp["sy_var_value"];
                                 else
-                                    sysVar.Add("{!" + DRTemp["sy_var_name"].ToString() + "}", DRTemp["sy_var_defaultvalue"]);
+                                    sysVar["{!" + DRTemp["sy_var_name"].ToString() + "}"] = DRTemp["sy_var_defaultvalue"];
                                 break;
                             }
                     }

@@ -220,11 +220,11 @@ public class UpdateInput
                         #region Control Type Date Time
                         if (strCntrlAttribValue == "")
                         {
-                            cmdPageSqlCommand.Parameters.Add(strColName, SqlDbType.DateTime).Value = DBNull.Value;
+                            cmdPageSqlCommand.Parameters.Add(strCntrl, SqlDbType.DateTime).Value = DBNull.Value;
                         }
                         else
                         {
-                            cmdPageSqlCommand.Parameters.Add(strColName, SqlDbType.DateTime).Value = strCntrlAttribValue;
+                            cmdPageSqlCommand.Parameters.Add(strCntrl, SqlDbType.DateTime).Value = strCntrlAttribValue;
                         }
                         #endregion
                         break;
@@ -236,7 +236,7 @@ public class UpdateInput
                         }
                         else
                         {
-                            if (Convert.ToBoolean(strCntrlAttribValue) == true)
+                            if (Convert.ToBoolean(strCntrlAttribValue == "1" ? "True" : strCntrlAttribValue == "0" ? "False" : strCntrlAttribValue) == true)
                             {
                                 cmdPageSqlCommand.Parameters.Add(strCntrl, SqlDbType.Bit).Value = 1;
                             }
@@ -284,7 +284,7 @@ public class UpdateInput
             strWhereCond = GetWhereCond(droPage, dtaPageKeys, droPageCtrl, dtaInputInfo.Rows[iInputCnt]);
 
             // Concate Update Command
-            strSql = "update " + strTableName + " set " + strSql + " where " + strWhereCond;
+            strSql = "update [" + strTableName + "] set " + strSql + " where " + strWhereCond;
 
             cmdPageSqlCommand.CommandText = strSql;
             #endregion
