@@ -2851,16 +2851,16 @@ public class Dashboards
                 {
                     dtInput.Columns.Remove("af_row_id");
                 }
-                System.Web.UI.WebControls.Label lbl = (System.Web.UI.WebControls.Label)frmObj.FindControl("lblNoDataMsg");
+                System.Web.UI.WebControls.Label lbl = (System.Web.UI.WebControls.Label)new DynamicDisplayI().FindControl(frmObj.Controls, "lblNoDataMsg");
                 lbl.Text = "";
 
-                GridView MyGrid = (GridView)frmObj.FindControl("wgt_GridView");
+                GridView MyGrid = (GridView)new DynamicDisplayI().FindControl(frmObj.Controls, "wgt_GridView");
                 MyGrid.DataSource = dtInput;
                 MyGrid.DataBind();
             }
             else
             {
-                System.Web.UI.WebControls.Label lbl = (System.Web.UI.WebControls.Label)frmObj.FindControl("lblNoDataMsg");
+                System.Web.UI.WebControls.Label lbl = (System.Web.UI.WebControls.Label)new DynamicDisplayI().FindControl(frmObj.Controls, "lblNoDataMsg");
                 lbl.Text = "Data not available";
             }
         }

@@ -152,9 +152,10 @@ namespace System.Web.UI.DataVisualization.Charting
 
     public class DataPointCollection : Collection<DataPoint>
     {
-        /// <summary>One point per item: X from xField, Y from the comma-separated yFields, "Tooltip=field" from otherFields.</summary>
+        /// <summary>Replaces the points: one per item, X from xField, Y from the comma-separated yFields, "Tooltip=field" from otherFields.</summary>
         public void DataBind(IEnumerable dataSource, string xField, string yFields, string otherFields)
         {
+            Clear();
             string[] ys = yFields.Split(',');
             string tipField = null;
             foreach (string pair in (otherFields ?? "").Split(','))
@@ -237,7 +238,6 @@ namespace System.Web.UI.DataVisualization.Charting
                 {
                     if (!string.IsNullOrEmpty(s.YValueMembers))
                     {
-                        s.Points.Clear();
                         s.Points.DataBind(rows, s.XValueMember, s.YValueMembers, null);
                     }
                 }

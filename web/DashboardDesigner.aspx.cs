@@ -1,0 +1,64 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Data.SqlClient;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+
+/// <summary>
+/// Dashboard page (DashboardDesigner.aspx?pgs_id=&amp;mn=&amp;PK=&lt;dashboard&gt;&amp;VMODE=1&amp;DBD=1, security.GetDashboardNavigateURL):
+/// the widgets of dashboard PK listed in lstSelectedDashboards, drawn into td_dashboard in ddlLayoutStyle columns.
+/// The widgets are drawn again on every postback, so that their OK buttons can re-query them.
+/// </summary>
+public class DashboardDesigner : Page
+{
+    protected ListBox lstSelectedDashboards;
+    protected DropDownList ddlLayoutStyle;
+    protected HtmlTableCell td_dashboard;
+
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        if (Session["userid"] == null)
+        {
+            return;
+        }
+        if (!IsPostBack)
+        {
+            LoadDashboard(Request.QueryString["PK"]);
+        }
+
+        ArrayList arlWidgets = new ArrayList();
+        foreach (ListItem li in lstSelectedDashboards.Items)
+        {
+            arlWidgets.Add(li.Value);
+        }
+        int intColumns = Convert.ToInt32(ddlLayoutStyle.SelectedValue);
+        int intRows = (arlWidgets.Count + intColumns - 1) / intColumns;
+        new Dashboards().GenerateDashboards(ref td_dashboard, arlWidgets, intRows, intColumns, Form);
+    }
+
+    private void LoadDashboard(string strDashboard)
+    {
+        HDDatabase hdd = new HDDatabase();
+        SqlCommand objCmd = new SqlCommand("select a.layout_style, c.af_row_id, c.name from sy_dashboard a inner join sy_dashboard_widgets b on b.dashboard_id = a.af_row_id inner join sy_widgets c on c.af_row_id = b.widget_id where a.af_row_id = @dashboard order by b.seq", hdd.GetConnection());
+        objCmd.Parameters.AddWithValue("@dashboard", strDashboard ?? "");
+        try
+        {
+            DataTable dta = new DataTable();
+            new SqlDataAdapter(objCmd).Fill(dta);
+            foreach (DataRow drw in dta.Rows)
+            {
+                lstSelectedDashboards.Items.Add(new ListItem(drw["name"].ToString(), drw["af_row_id"].ToString()));
+                if (ddlLayoutStyle.Items.FindByValue(drw["layout_style"].ToString()) != null)
+                {
+                    ddlLayoutStyle.SelectedValue = drw["layout_style"].ToString();
+                }
+            }
+        }
+        catch (Exception ex)
+        {
+            LogWriter.WriteLog("Error : DashboardDesigner.LoadDashboard : " + ex.Message);
+        }
+    }
+}

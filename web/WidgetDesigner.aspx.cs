@@ -1,0 +1,54 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Data.SqlClient;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+
+/// <summary>
+/// Widget designer (WidgetDesigner.aspx?PK=&lt;widget&gt;): the columns of the widget's source listed in lstColumns
+/// (Dashboards.GetWidgetQuery) and the widget previewed in tdPreview, active or not.
+/// The widget is drawn again on every postback, so that its OK button can re-query it.
+/// </summary>
+public class WidgetDesigner : Page
+{
+    protected ListBox lstColumns;
+    protected HtmlTableCell tdPreview;
+
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        if (Session["userid"] == null || Request.QueryString["PK"] == null)
+        {
+            return;
+        }
+        Dashboards objDashboards = new Dashboards();
+        if (!IsPostBack)
+        {
+            HDDatabase hdd = new HDDatabase();
+            SqlCommand objCmd = new SqlCommand("select source_type, source from sy_widgets where af_row_id = @widget", hdd.GetConnection());
+            objCmd.Parameters.AddWithValue("@widget", Request.QueryString["PK"]);
+            try
+            {
+                DataTable dta = new DataTable();
+                new SqlDataAdapter(objCmd).Fill(dta);
+                if (dta.Rows.Count > 0)
+                {
+                    string str = "";
+                    DataTable dtaData = new DataTable();
+                    Hashtable htColumns = new Hashtable();
+                    objDashboards.GetWidgetQuery(dta.Rows[0]["source_type"].ToString(), dta.Rows[0]["source"].ToString(), ref str, ref dtaData, Form, ref htColumns);
+                    foreach (DictionaryEntry de in htColumns)
+                    {
+                        lstColumns.Items.Add(new ListItem(de.Value.ToString(), de.Key.ToString()));
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                LogWriter.WriteLog("Error : WidgetDesigner.Page_Load : " + ex.Message);
+            }
+        }
+        objDashboards.GenerateWidgets(Request.QueryString["PK"], ref tdPreview, true, Form, false);
+    }
+}
