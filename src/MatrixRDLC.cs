@@ -18,6 +18,7 @@ public class MatrixRDLC : MyRDLC
 
     public void GenerateMatrixRdlc(string absFilePath)
     {
+        init();
         writeInitRDLC(absFilePath);
 
         writeDataSource("DataSource1");
@@ -51,6 +52,7 @@ public class MatrixRDLC : MyRDLC
         writer.WriteEndElement();
 
         writer.WriteElementString("rd:ReportID", m_reportid);
+        m_fields = new System.Collections.ArrayList(new string[] { rowGroupingField, columnGroupingField });
         writeDataset(null);
         writer.WriteElementString("LeftMargin", "1in");
         writer.WriteElementString("Width", "6.5in");
@@ -58,6 +60,7 @@ public class MatrixRDLC : MyRDLC
 
         writer.WriteElementString("Language", "en-US");
         writer.WriteElementString("TopMargin", "1in");
+        writeEndRDLC();
     }
 
     public void buildMatrixRDLC(string absFilePath)

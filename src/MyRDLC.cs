@@ -1667,7 +1667,7 @@ public class MyRDLC
         ArrayList totalFields = new ArrayList();
         foreach (DataRow row in dsReportInput.Tables["p_report_grouping_grand_total"].Rows)
         {
-            if (dsReportInput.Tables["p_sy_report"].Rows[0]["rpt_base_object"].ToString().ToLower() == "sql")
+            if (dsReportInput.Tables["p_sy_report"].Rows[0]["rpt_base_object"].ToString().ToLower() == "sql" || dsReportInput.Tables["p_sy_report"].Rows[0]["rpt_base_object"].ToString().ToLower() == "true")
             {
                 totalFields.Add(row["grand_total_field"].ToString());
             }
@@ -1846,7 +1846,8 @@ public class MyRDLC
         foreach (DataRow groupRow in dsReportInput.Tables["p_report_grouping"].Rows)
         {
             headerFields = new ArrayList();
-            if (dsReportInput.Tables["p_sy_report"].Rows[0]["rpt_base_object"].ToString().ToUpper().Equals("SQL"))
+            subtotalFields = new ArrayList();
+            if (dsReportInput.Tables["p_sy_report"].Rows[0]["rpt_base_object"].ToString().ToUpper().Equals("SQL") || dsReportInput.Tables["p_sy_report"].Rows[0]["rpt_base_object"].ToString().ToUpper().Equals("TRUE"))
             {
                 groupField = groupRow["grouping_field"].ToString();
                 DataRow[] headerRows = dsReportInput.Tables["p_report_grouping_header"].Select("rpt_group_id='" + groupRow["af_row_id"].ToString() + "'");
@@ -1990,7 +1991,7 @@ public class MyRDLC
                 {
                     foreach (DataRow subtotalRow in subtotalRows)
                     {
-                        subtotalFields.Add(subtotalRow["subtotal_field"].ToString());
+                        subtotalFields.Add(dsReportInput.Tables["p_sy_report"].Rows[0]["rpt_base_object"].ToString().ToUpper().Equals("SQL") || dsReportInput.Tables["p_sy_report"].Rows[0]["rpt_base_object"].ToString().ToUpper().Equals("TRUE") ? subtotalRow["subtotal_field"].ToString() : getColumnName(subtotalRow["subtotal_field"].ToString()));
                     }
                 }
             }

@@ -41,8 +41,7 @@ public class RDLCTextBox
     }
 
     /// <summary>
-    /// Writes no Style element, and Width only when it has been set; the text box has no default
-    /// width.
+    /// Writes Width only when it has been set; the text box has no default width.
     /// </summary>
     public void writeElement(XmlTextWriter writer)
     {
@@ -67,6 +66,10 @@ public class RDLCTextBox
 
             writer.WriteElementString("Height",m_Height);
             writer.WriteElementString("Value",m_Value);
+            if (m_Style != null)
+            {
+                new RDLCStyle().writeRDLCStyle(writer, m_Style);
+            }
         writer.WriteEndElement();//Textbox
     }
 
