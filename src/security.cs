@@ -103,7 +103,7 @@ public class security
         string strUserIdSql = (user_id ?? "").Replace("'", "''");
         string strPassword = hddb.GetColumnValue("sy_usr", "password", "user_id='" + strUserIdSql + "'");
 
-        if (password == strPassword)
+        if (password != "" && password == strPassword)
         {
             HttpContext.Current.Session["userid"] = user_id.Replace("'", "''");
             HttpContext.Current.Session["user_afrowid"] = hddb.GetColumnValue("sy_usr", "af_row_id", "user_id='" + strUserIdSql + "'");
