@@ -1,0 +1,64 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+
+/// <summary>
+/// List page of a page set (DisplayGrid.aspx?mn=&amp;pgs_id=[&amp;PK=]): GridPaging draws it on every request.
+/// </summary>
+public class DisplayGrid : Page
+{
+    protected Label lblDeleteMessage;
+    protected HtmlInputButton btnAddNew;
+    protected HtmlInputButton btnAddNewTop;
+
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        //signed out: the master page sends the user to the sign-in page
+        if (Session["userid"] == null)
+        {
+            return;
+        }
+        string strPageSetId = Request.QueryString["pgs_id"];
+
+        //column header sort: the same column again turns asc into desc
+        string strSort = Request.Form["hdnSortData"];
+        if (!IsPostBack)
+        {
+            Session["datasort"] = "";
+        }
+        else if (!string.IsNullOrEmpty(strSort))
+        {
+            Session["datasort"] = strSort + (Convert.ToString(Session["datasort"]) == strSort + " asc" ? " desc" : " asc");
+        }
+
+        if (!string.IsNullOrEmpty(Request["DPK"]))
+        {
+            deleteRecord(Request.Form["DeletePageset"] ?? strPageSetId, Request["DPK"]);
+        }
+
+        GenerateGrid objGrid = new GenerateGrid();
+        string strMenuId = Request.QueryString["mn"];
+        btnAddNew.Attributes["onclick"] = "window.location.href='" + objGrid.addMasterPrimaryKey(objGrid.getEditPage(null, strMenuId)
+            + "?pgs_id=" + HttpUtility.UrlEncode(strPageSetId) + "&mn=" + HttpUtility.UrlEncode(strMenuId)) + "';";
+        btnAddNewTop.Attributes["onclick"] = btnAddNew.Attributes["onclick"];
+
+        new GridPaging().DisplayPage(strPageSetId, Form);
+    }
+
+    private void deleteRecord(string strPageSetId, string strKeys)
+    {
+        bool blnRead = false, blnCreate = false, blnEdit = false, blnDelete = false;
+        new security().getPagesetRights(strPageSetId, ref blnRead, ref blnCreate, ref blnEdit, ref blnDelete);
+        if (!blnDelete)
+        {
+            return;
+        }
+        Session["DPK"] = strKeys;
+        global::Master objMaster = new global::Master();
+        objMaster.ProcessOperation(new PageInfoLoad().GetPageSetPageCtrlInfo(strPageSetId), strKeys, "DELETE");
+        lblDeleteMessage.Text = objMaster.DeleteMessage;
+        Session.Remove("DPK");
+    }
+}
