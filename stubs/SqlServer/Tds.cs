@@ -304,6 +304,7 @@ namespace SqlServerStandIn
         public byte[] Bytes(int n) { var b = new byte[n]; Array.Copy(d, Pos, b, 0, n); Pos += n; return b; }
         public string Ucs2(int chars) { string s = Encoding.Unicode.GetString(d, Pos, chars * 2); Pos += chars * 2; return s; }
         public string BVarChar() { return Ucs2(U8()); }
+        public string BVarByteText() { return Ucs2(U8() / 2); }     // transaction names come as a byte count
 
         public void SkipAllHeaders()
         {
@@ -816,25 +817,25 @@ namespace SqlServerStandIn
                 {
                     case 5:
                         r.U8();
-                        o = Engine.Begin(server, ctx, r.More ? r.BVarChar() : "");
+                        o = Engine.Begin(server, ctx, r.More ? r.BVarByteText() : "");
                         break;
                     case 7:
                     case 8:
                     {
-                        string name = r.More ? r.BVarChar() : "";
+                        string name = r.More ? r.BVarByteText() : "";
                         int flags = r.More ? r.U8() : 0;
                         o = req == 7 ? Engine.Commit(ctx) : Engine.Rollback(ctx, name);
                         if ((flags & 1) != 0)
                         {
                             r.U8();
-                            var b = Engine.Begin(server, ctx, r.More ? r.BVarChar() : "");
+                            var b = Engine.Begin(server, ctx, r.More ? r.BVarByteText() : "");
                             o.Env.AddRange(b.Env);
                         }
                         break;
                     }
                     case 9:
                     {
-                        string name = r.BVarChar();
+                        string name = r.BVarByteText();
                         o = Engine.ExecuteBatch(server, ctx, "SAVE TRANSACTION [" + name.Replace("]", "]]") + "]")[0];
                         break;
                     }
