@@ -13,7 +13,7 @@ namespace SqlServerStandIn
     {
         static readonly HashSet<string> TypeNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            "int", "integer", "bigint", "smallint", "tinyint", "bit", "boolean", "nvarchar", "varchar", "nchar", "char",
+            "int", "integer", "bigint", "smallint", "tinyint", "bit", "nvarchar", "varchar", "nchar", "char",
             "ntext", "text", "datetime", "datetime2", "smalldatetime", "date", "time", "decimal", "numeric", "money",
             "smallmoney", "float", "real", "varbinary", "binary", "image", "uniqueidentifier", "xml", "sysname"
         };

@@ -868,14 +868,20 @@ namespace SqlServerStandIn
                 var defs = new List<string>();
                 var identity = new List<string>();
                 var parts = SplitCommas(stmt[i].Kids);
-                bool tablePk = parts.Any(p => p.Count > 0 && (p[0].Is("primary") || (p[0].Is("constraint") && p.Count > 2 && p[2].Is("primary"))));
+                // an identity column becomes SQLite's auto-numbered key unless another key is declared
+                var pk = parts.FirstOrDefault(p => p.Count > 0 && (p[0].Is("primary") || (p[0].Is("constraint") && p.Count > 2 && p[2].Is("primary"))));
+                var ident = parts.FirstOrDefault(p => p.Count > 1 && p[0].IsName && p.Any(t => t.Is("identity")));
+                List<Tok> pkCols = pk == null ? null : pk.FirstOrDefault(t => t.Kind == TK.Group)?.Kids;
+                bool pkIsIdentity = ident != null && pkCols != null && SplitCommas(pkCols).Count == 1 && pkCols.Count > 0
+                    && pkCols[0].Text.Equals(ident[0].Text, StringComparison.OrdinalIgnoreCase);
                 foreach (var p in parts)
                 {
                     if (p.Count == 0) throw Syntax(",");
+                    if (p == pk && pkIsIdentity) continue;
                     if (p[0].Is("constraint") || p[0].Is("primary") || p[0].Is("unique") || p[0].Is("foreign") || p[0].Is("check"))
                         defs.Add(TableConstraint(p));
                     else if (p[0].Is("index")) continue;
-                    else defs.Add(ColumnDecl(p, !tablePk));
+                    else defs.Add(ColumnDecl(p, pk == null || pkIsIdentity));
                 }
                 plan.Sql.Add("CREATE TABLE " + Quote(table) + " (" + string.Join(", ", defs) + ")");
                 return;
@@ -990,6 +996,7 @@ namespace SqlServerStandIn
             string type = p[k++].Text.ToLowerInvariant();
             if (type == "sysname") return "nvarchar(128)";
             if (type == "double" && k < p.Count && p[k].Is("precision")) { k++; type = "float"; }
+            if (!TypeMap.IsTypeName(type)) throw new SqlError(2715, "Column, parameter, or variable #" + (p.Count > 0 ? 1 : 0) + ": Cannot find data type " + p[k - 1].Text + ".");
             if (k < p.Count && p[k].Kind == TK.Group)
             {
                 var args = SplitCommas(p[k].Kids).Select(a => a.Count == 1 && a[0].Is("max") ? "2147483647" : string.Concat(a.Select(x => x.Text))).ToList();
