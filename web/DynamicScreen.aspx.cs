@@ -15,15 +15,23 @@ public class DynamicScreen : System.Web.UI.Page
     protected Label lblErrorMessage;
     protected Button btnSave;
     private DataSet dsePageInfo;
-    private DynamicDisplayI DDI = new DynamicDisplayI();
+    private DynamicDisplayI DDI;
 
     protected void Page_Load(object sender, EventArgs e)
     {
         string strPgsId = Request.QueryString["pgs_id"];
+        DDI = new DynamicDisplayI();
+        if (Session["sysvar"] == null)
+        {
+            // Loads the system variables ({!name} default values) into the session.
+            new BuildParameters().ReplaceVariablesinQueries("");
+        }
         dsePageInfo = new PageInfoLoad().GetPageSetPageCtrlInfo(strPgsId);
         DDI.Load(strPgsId, Form, ref dsePageInfo, null, null);
 
-        if (!IsPostBack && Request.QueryString["PK"] != null)
+        // The stored values fill the form on every request, so that the fields a browser does not
+        // post (disabled key and auto-number fields) keep them; posted values then replace the rest.
+        if (Request.QueryString["PK"] != null)
         {
             global::Master objMaster = new global::Master();
             if (!objMaster.EditOperation(dsePageInfo, Form, Request.QueryString["PK"]))
