@@ -494,7 +494,7 @@ public class ControlReader {
         try {
             //no internationalization value
             currencyValue = Convert.ToDouble(input);
-            strRetValue = input;
+            strRetValue = currencyValue.ToString();
         } catch (Exception) {
 
             try {

@@ -102,14 +102,14 @@ public class FormTests
         Assert.Contains("value=\"03/15/2024 10:30 AM\"", html);
         Assert.Contains("Created By:", html);
         Dictionary<string, string> form = fields(name);
-        form[Prefix + "budget"] = "820";
+        form[Prefix + "budget"] = "1,820.00";
         form[Prefix + "meeting_at"] = "03/16/2024 09:00 AM";
         site.PostBack(form, null);
         Assert.Equal("/DisplayGrid.aspx", site.Url.AbsolutePath);
         DataRow changed = contact(name).Rows[0];
         Assert.Equal(key, changed["af_row_id"]);
         Assert.Equal(row["contact_no"], changed["contact_no"]);
-        Assert.Equal(820m, Convert.ToDecimal(changed["budget"]));
+        Assert.Equal(1820m, Convert.ToDecimal(changed["budget"]));
         Assert.Equal(new DateTime(2024, 3, 16, 3, 30, 0), (DateTime)changed["meeting_at"]);
 
         html = site.Get(FormUrl + "&PK=" + key + "&VMODE=1");
