@@ -58,7 +58,9 @@ namespace SqlServerStandIn
         public readonly object Sync = new object();
         public Ctx TxOwner;
         public int TxDepth;
-        public readonly List<string> Savepoints = new List<string>();
+        public readonly List<(string name, int replayMark)> Savepoints = new List<(string, int)>();
+        // writes that other sessions made inside the open transaction: they are made again when it rolls back
+        public readonly List<(Plan plan, Dictionary<string, object> values)> Replay = new List<(Plan, Dictionary<string, object>)>();
         readonly Server server;
         readonly Dictionary<string, List<ColDef>> cols = new Dictionary<string, List<ColDef>>(StringComparer.OrdinalIgnoreCase);
 
@@ -436,31 +438,13 @@ namespace SqlServerStandIn
                 switch (plan.Kind)
                 {
                     case "sql":
-                    {
-                        Outcome last = null;
-                        try
-                        {
-                            foreach (string s in plan.Sql) last = Run(cat, s, plan.Binds, ctx.Params);
-                        }
-                        finally
-                        {
-                            if (plan.SchemaChange) cat.SchemaChanged();
-                        }
-                        last = last ?? new Outcome();
-                        last.CurCmd = plan.CurCmd;
-                        if (!plan.CountRows) last.RowCount = -1;
-                        return last;
-                    }
                     case "alter":
-                        try
-                        {
-                            Alter(cat, plan);
-                        }
-                        finally
-                        {
-                            cat.SchemaChanged();
-                        }
-                        return new Outcome();
+                    {
+                        var done = RunPlan(cat, plan, ctx.Params);
+                        if (cat.TxOwner != null && cat.TxOwner != ctx && (plan.Kind == "alter" || plan.CurCmd != 0xC1))
+                            cat.Replay.Add((plan, new Dictionary<string, object>(ctx.Params, StringComparer.OrdinalIgnoreCase)));
+                        return done;
+                    }
                     case "noop":
                         return new Outcome();
                 }
@@ -489,12 +473,60 @@ namespace SqlServerStandIn
                     {
                         case "begin": return Begin(server, ctx, name);
                         case "commit": return Commit(ctx);
-                        case "rollback": return Rollback(ctx, name);
+                        case "rollback": return Rollback(server, ctx, name);
                         default: return Save(ctx, name);
                     }
                 }
             }
             throw new SqlError(50000, "Unsupported statement.");
+        }
+
+        static Outcome RunPlan(Catalog cat, Plan plan, Dictionary<string, object> values)
+        {
+            if (plan.Kind == "alter")
+            {
+                try
+                {
+                    Alter(cat, plan);
+                }
+                finally
+                {
+                    cat.SchemaChanged();
+                }
+                return new Outcome();
+            }
+            Outcome last = null;
+            try
+            {
+                foreach (string s in plan.Sql) last = Run(cat, s, plan.Binds, values);
+            }
+            finally
+            {
+                if (plan.SchemaChange) cat.SchemaChanged();
+            }
+            last = last ?? new Outcome();
+            last.CurCmd = plan.CurCmd;
+            if (!plan.CountRows) last.RowCount = -1;
+            return last;
+        }
+
+        // after a rollback, the writes other sessions made meanwhile are made again, as they would
+        // have stood on their own on SQL Server
+        static void ReplayFrom(Server server, Catalog cat, int mark)
+        {
+            var list = cat.Replay.Skip(mark).ToList();
+            cat.Replay.RemoveRange(mark, cat.Replay.Count - mark);
+            foreach (var (plan, values) in list)
+            {
+                try
+                {
+                    RunPlan(cat, plan, values);
+                }
+                catch (SqlError e)
+                {
+                    server.Log("a write of another session, made again after a rollback, failed: " + e.Message + " (" + string.Join("; ", plan.Sql) + ")");
+                }
+            }
         }
 
         public static Outcome Exec(Server server, Ctx ctx, string proc, List<object> args)
@@ -548,6 +580,7 @@ namespace SqlServerStandIn
                 cat.TxOwner = ctx;
                 cat.TxDepth = 1;
                 cat.Savepoints.Clear();
+                cat.Replay.Clear();
             }
             ctx.TxCat = cat;
             ctx.TxName = name;
@@ -577,16 +610,18 @@ namespace SqlServerStandIn
             return o;
         }
 
-        public static Outcome Rollback(Ctx ctx, string name)
+        public static Outcome Rollback(Server server, Ctx ctx, string name)
         {
             var o = new Outcome();
             Catalog cat = ctx.TxCat;
             if (cat == null) throw new SqlError(3903, "The ROLLBACK TRANSACTION request has no corresponding BEGIN TRANSACTION.");
             lock (cat.Sync)
             {
-                if (!string.IsNullOrEmpty(name) && cat.Savepoints.Contains(name, StringComparer.OrdinalIgnoreCase))
+                int sp = string.IsNullOrEmpty(name) ? -1 : cat.Savepoints.FindLastIndex(x => x.name.Equals(name, StringComparison.OrdinalIgnoreCase));
+                if (sp >= 0)
                 {
                     Run(cat, "ROLLBACK TO " + Translator.Render(new List<Tok> { new Tok(TK.QIdent, name) }), null, null);
+                    ReplayFrom(server, cat, cat.Savepoints[sp].replayMark);
                     return o;
                 }
                 if (!string.IsNullOrEmpty(name) && !string.IsNullOrEmpty(ctx.TxName) && !name.Equals(ctx.TxName, StringComparison.OrdinalIgnoreCase))
@@ -594,6 +629,7 @@ namespace SqlServerStandIn
                 try
                 {
                     if (raw.sqlite3_get_autocommit(cat.Conn.Handle) == 0) Run(cat, "ROLLBACK", null, null);
+                    ReplayFrom(server, cat, 0);
                 }
                 finally
                 {
@@ -612,7 +648,7 @@ namespace SqlServerStandIn
             lock (cat.Sync)
             {
                 Run(cat, "SAVEPOINT " + Translator.Render(new List<Tok> { new Tok(TK.QIdent, name) }), null, null);
-                cat.Savepoints.Add(name);
+                cat.Savepoints.Add((name, cat.Replay.Count));
             }
             return new Outcome();
         }
@@ -622,18 +658,19 @@ namespace SqlServerStandIn
             cat.TxOwner = null;
             cat.TxDepth = 0;
             cat.Savepoints.Clear();
+            cat.Replay.Clear();
             ctx.TxCat = null;
             ctx.TxName = null;
             Monitor.PulseAll(cat.Sync);
         }
 
         // the session ends or its connection is reset: an open transaction is rolled back
-        public static bool Abandon(Ctx ctx)
+        public static bool Abandon(Server server, Ctx ctx)
         {
             if (ctx.TxCat == null) return false;
             try
             {
-                Rollback(ctx, null);
+                Rollback(server, ctx, null);
             }
             catch (Exception)
             {

@@ -484,7 +484,7 @@ namespace SqlServerStandIn
                     var tw = new TokenWriter();
                     if ((status & 0x18) != 0 && loggedIn)
                     {
-                        if (Engine.Abandon(ctx)) server.Log("[" + ctx.Spid + "] connection reset rolled back an open transaction");
+                        if (Engine.Abandon(server, ctx)) server.Log("[" + ctx.Spid + "] connection reset rolled back an open transaction");
                         ctx.Cat = server.GetCatalog(loginCatalog) ?? ctx.Cat;
                         tw.Env(new EnvChange { Type = 18, NewValue = new byte[0], OldValue = new byte[0] });
                     }
@@ -530,7 +530,7 @@ namespace SqlServerStandIn
             }
             finally
             {
-                if (Engine.Abandon(ctx)) server.Log("[" + ctx.Spid + "] connection closed with an open transaction: rolled back");
+                if (Engine.Abandon(server, ctx)) server.Log("[" + ctx.Spid + "] connection closed with an open transaction: rolled back");
                 client.Close();
             }
         }
@@ -824,7 +824,7 @@ namespace SqlServerStandIn
                     {
                         string name = r.More ? r.BVarByteText() : "";
                         int flags = r.More ? r.U8() : 0;
-                        o = req == 7 ? Engine.Commit(ctx) : Engine.Rollback(ctx, name);
+                        o = req == 7 ? Engine.Commit(ctx) : Engine.Rollback(server, ctx, name);
                         if ((flags & 1) != 0)
                         {
                             r.U8();

@@ -42,7 +42,7 @@ namespace SqlServerStandIn
             "is", "join", "key", "left", "like", "nonclustered", "not", "null", "on", "or", "order", "outer",
             "percent", "primary", "print", "references", "right", "rollback", "save", "select", "set", "table",
             "then", "top", "tran", "transaction", "truncate", "union", "unique", "update", "use", "values", "view",
-            "when", "where", "with", "declare", "limit"
+            "when", "where", "with", "declare"
         };
 
         public static bool IsKeyword(string word) { return Keywords.Contains(word); }

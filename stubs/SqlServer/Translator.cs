@@ -444,12 +444,12 @@ namespace SqlServerStandIn
                     {
                         if (!compound)
                         {
-                            mem.Add(new Tok(TK.Ident, "limit"));
+                            mem.Add(Tok.Raw("LIMIT"));
                             mem.Add(Tok.Raw(limit));
                         }
                         else
                         {
-                            mem.Add(new Tok(TK.Ident, "limit"));
+                            mem.Add(Tok.Raw("LIMIT"));
                             mem.Add(Tok.Raw(limit));
                             mem = new List<Tok> { new Tok(TK.Ident, "select"), new Tok(TK.Op, "*"), new Tok(TK.Ident, "from"), Tok.Group(mem) };
                         }
@@ -493,7 +493,7 @@ namespace SqlServerStandIn
             return limit;
         }
 
-        static readonly string[] ListEnds = { "from", "into", "where", "group", "having", "order", "limit" };
+        static readonly string[] ListEnds = { "from", "into", "where", "group", "having", "order" };
 
         static void NameColumns(List<Tok> mem)
         {
