@@ -181,9 +181,17 @@ namespace SqlServerStandIn
             return d.Value.ToString(DateFormat, Inv);
         }
 
+        // text converted the way SQL Server converts it for an int, float or decimal column
         public static object Int(object v)
         {
             if (v == null || v is DBNull) return null;
+            if (v is string s)
+            {
+                s = s.Trim();
+                if (s == "") return 0L;
+                if (long.TryParse(s, NumberStyles.Integer, Inv, out long l)) return l;
+                throw ConvFail(v, "int");
+            }
             object n = Number(v, "int");
             return n is double d ? (long)Math.Truncate(d) : n;
         }
@@ -191,8 +199,18 @@ namespace SqlServerStandIn
         public static object Num(object v)
         {
             if (v == null || v is DBNull) return null;
+            if (v is string s && s.Trim() == "") return 0.0;
             object n = Number(v, "float");
             return System.Convert.ToDouble(n, Inv);
+        }
+
+        public static object Dec(object v)
+        {
+            if (v == null || v is DBNull) return null;
+            if (v is string s && !double.TryParse(s.Trim(), NumberStyles.Float, Inv, out _))
+                throw Fail(8114, "Error converting data type nvarchar to numeric.");
+            object n = Number(v, "numeric");
+            return n;
         }
 
         static DateTime NeedDate(object v)
@@ -289,6 +307,7 @@ namespace SqlServerStandIn
             c.CreateFunction<object, object>("tsql_dt", Dt, true);
             c.CreateFunction<object, object>("tsql_int", Int, true);
             c.CreateFunction<object, object>("tsql_num", Num, true);
+            c.CreateFunction<object, object>("tsql_dec", Dec, true);
             c.CreateFunction<object, object>("tsql_str", v => Text(v), true);
             c.CreateFunction<object, object>("tsql_len", v => v == null || v is DBNull ? null : (object)(long)Text(v).TrimEnd(' ').Length, true);
             c.CreateFunction<object, object, object>("tsql_charindex", (f, s) => CharIndex(f, s, 1L), true);

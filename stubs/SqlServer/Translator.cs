@@ -779,7 +779,16 @@ namespace SqlServerStandIn
         {
             ColDef c = col == null ? null : FindColumn(table, col);
             if (c == null || value.Count == 0) return value;
-            string fn = TypeMap.IsBit(c.Type) ? "tsql_bit" : TypeMap.IsDate(c.Type) ? "tsql_dt" : null;
+            if (value.Count == 1 && (value[0].Is("null") || value[0].Kind == TK.Num && !TypeMap.IsBit(c.Type) && !TypeMap.IsDate(c.Type))) return value;
+            string fn = null;
+            switch (TypeMap.FromDecl(c.Type, out byte _, out byte _))
+            {
+                case ColKind.Bit: fn = "tsql_bit"; break;
+                case ColKind.DateTime: fn = "tsql_dt"; break;
+                case ColKind.TinyInt: case ColKind.SmallInt: case ColKind.Int: case ColKind.BigInt: fn = "tsql_int"; break;
+                case ColKind.Float: fn = "tsql_num"; break;
+                case ColKind.Decimal: fn = "tsql_dec"; break;
+            }
             if (fn == null) return value;
             return new List<Tok> { new Tok(TK.Ident, fn), Tok.Group(value) };
         }
