@@ -70,7 +70,7 @@ public class CategoryView
         string sOrderby = "modified_at";
         Hashtable htDataType = new Hashtable();
         string CategoryTotalRecordCount = "0";
-        string strSQL = getDistinctCategoryQuery(dtaPage, dtaPageKeys, dtaPageSrch, dtaPageControls, ref htDataType, "", ref sFieldAlias, frmObj, QuickSearchSQL, ref bIsNoDef, sOrderby, ref Temp_StrRetValue, groupingField, ref CategoryTotalRecordCount,false);
+        string strSQL = getDistinctCategoryQuery(dtaPage, dtaPageKeys, dtaPageSrch, dtaPageControls, ref htDataType, "", ref sFieldAlias, frmObj, QuickSearchSQL, ref bIsNoDef, ref sOrderby, ref Temp_StrRetValue, groupingField, ref CategoryTotalRecordCount,false);
         bool blnaction = false;
         if (dsePageObj.Tables.Contains("Page Actions") && dsePageObj.Tables["Page Actions"] != null && dsePageObj.Tables["Page Actions"].Rows.Count > 0)
         {
@@ -273,7 +273,7 @@ public class CategoryView
     HtmlForm frmObj,
     string sQuickSearch,
     ref bool bIsCombinedOrderBy,
-    string sOrderby,
+    ref string sOrderby,
     ref string sCombinedOrderBy,
     string groupingField,
     ref string CategoryTotalRecordCount,
@@ -697,7 +697,7 @@ public class CategoryView
                                 }
                                 else
                                 {
-                                    strColValue = "NoAccess.aspx?pgs_id=" + strPageSetId + "&PK=" + deletePK + "&mn=" + strMenuId;
+                                    strColValue = "NoAccess.aspx?pgs_id=" + strPageSetId + "&PK=" + AccessKeyEdit + "&mn=" + strMenuId;
                                 }
                             }
                             else
@@ -1058,7 +1058,7 @@ public class CategoryView
        Hashtable htDataType = new Hashtable();
        string CategoryTotalRecordCount = "0";
        CategoryTotalRecordCount = iCategoryTotalRecordCount.ToString();
-       string strSQL = getDistinctCategoryQuery(dtaPage, dtaPageKeys, dtaPageSrch, dtPageControls, ref htDataType, "", ref sFieldAlias, null, QuickSearchSQL, ref bIsNoDef, sOrderby, ref Temp_StrRetValue, strCategorygroupingField, ref CategoryTotalRecordCount,true);
+       string strSQL = getDistinctCategoryQuery(dtaPage, dtaPageKeys, dtaPageSrch, dtPageControls, ref htDataType, "", ref sFieldAlias, null, QuickSearchSQL, ref bIsNoDef, ref sOrderby, ref Temp_StrRetValue, strCategorygroupingField, ref CategoryTotalRecordCount,true);
        if (OrderBy.Trim() == "asc")
        {
            strSQL = strSQL.TrimEnd() + " order by " + sOrderby + "  desc ,[keys] desc ";
@@ -1163,7 +1163,7 @@ public class CategoryView
        string strPageId;
        strPageId = dtaPage.Rows[0]["page_id"].ToString();
        string Order = " desc";//hack
-       string sOrderby = "modified_at";
+       string sOrderby = dtPageControls.Select("control_attrib_id='modified_at'").Length == 0 && dtPageControls.Select("control_attrib_id='modified_date'").Length > 0 ? "modified_date" : "modified_at";
        HDD = new HDDatabase();
        Hashtable htDataType = new Hashtable();
        TreeViewI tvObj = new TreeViewI();

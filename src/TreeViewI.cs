@@ -36,7 +36,7 @@ public class TreeViewI
         gpobj = new GridPaging();
         string iTotalRecord = "";
         iTotalRecord = "0";
-        sCondStr = strParentField + " is null or " + strParentField + " = ''"; //Condition To fetch only Parent Record       
+        sCondStr = "(" + strParentField + " is null or " + strParentField + " = '')"; //Condition To fetch only Parent Record       
         bool DetailsAvail = false;
         string currentTotalRecordval = "";
         Hashtable hsDatatype = new Hashtable();
@@ -794,7 +794,7 @@ public class TreeViewI
                     //Edit Page
                     if (bCreate || bEdit)
                     {
-                        if (sEditPageKeys.Contains(strEditPage))
+                        if (sEditPageKeys.Contains(strKey))
                         {
                             if (pbSecurityRead)
                             {
@@ -883,7 +883,7 @@ public class TreeViewI
 
                 for (int n = 0; n < drowSrch.Length; n++)
                 {
-                    sAttribid = drowSrch[n]["search_attrib_id"].ToString();
+                    sAttribid = drowSrch[n][key.Trim() == "TREE" ? "search_attrib_id" : "search_attrib_name"].ToString();
                     if (sAttribid == "")
                     {
                         sAttribid = drowSrch[n]["search_attrib_id"].ToString();
@@ -893,7 +893,7 @@ public class TreeViewI
                     if (sBindid != "")
                     {
                         
-                        string column = drowSrch[n]["search_attrib_id"].ToString();
+                        string column = sAttribid;
                         string BindValue = "";
                         string BindText = "";
                         string BindTable = "";
