@@ -1,6 +1,7 @@
 <%@ Page Language="C#" MasterPageFile="~/Site.master" Inherits="DisplayGrid" %>
 <asp:Content ID="cntGrid" ContentPlaceHolderID="ContentPlaceHolder3" runat="server">
 <script type="text/javascript" src="scripts/grid.js"></script>
+<script type="text/javascript" src="scripts/views.js"></script>
 <asp:Label ID="lblDeleteMessage" runat="server" />
 <table id="table1" runat="server" width="100%"></table>
 <div>
