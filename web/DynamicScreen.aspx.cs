@@ -19,6 +19,11 @@ public class DynamicScreen : System.Web.UI.Page
 
     protected void Page_Load(object sender, EventArgs e)
     {
+        //signed out: the master page sends the user to the sign-in page
+        if (Session["userid"] == null)
+        {
+            return;
+        }
         string strPgsId = Request.QueryString["pgs_id"];
         DDI = new DynamicDisplayI();
         if (Session["sysvar"] == null)

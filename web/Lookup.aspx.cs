@@ -18,6 +18,10 @@ public class Lookup : System.Web.UI.Page
 
     protected void Page_Load(object sender, EventArgs e)
     {
+        if (Session["userid"] == null)
+        {
+            return;
+        }
         DataTable dta = null;
         string strSearch = txtSearch.Text.Trim();
         try

@@ -91,6 +91,12 @@ namespace AjaxControlToolkit
         public string ValidationExpression { get; set; }
         public bool IsValidEmpty { get; set; }
 
+        // No client-side evaluation function: the check runs on the server only.
+        protected override bool DetermineRenderUplevel()
+        {
+            return false;
+        }
+
         protected override bool EvaluateIsValid()
         {
             string value = GetControlValidationValue(ControlToValidate) ?? "";
