@@ -9,6 +9,7 @@ using System.Web.UI.WebControls;
 /// <summary>
 /// Dashboard page (DashboardDesigner.aspx?pgs_id=&amp;mn=&amp;PK=&lt;dashboard&gt;&amp;VMODE=1&amp;DBD=1, security.GetDashboardNavigateURL):
 /// the widgets of dashboard PK listed in lstSelectedDashboards, drawn into td_dashboard in ddlLayoutStyle columns.
+/// Opened from a menu without PK, it goes on to the user's default dashboard.
 /// The widgets are drawn again on every postback, so that their OK buttons can re-query them.
 /// </summary>
 public class DashboardDesigner : Page
@@ -21,6 +22,11 @@ public class DashboardDesigner : Page
     {
         if (Session["userid"] == null)
         {
+            return;
+        }
+        if (Request.QueryString["PK"] == null)
+        {
+            Response.Redirect(new security().GetDashboardNavigateURL(Request.QueryString["mn"], Request.QueryString["pgs_id"]));
             return;
         }
         if (!IsPostBack)
