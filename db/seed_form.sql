@@ -42,10 +42,10 @@ VALUES ('f07a000000000201', 'f07a000000000001', 'customer', 'customer_id', 'Cust
 INSERT INTO sy_obj_acc (af_row_id, role_id, object_id, [read], [create], [edit], [delete], [change_owner])
 VALUES ('f07a000000000301', 'e7029dafbe379f85', 'contact', 1, 1, 1, 1, 1);
 
--- Binds: time zones (drop-down) and customers (extended drop-down)
-INSERT INTO sy_bnd (af_row_id, bind_id, bind_text, bind_value, bind_table, include_empty_value, is_security_applied) VALUES
-    ('f07a000000000401', 7001, 'timezone_id', 'timezone_id', 'sy_timezone', 1, 0),
-    ('f07a000000000402', 7002, 'customer_name', 'af_row_id', 'ap_customer', 1, 0);
+-- Binds: time zones with their offsets (drop-down and its value list) and customers (extended drop-down)
+INSERT INTO sy_bnd (af_row_id, bind_id, bind_text, bind_value, bind_table, additional_fields, include_empty_value, is_security_applied) VALUES
+    ('f07a000000000401', 7001, 'timezone_id', 'timezone_id', 'sy_timezone', 'utc_offset', 1, 0),
+    ('f07a000000000402', 7002, 'customer_name', 'af_row_id', 'ap_customer', NULL, 1, 0);
 
 -- Extended drop-down items (--Add--, --Search--, --Type--)
 INSERT INTO sy_acr (af_row_id, acr_id) VALUES ('e72dc66101a78b18', 105);
