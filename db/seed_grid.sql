@@ -92,7 +92,8 @@ INSERT INTO sy_pgs_srh (af_row_id, pageset_id, page_id, search_attrib_id, search
     ('a5c0000000000064', '5b1f0c2e7a9d4e01', 'p_customer', 'credit_limit', 'Credit limit', 1, 4, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
     ('a5c0000000000065', 'a5c0000000000041', 'p_category', 'category_name', 'Category', 1, 1, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
 
--- Row action, next steps and related information (acr 36: pages of the bound tables)
+-- Row action, next steps and related information (acr 36: pages of the bound tables and of
+-- master/detail objects, shown on edit pages, and a link shown on every page)
 INSERT INTO sy_actions (af_row_id, page_id, active, seq, name, description, target_url, owner_id, created_by, created_at, modified_by, modified_at) VALUES
     ('a5c0000000000071', 'a5c0000000000031', 1, 1, 'Categories', 'Open the customer categories', 'DisplayGrid.aspx?mn=103&pgs_id=ps_category', 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
 INSERT INTO sy_pg_steps (af_row_id, page_id, active, seq, type, caption, name, owner_id, created_by, created_at, modified_by, modified_at) VALUES
@@ -101,7 +102,8 @@ INSERT INTO sy_pg_steps (af_row_id, page_id, active, seq, type, caption, name, o
 INSERT INTO sy_acr (af_row_id, acr_id, owner_id, created_by, created_at, modified_by, modified_at) VALUES ('a5c0000000000081', 36, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
 INSERT INTO sy_acr_mem (af_row_id, acr_id, mem_id, mem_name, mem_value1, mem_value2, mem_value3, mem_seq, owner_id, created_by, created_at, modified_by, modified_at) VALUES
     ('a5c0000000000082', 'a5c0000000000081', 'bindpages', 'Pages of bound tables', NULL, NULL, 'true', 1, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
-    ('a5c0000000000083', 'a5c0000000000081', 'masterdetailpages', 'Master and detail pages', NULL, NULL, 'true', 2, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
+    ('a5c0000000000083', 'a5c0000000000081', 'masterdetailpages', 'Master and detail pages', NULL, NULL, 'true', 2, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('a5c0000000000084', 'a5c0000000000081', 'Customer categories', 'Categories of the customers', 'DisplayGrid.aspx?mn=103&pgs_id=ps_category', 'category', 'true', 3, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
 
 -- Menu of the categories, menu and object rights of both roles
 INSERT INTO sy_mnu (af_row_id, menu_id, parent_menu_id, menu_seq, menu_name, pageset_id, pageset_url, pageset_url_type, menu_click, is_active, owner_id, created_by, created_at, modified_by, modified_at) VALUES

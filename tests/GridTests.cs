@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>
+/// Job 4 on the running site: the customer list of db/seed_grid.sql (34 customers, 10 a page;
+/// clerk sees 30 of them) drawn by GridPaging on DisplayGrid.aspx.
+/// </summary>
+public class GridTests
+{
+    private const string List = "DisplayGrid.aspx?mn=101&pgs_id=ps_customer";
+    private const string Field = "ctl00$ContentPlaceHolder3$";
+
+    // seed order: customer n was modified at minute n, the list shows the latest first
+    private static readonly string[] Customers = { "Nordic Timber", "Alder Foods", "Quay Marine", "Birch Textiles",
+        "Harbor Tools", "Zenith Print", "Maple Dairy", "Orion Freight", "Cobalt Games", "Fjord Fisheries", "Lumen Lighting",
+        "Granite Works", "Pine Bakery", "Delta Optics", "Kestrel Air", "Juniper Books", "Ember Coffee", "Vista Glass",
+        "Tundra Outdoor", "Falcon Steel", "Indigo Dyes", "Willow Crafts", "Yarrow Herbs", "Saffron Spices", "Echo Audio",
+        "Ridge Cycles", "Umber Pottery", "Hazel Toys", "Basil Kitchen", "Xenon Labs", "Copper Kettle", "North Wind Sails",
+        "Garnet Jewels", "Polar Ice" };
+
+    private static string[] Seq(params int[] numbers)
+    {
+        return numbers.Select(n => Customers[n - 1]).ToArray();
+    }
+
+    private static string[] Range(int from, int to)
+    {
+        return Enumerable.Range(to, from - to + 1).Reverse().Select(n => Customers[n - 1]).ToArray();
+    }
+
+    private static string[] Rows(string html)
+    {
+        return Regex.Matches(html, "<font color=\"blue\">(.*?)</font>").Cast<Match>()
+            .Select(m => WebUtility.HtmlDecode(m.Groups[1].Value)).ToArray();
+    }
+
+    private static SiteClient Open(string user, string password)
+    {
+        SiteClient site = new SiteClient();
+        site.SignIn(user, password);
+        site.Get(List);
+        return site;
+    }
+
+    // Every user has every right in the master catalog (security.allRightsForNGMODEL); rights apply
+    // in a company's catalog. Once per site: a company whose catalog holds db/, as provisioning leaves it.
+    private const string Company = "gridco";
+
+    private static SiteClient OpenInCompany(string user, string password)
+    {
+        if (SiteClient.Query("select company_id from ngcompanyserver where company_id=@value", Company).Rows.Count == 0)
+        {
+            SqlConnectionStringBuilder con = new SqlConnectionStringBuilder();
+            foreach (string line in File.ReadAllLines(Directory.GetFiles(Path.Combine(SiteClient.RepoRoot, "web"), "*.ini")[0]))
+            {
+                string[] pair = line.Split(new[] { '=' }, 2);
+                if (pair[0] == "NAME") con.DataSource = pair[1];
+                if (pair[0] == "CATALOG") con.InitialCatalog = pair[1];
+                if (pair[0] == "USERNAME") con.UserID = pair[1];
+                if (pair[0] == "PASSWORD") con.Password = security.decrypt(pair[1]);
+            }
+            Run(con.ConnectionString, "create database [" + Company + "]");
+            Run(con.ConnectionString, "sp_addlogin '" + Company + "', '" + Company + "_123', '" + Company + "'");
+            con.InitialCatalog = Company;
+            foreach (string file in Directory.GetFiles(Path.Combine(SiteClient.RepoRoot, "db"), "*.sql").OrderBy(f => f, StringComparer.Ordinal))
+            {
+                foreach (string batch in Regex.Split(File.ReadAllText(file), @"^\s*GO\s*$", RegexOptions.Multiline).Where(b => b.Trim() != ""))
+                {
+                    Run(con.ConnectionString, batch);
+                }
+            }
+            SiteClient.Query("insert into ngcompanyuser (af_row_id, company_id, user_id, password) values ('a5c0c0c000000002', @value, 'clerk', '"
+                + security.encrypt("Clerk#Pass1") + "')", Company);
+            SiteClient.Query("insert into ngcompanyserver (af_row_id, company_id, server, dbname, company_version) values ('a5c0c0c000000001', @value, '"
+                + con.DataSource + "', @value, '3.0.1.53')", Company);
+        }
+        SiteClient site = new SiteClient();
+        site.Get("");
+        site.PostBack(Fields("txtCompanyId", Company, "txtUserId", user, "txtPassword", password, "btnLogin", "Sign in"), null);
+        site.Get(List);
+        return site;
+    }
+
+    private static void Run(string conString, string sql)
+    {
+        using (SqlConnection con = new SqlConnection(conString))
+        using (SqlCommand cmd = new SqlCommand(sql, con))
+        {
+            con.Open();
+            cmd.ExecuteNonQuery();
+        }
+    }
+
+    private static Dictionary<string, string> Fields(params string[] pairs)
+    {
+        Dictionary<string, string> fields = new Dictionary<string, string>();
+        for (int i = 0; i < pairs.Length; i += 2)
+        {
+            fields[pairs[i]] = pairs[i + 1];
+        }
+        return fields;
+    }
+
+    private static string MovePage(SiteClient site, int page)
+    {
+        return site.PostBack(Fields(Field + "hihCurrentPageId", page.ToString(), Field + "btnNext.x", "1", Field + "btnNext.y", "1"), null);
+    }
+
+    [Fact]
+    public void Paging_ShowsTheRowsOfTheFirstMiddleAndLastPage()
+    {
+        SiteClient site = Open("afadmin", "Admin#Pass1");
+        Assert.Equal(Range(34, 25), Rows(site.Html));
+        Assert.Contains("Showing record(s) 1 to 10 of 34", site.Html);
+
+        Assert.Equal(Range(24, 15), Rows(MovePage(site, 2)));
+        Assert.Equal(Range(4, 1), Rows(MovePage(site, 4)));
+        Assert.Contains("Showing record(s) 31 to 34 of 34", site.Html);
+    }
+
+    [Fact]
+    public void Paging_MiddlePageOfAnExactMultipleOfThePageSize()
+    {
+        // clerk sees its own 26 customers and the 4 without owner: 3 full pages
+        SiteClient site = Open("clerk", "Clerk#Pass1");
+        Assert.Contains("of 30", site.Html);
+        Assert.Equal(Range(24, 15), Rows(MovePage(site, 2)));
+        Assert.Equal(Range(14, 5), Rows(MovePage(site, 3)));
+    }
+
+    [Fact]
+    public void Sort_ColumnHeaderSortsAscendingThenDescending()
+    {
+        SiteClient site = Open("afadmin", "Admin#Pass1");
+        string[] byName = Customers.OrderBy(n => n, StringComparer.Ordinal).ToArray();
+
+        site.PostBack(Fields("hdnSortData", "[p_customer].[Name]"), null);
+        Assert.Equal(byName.Take(10), Rows(site.Html));
+        Assert.Contains("Images/sort_up.gif", site.Html);
+
+        site.PostBack(Fields("hdnSortData", "[p_customer].[Name]"), null);
+        Assert.Equal(byName.Reverse().Take(10), Rows(site.Html));
+    }
+
+    [Fact]
+    public void QuickSearch_ValueNarrowsTheRows()
+    {
+        SiteClient site = Open("afadmin", "Admin#Pass1");
+        site.PostBack(Fields(Field + "hffilterclick", "1", Field + "btnfilter", "Filter"), null);
+        Assert.Contains("<option value=\"Oslo\">Oslo</option>", site.Html);
+
+        site.PostBack(Fields(Field + "Quick_Search_p_customer_city", "Oslo", Field + "btngo", " Go "), null);
+        Assert.Contains("of 12", site.Html);
+        Assert.Equal(Seq(32, 29, 26, 23, 20, 17, 14, 12, 9, 6), Rows(site.Html));
+    }
+
+    [Fact]
+    public void ObjectSearch_FindsTheNamesContainingTheText()
+    {
+        SiteClient site = Open("afadmin", "Admin#Pass1");
+        site.PostBack(Fields(Field + "txtObjectSearch", "ber", Field + "btnObjectSearch", "Search"), null);
+        Assert.Equal(Seq(27, 17, 1), Rows(site.Html));
+        Assert.Contains("Search results for <b>\"ber\"</b>", site.Html);
+    }
+
+    [Fact]
+    public void Delete_RemovesTheRecord()
+    {
+        const string id = "a5c0c05799999999";
+        try
+        {
+            SiteClient.Query("insert into ap_customer (af_row_id, customer_name, city, owner_id, created_at, modified_at) "
+                + "values (@value, 'Short Lived', 'Oslo', 'e51e0327224a2eb9', '2023-01-01 00:00:00', '2023-01-01 00:00:00')", id);
+            SiteClient site = Open("afadmin", "Admin#Pass1");
+            Assert.Contains("Short Lived", Rows(MovePage(site, 4)));
+
+            site.PostBack(Fields("DPK", id), null);
+            Assert.Contains("Deleted Successfully", site.Html);
+            Assert.DoesNotContain("Short Lived", Rows(site.Html));
+            Assert.Empty(SiteClient.Query("select af_row_id from ap_customer where af_row_id=@value", id).Rows);
+        }
+        finally
+        {
+            SiteClient.Query("delete from ap_customer where af_row_id=@value", id);
+        }
+    }
+
+    [Fact]
+    public void Rights_WithoutCreateAndDeleteNoAddButtonAndNoDelete()
+    {
+        Assert.Contains("id=\"ctl00_ContentPlaceHolder3_btnAddNew\"", Open("afadmin", "Admin#Pass1").Html);
+
+        SiteClient clerk = OpenInCompany("clerk", "Clerk#Pass1");
+        Assert.Equal(Range(34, 25), Rows(clerk.Html));
+        Assert.DoesNotContain("btnAddNew", clerk.Html);
+        Assert.DoesNotContain("DeleteClick(", clerk.Html);
+
+        clerk.PostBack(Fields("DPK", "a5c0c05700000034"), null);
+        Assert.Equal(Range(34, 25), Rows(clerk.Html));
+    }
+}
