@@ -24,6 +24,6 @@ public class WidgetsView : Page
         td_widget.Visible = !bData;
         wgt_GridView.Visible = bData;
         lblNoDataMsg.Visible = bData;
-        new Dashboards().GenerateWidgets(Request.QueryString["pk"], ref td_widget, false, Form, true);
+        new Dashboards().GenerateWidgets(Request.QueryString["pk"], ref td_widget, false, Form, false);
     }
 }

@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>
+/// Job 12 on the running site: afadmin's default dashboard of db/seed_dashboard.sql drawn by
+/// Dashboards on DashboardDesigner.aspx, and one widget's larger view and data view on WidgetsView.aspx.
+/// </summary>
+public class DashboardTests
+{
+    private const string Chart = "ce2e7dd9349dd06b";   // column chart, sy_report_sql query with $minamount$
+    private const string Table = "10d8c96cfc7f03fa";   // table widget, query
+    private const string Report = "6201150de0a7f3f4";  // pie chart, object report
+    private const string Field = "ctl00$ContentPlaceHolder3$";
+
+    private static readonly string[] Sales = { "product|region|amount", "Gadgets|North|80", "Gadgets|South|40",
+        "Gadgets|West|300", "Widgets|East|60", "Widgets|North|120", "Widgets|South|200" };
+
+    // The rows inside the element with the given ID (chart points, grid rows), cells joined by "|".
+    private static string[] Rows(string html, string id, string endTag)
+    {
+        Match element = Regex.Match(html, "id=\"ctl00_ContentPlaceHolder3_" + id + "\".*?" + endTag, RegexOptions.Singleline);
+        return Regex.Matches(element.Value, "<tr[^>]*>(.*?)</tr>", RegexOptions.Singleline).Cast<Match>()
+            .Select(row => string.Join("|", Regex.Matches(row.Groups[1].Value, "<t[dh][^>]*>(.*?)</t[dh]>").Cast<Match>()
+                .Select(cell => WebUtility.HtmlDecode(cell.Groups[1].Value))))
+            .ToArray();
+    }
+
+    [Fact]
+    public void DashboardMenu_ShowsEachWidgetsData_OkQueriesAgainWithTheTypedParameter()
+    {
+        SiteClient site = new SiteClient();
+        site.SignIn("afadmin", "Admin#Pass1");
+        string html = site.Get("DashboardDesigner.aspx?mn=112&pgs_id=ps_dashboard");
+        Assert.Contains("&PK=eb44b7b4ce5b3d80&", site.Url.Query);
+
+        Assert.Equal(new[] { "East|60", "North|200", "South|240", "West|300" }, Rows(html, "wgt_" + Chart, "</div>"));
+        Assert.Equal(Sales, Rows(html, "wgt_" + Table, "</div>"));
+        Assert.Equal(new[] { "Widgets|120", "Gadgets|80", "Widgets|200", "Gadgets|40", "Widgets|60", "Gadgets|300" },
+            Rows(html, "wgt_" + Report, "</div>"));
+        Assert.Contains("The widget \"Monthly trend\" is inactive.", html);
+
+        Dictionary<string, string> fields = new Dictionary<string, string>();
+        fields[Field + "txt_param_1" + Chart] = "100";
+        html = site.PostBack(fields, Field + "btn_" + Chart);
+
+        Assert.Equal(new[] { "North|120", "South|200", "West|300" }, Rows(html, "wgt_" + Chart, "</div>"));
+        Assert.Equal(Sales, Rows(html, "wgt_" + Table, "</div>"));
+    }
+
+    [Fact]
+    public void WidgetsView_DataListsTheQuerysRows_ViewShowsTheWidgetLarger()
+    {
+        SiteClient site = new SiteClient();
+        site.SignIn("afadmin", "Admin#Pass1");
+
+        string html = site.Get("WidgetsView.aspx?pk=" + Chart + "&Action=data");
+        Assert.Equal(new[] { "region|total", "East|60", "North|200", "South|240", "West|300" }, Rows(html, "wgt_GridView", "</table>"));
+        Assert.DoesNotContain("wgt_" + Chart, html);
+
+        html = site.Get("WidgetsView.aspx?pk=" + Table + "&Action=view");
+        Assert.Contains("id=\"ctl00_ContentPlaceHolder3_wgt_" + Table + "\" style=\"border-color:LightGrey;height:500px;width:100%;\"", html);
+        Assert.Equal(Sales, Rows(html, "wgt_" + Table, "</div>"));
+        Assert.DoesNotContain("wgt_GridView", html);
+    }
+}
