@@ -65,7 +65,25 @@ namespace SqlServerStandIn
         static SqlError Syntax(string near) { return new SqlError(102, "Incorrect syntax near '" + near + "'.", 15); }
         static SqlError SyntaxKw(string kw) { return new SqlError(156, "Incorrect syntax near the keyword '" + kw.ToLowerInvariant() + "'.", 15); }
 
+        // string literals compare case-insensitively, as under SQL Server's default collation, also
+        // against expressions that have no column collation (isnull(col,'') = 'X')
+        [ThreadStatic] static bool collateStrings;
+
         public Plan Translate(List<Tok> stmt, bool firstInBatch)
+        {
+            Tok first = stmt[0];
+            collateStrings = first.Kind == TK.Group || first.Is("select") || first.Is("insert") || first.Is("update") || first.Is("delete");
+            try
+            {
+                return TranslateStatement(stmt, firstInBatch);
+            }
+            finally
+            {
+                collateStrings = false;
+            }
+        }
+
+        Plan TranslateStatement(List<Tok> stmt, bool firstInBatch)
         {
             plan = new Plan();
             paramMap.Clear();
@@ -1153,7 +1171,7 @@ namespace SqlServerStandIn
                     if (Lexer.IsKeyword(t.Text) || TypeMap.IsTypeName(t.Text) || (next != null && next.Kind == TK.Group)) return t.Text;
                     return Quote(t.Text);
                 case TK.QIdent: return Quote(t.Text);
-                case TK.Str: return "'" + t.Text.Replace("'", "''") + "'";
+                case TK.Str: return "'" + t.Text.Replace("'", "''") + "'" + (collateStrings ? " COLLATE NOCASE" : "");
                 case TK.Hex: return "X'" + (t.Text.Length % 2 == 1 ? "0" : "") + t.Text + "'";
                 case TK.Group: return "(" + Render(t.Kids) + ")";
                 case TK.Var: return t.Text;
