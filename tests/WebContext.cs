@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Web;
+using System.Web.Hosting;
 using System.Web.SessionState;
 using Xunit;
 
@@ -49,5 +50,33 @@ public static class WebContext
         context.Session["servercon"] = NoDatabase;
         context.Session["dbcon"] = NoDatabase;
         return context.Session;
+    }
+
+    /// <summary>
+    /// A request for a page of the site whose Server.MapPath maps into web/, with an empty session,
+    /// so the database helpers connect through the INI file there (the run needs MONO_IOMAP=all, as
+    /// the site does, for the code's '\' separators).
+    /// </summary>
+    public static HttpSessionState StartInSite()
+    {
+        HttpContext context = new HttpContext(new SiteWorkerRequest());
+        HttpSessionStateContainer session = new HttpSessionStateContainer("test", new SessionStateItemCollection(),
+            new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
+        SessionStateUtility.AddHttpSessionStateToContext(context, session);
+        HttpContext.Current = context;
+        return context.Session;
+    }
+
+    // Mono's SimpleWorkerRequest maps no path outside a hosted application domain.
+    private class SiteWorkerRequest : SimpleWorkerRequest
+    {
+        public SiteWorkerRequest() : base("/", SiteRoot, "Default.aspx", "", new StringWriter())
+        {
+        }
+
+        public override string MapPath(string path)
+        {
+            return Path.Combine(SiteRoot, path.TrimStart('/'));
+        }
     }
 }
