@@ -265,6 +265,11 @@ namespace SqlServerStandIn
                             Function(seq, i);
                             break;
                         }
+                        if (t.Is("current_timestamp"))
+                        {
+                            seq[i] = Tok.Raw(Now);
+                            break;
+                        }
                         if (t.Is("with") && next != null && next.Kind == TK.Group && next.Kids.Count > 0 && next.Kids.All(k => k.Kind == TK.Ident || k.Kind == TK.Comma)
                             && next.Kids.Any(k => k.Is("nolock") || k.Is("rowlock") || k.Is("updlock") || k.Is("readuncommitted") || k.Is("holdlock")))
                         {
