@@ -13,19 +13,30 @@ proj="$root/stubs/SqlServer"
 dll="$proj/bin/Release/net10.0/SqlServer.dll"
 mkdir -p "$root/.data"
 
+stale() {
+    [ -f "$data/.loaded" ] && [ -n "$(find "$root/db" -name '*.sql' -newer "$data/.loaded")" ] &&
+        echo "note: db/ changed since $data was loaded; stop the stand-in and delete that folder to load it afresh" >&2
+    return 0
+}
 if [ -f "$pidfile" ] && kill -0 "$(cat "$pidfile")" 2>/dev/null; then
     echo "SQL Server stand-in already running on 127.0.0.1:$port (pid $(cat "$pidfile"))"
+    stale
     exit 0
 fi
 if [ ! -f "$dll" ] || [ -n "$(find "$proj" -maxdepth 1 \( -name '*.cs' -o -name '*.csproj' \) -newer "$dll")" ]; then
     dotnet build "$proj/SqlServer.csproj" -c Release -nologo -v q >&2
 fi
 
+fresh=0
+[ -f "$data/ngmodel.db" ] || fresh=1
+[ "$fresh" = 1 ] || stale
+
 nohup dotnet "$dll" --port "$port" --data "$data" --sa-password 'Local#Pass1' --catalog ngmodel --load "$root/db" >>"$log" 2>&1 &
 pid=$!
 echo "$pid" >"$pidfile"
 for _ in $(seq 1 600); do
     if (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null; then
+        [ "$fresh" = 1 ] && touch "$data/.loaded"
         echo "SQL Server stand-in on 127.0.0.1:$port (pid $pid, data $data)"
         exit 0
     fi
