@@ -119,6 +119,11 @@ INSERT INTO sy_pgs_mode_fields (af_row_id, mode_id, field_type, field, owner_id,
     ('b7ee000000000064', 'b7ee000000000061', 'CHILD_NODE', 'dept_code', 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
     ('b7ee000000000065', 'b7ee000000000062', 'GROUPING', 'status', 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
 
+-- Edit override rules: the department Production and the tasks Done cannot be edited
+INSERT INTO sy_object_access_override (af_row_id, object, active, action, condition, mode, message, owner_id, created_by, created_at, modified_by, modified_at) VALUES
+    ('b7ee0000000000a1', 'p_department', 1, 'edit', 'dept_code = ''PRD''', 'disable', 'Production keeps its own records', 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('b7ee0000000000a2', 'p_task', 1, 'edit', 'status = ''Done''', 'disable', 'Done tasks are closed', 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
+
 -- Menus and rights: afadmin reaches both, clerk the departments (read only)
 INSERT INTO sy_mnu (af_row_id, menu_id, parent_menu_id, menu_seq, menu_name, pageset_id, pageset_url, pageset_url_type, menu_click, is_active, owner_id, created_by, created_at, modified_by, modified_at) VALUES
     ('b7ee000000000071', 120, NULL, 3, 'Company', NULL, NULL, '1', '1', 1, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),

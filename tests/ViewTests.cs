@@ -1,0 +1,103 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using System.Web.Script.Serialization;
+using Xunit;
+
+/// <summary>
+/// Job 5 on the running site: the tree and category views of DisplayGrid.aspx (departments and
+/// tasks of db/seed_views.sql, 10 records a page).
+/// </summary>
+public class ViewTests
+{
+    private const string Tree = "ctl00$ContentPlaceHolder3$UltraWebTree1";
+
+    private static string OpenView(SiteClient site, string query, string view)
+    {
+        site.Get("DisplayGrid.aspx?" + query);
+        Dictionary<string, string> fields = new Dictionary<string, string>();
+        fields["ctl00$ContentPlaceHolder3$ddlPageViewType"] = view;
+        return site.PostBack(fields, "ctl00$ContentPlaceHolder3$ddlPageViewType");
+    }
+
+    /// <summary>Clicks the expand link of the node whose view link shows text.</summary>
+    private static string Expand(SiteClient site, string text)
+    {
+        Match node = Regex.Match(site.Html, "__doPostBack\\(&#39;" + Regex.Escape(Tree) + "&#39;,&#39;([0-9_]+)&#39;\\)\" title=\"Expand\">\\+</a> (?:(?:(?!</li>).)*?>)?" + Regex.Escape(text) + "(</a>)?(<ul>|</li>)");
+        Assert.True(node.Success, "no expand link for " + text);
+        Dictionary<string, string> fields = new Dictionary<string, string>();
+        fields["__EVENTARGUMENT"] = node.Groups[1].Value;
+        return site.PostBack(fields, Tree);
+    }
+
+    [Fact]
+    public void Tree_ShowsTheRootsAndExpandingANodeLoadsItsChildren()
+    {
+        SiteClient site = new SiteClient();
+        site.SignIn("afadmin", "Admin#Pass1");
+        string html = OpenView(site, "mn=121&pgs_id=ps_department", "TV");
+        Assert.Contains(">Head Office</a>", html);
+        Assert.Contains(">Sales</a>", html);
+        Assert.DoesNotContain("Sales Border", html);
+
+        html = Expand(site, "Sales");
+        Assert.Contains(">Sales Border</a>", html);
+        Assert.DoesNotContain("Sales North", html);
+
+        html = Expand(site, "More..");
+        Assert.Contains(">Sales North</a>", html);
+        Assert.Contains(">Sales Border</a>", html);
+        Assert.DoesNotContain("More..", html);
+    }
+
+    [Fact]
+    public void Tree_RootWithAnEmptyParent_KeepsTheOwnerFilter()
+    {
+        SiteClient site = new SiteClient();
+        site.SignIn("clerk", "Clerk#Pass1");
+        string html = OpenView(site, "mn=121&pgs_id=ps_department", "TV");
+        Assert.Contains(">Head Office</a>", html);
+        Assert.DoesNotContain(">Archive</a>", html);
+    }
+
+    [Fact]
+    public void Category_ShowsOneGroupPerValueAndThePagingReturnsTheNextItems()
+    {
+        SiteClient site = new SiteClient();
+        site.SignIn("afadmin", "Admin#Pass1");
+        string html = OpenView(site, "mn=122&pgs_id=ps_task", "CV");
+        foreach (string status in new[] { "Open", "In progress", "Done" })
+        {
+            Assert.Single(Regex.Matches(html, "<B>" + status + "</B>"));
+        }
+        Assert.Contains("Update price list", html);
+        Assert.DoesNotContain("Check invoices", html);
+
+        Match more = Regex.Match(html, "DemandMoreRecord\\(this , 'CVI','CATEGORYOpen_','Open','([^']*)',true\\)");
+        Assert.Equal("12|12|10|1", more.Groups[1].Value);
+        string json = site.Get("CategoryData.aspx?mn=122&pgs_id=ps_task&view=CVI&field=status&value=Open&paging=" + more.Groups[1].Value);
+        Dictionary<string, object> data = (Dictionary<string, object>)new JavaScriptSerializer().DeserializeObject(json);
+        List<string> tasks = new List<string>();
+        foreach (Dictionary<string, object> row in (IEnumerable)data["DATA"])
+        {
+            tasks.Add(row["Task"] + "/" + row["Assigned to"]);
+        }
+        Assert.Equal(new[] { "Call supplier/clerk", "Check invoices/afadmin" }, tasks);
+        Assert.Equal("12|2|10|2", ((Dictionary<string, object>)((object[])data["PAGEINFO"])[0])["PAGEDETAILS"]);
+    }
+
+    [Fact]
+    public void EditOverrideRule_SendsOnlyTheMatchingRecordsToNoAccessWithTheRuleId()
+    {
+        SiteClient site = new SiteClient();
+        site.SignIn("afadmin", "Admin#Pass1");
+        string html = OpenView(site, "mn=121&pgs_id=ps_department", "TV");
+        Assert.Contains("href='NoAccess.aspx?pgs_id=ps_department&PK=b7ee0000000000a1&mn=121'", html);
+        Assert.Single(Regex.Matches(html, "NoAccess.aspx"));
+        Assert.Contains("href='DynamicScreen.aspx?pgs_id=ps_department&PK=b7ee0d0000000001&mn=121'", html);
+
+        html = OpenView(site, "mn=122&pgs_id=ps_task", "CV");
+        Assert.Equal(10, Regex.Matches(html, "NoAccess.aspx\\?pgs_id=ps_task&amp;PK=b7ee0000000000a2&amp;mn=122").Count);
+        Assert.Equal(10, Regex.Matches(html, "NoAccess.aspx").Count);
+    }
+}
