@@ -97,7 +97,6 @@ public class BuildParameters
                 {
                     this.CreateParameterHeader(ref htc, widgetAfRowId);
                 }
-                if (Variables.Count == 0)
                 {
                     int i = 1;
                     foreach (string curr_var in hsParam.Keys)
@@ -151,10 +150,13 @@ public class BuildParameters
 
                     }
                 }
-                else
                 {
                     foreach (string Param in Variables)
                     {
+                        if (Param.LastIndexOf("[") == -1)
+                        {
+                            continue;
+                        }
                         // To get the original variable domain name without qualifier.
                         string strVarName = Param.Substring(0, Param.LastIndexOf("["));
                         string strParamID = Param.Replace(strVarName, "").Replace("[", "").Replace("]", "");
@@ -288,7 +290,8 @@ public class BuildParameters
                                     chkBox.ID = "cb_" + Param + widgetAfRowId;
                                     chkBox.CssClass = "controlFont controlWidth";
 
-                                    chkBox.Checked = Convert.ToBoolean(hsParam[Param].ToString().Replace("'",""));
+                                    string strChecked = hsParam[Param].ToString().Replace("'", "").Trim();
+                                    chkBox.Checked = strChecked == "1" || strChecked.ToLower() == "true";
 
                                     innerhtc2.Controls.Add(chkBox);
                                     break;
@@ -625,6 +628,7 @@ public class BuildParameters
                                 ht.Add(curr_param, txtParam.Text);
                             }
                         }
+                        i = i + 1;
                     }
                     else
                     {

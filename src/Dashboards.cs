@@ -1379,7 +1379,7 @@ public class Dashboards
                 if (dtWidgets != null && dtWidgets.Rows.Count > 0)
                 {
                     DataRow drWidget = dtWidgets.Rows[0];
-                    is3D = (drWidget["chart_type"].ToString().Contains("3D")) ? true : false;
+                    is3D = (drWidget["chart_type"].ToString().ToUpper().Contains("3D")) ? true : false;
                     if (bCheckActiveStatus)
                     {
                         bool bWidgetPageStatus = (drWidget["active"].ToString() != "") ? Convert.ToBoolean(drWidget["active"].ToString()) : false;
@@ -1427,7 +1427,7 @@ public class Dashboards
             HtmlTableRow r1 = new HtmlTableRow();
             HtmlTableCell c1 = new HtmlTableCell();
             System.Web.UI.WebControls.Label lblColumn = new System.Web.UI.WebControls.Label();
-            lblColumn.Text = header;
+            lblColumn.Text = HttpUtility.HtmlEncode(header);
             c1.Controls.Add(lblColumn);
             c1.Attributes.Add("class", "Grid_Header");
             r1.Controls.Add(c1);
@@ -1438,7 +1438,7 @@ public class Dashboards
             c1.VAlign = "Center";
             c1.Align = "center";
             lblColumn = new System.Web.UI.WebControls.Label();
-            lblColumn.Text = "The widget \"" + Name + "\" is inactive.";
+            lblColumn.Text = "The widget \"" + HttpUtility.HtmlEncode(Name) + "\" is inactive.";
             lblColumn.CssClass = "controllabelfont";
             lblColumn.BorderColor = Color.LightGray;
             lblColumn.BorderWidth = Unit.Pixel(1);
@@ -3336,7 +3336,7 @@ public class Dashboards
             sCond = String.Empty;
             dt.Dispose();
         }
-        return " where " + retVal;
+        return " where (" + retVal + ")";
     }
 
     private string getSourceFilterInputData(DataTable dt, DataSet dsRptSrcFlt, HDDatabase hdd)

@@ -520,7 +520,7 @@ public class SecurityFilter
             {
                 if (!customodianfilter.StartsWith("or"))
                 {
-                    afadmincond = afadmincond + " and " + customodianfilter;
+                    afadmincond = "(" + (afadmincond.Trim() != "" ? afadmincond + " and " : "") + customodianfilter + ") ";
                 }
                 else
                 {

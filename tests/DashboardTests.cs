@@ -13,10 +13,12 @@ public class DashboardTests
     private const string Chart = "ce2e7dd9349dd06b";   // column chart, sy_report_sql query with $minamount$
     private const string Table = "10d8c96cfc7f03fa";   // table widget, query
     private const string Report = "6201150de0a7f3f4";  // pie chart, object report
+    private const string Filtered = "f402707859534753"; // table, object report with source filters "North or South"
+    private const string Region = "be78910b6d6b64dd";   // table, query with [Region][ap_sales.region] and $minimum$
     private const string Field = "ctl00$ContentPlaceHolder3$";
 
-    private static readonly string[] Sales = { "product|region|amount", "Gadgets|North|80", "Gadgets|South|40",
-        "Gadgets|West|300", "Widgets|East|60", "Widgets|North|120", "Widgets|South|200" };
+    private static readonly string[] Sales = { "product|region|amount", "Gadgets|East|15", "Gadgets|North|25", "Gadgets|North|80",
+        "Gadgets|South|40", "Gadgets|West|300", "Widgets|East|60", "Widgets|North|120", "Widgets|South|200" };
 
     // The rows inside the element with the given ID (chart points, grid rows), cells joined by "|".
     private static string[] Rows(string html, string id, string endTag)
@@ -36,9 +38,9 @@ public class DashboardTests
         string html = site.Get("DashboardDesigner.aspx?mn=112&pgs_id=ps_dashboard");
         Assert.Contains("&PK=eb44b7b4ce5b3d80&", site.Url.Query);
 
-        Assert.Equal(new[] { "East|60", "North|200", "South|240", "West|300" }, Rows(html, "wgt_" + Chart, "</div>"));
+        Assert.Equal(new[] { "East|75", "North|225", "South|240", "West|300" }, Rows(html, "wgt_" + Chart, "</div>"));
         Assert.Equal(Sales, Rows(html, "wgt_" + Table, "</div>"));
-        Assert.Equal(new[] { "Widgets|120", "Gadgets|80", "Widgets|200", "Gadgets|40", "Widgets|60", "Gadgets|300" },
+        Assert.Equal(new[] { "Widgets|120", "Gadgets|80", "Widgets|200", "Gadgets|40", "Widgets|60", "Gadgets|300", "Gadgets|25", "Gadgets|15" },
             Rows(html, "wgt_" + Report, "</div>"));
         Assert.Contains("The widget \"Monthly trend\" is inactive.", html);
 
@@ -57,12 +59,43 @@ public class DashboardTests
         site.SignIn("afadmin", "Admin#Pass1");
 
         string html = site.Get("WidgetsView.aspx?pk=" + Chart + "&Action=data");
-        Assert.Equal(new[] { "region|total", "East|60", "North|200", "South|240", "West|300" }, Rows(html, "wgt_GridView", "</table>"));
+        Assert.Equal(new[] { "region|total", "East|75", "North|225", "South|240", "West|300" }, Rows(html, "wgt_GridView", "</table>"));
         Assert.DoesNotContain("wgt_" + Chart, html);
 
         html = site.Get("WidgetsView.aspx?pk=" + Table + "&Action=view");
         Assert.Contains("id=\"ctl00_ContentPlaceHolder3_wgt_" + Table + "\" style=\"border-color:LightGrey;height:500px;width:100%;\"", html);
         Assert.Equal(Sales, Rows(html, "wgt_" + Table, "</div>"));
         Assert.DoesNotContain("wgt_GridView", html);
+    }
+
+    [Fact]
+    public void ObjectReportWidget_KeepsItsFilters_ClerkSeesOnlyOwnAndUnownedRowsOfThem()
+    {
+        SiteClient site = new SiteClient();
+        site.SignIn("afadmin", "Admin#Pass1");
+        string html = site.Get("WidgetsView.aspx?pk=" + Filtered + "&Action=data");
+        Assert.Equal(new[] { "Region|Amount", "North|120", "North|80", "South|200", "South|40", "North|25" }, Rows(html, "wgt_GridView", "</table>"));
+
+        site = new SiteClient();
+        site.SignIn("clerk", "Clerk#Pass1");
+        html = site.Get("WidgetsView.aspx?pk=" + Filtered + "&Action=data");
+        Assert.Equal(new[] { "Region|Amount", "North|25" }, Rows(html, "wgt_GridView", "</table>"));
+    }
+
+    [Fact]
+    public void QueryWidget_ParametersOfBothForms_AreShownAndApplied()
+    {
+        SiteClient site = new SiteClient();
+        site.SignIn("afadmin", "Admin#Pass1");
+        string html = site.Get("WidgetsView.aspx?pk=" + Region + "&Action=view");
+        Assert.Equal(new[] { "product|amount", "Gadgets|25", "Gadgets|80", "Widgets|120" }, Rows(html, "wgt_" + Region, "</div>"));
+        Assert.Contains("name=\"" + Field + "txt_param_1" + Region + "\"", html);
+
+        Dictionary<string, string> fields = new Dictionary<string, string>();
+        fields[Field + "txt_[Region][ap_sales.region]" + Region] = "South";
+        fields[Field + "txt_param_1" + Region] = "50";
+        html = site.PostBack(fields, Field + "btn_" + Region);
+
+        Assert.Equal(new[] { "product|amount", "Widgets|200" }, Rows(html, "wgt_" + Region, "</div>"));
     }
 }
