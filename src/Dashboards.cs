@@ -760,6 +760,10 @@ public class Dashboards
                     if (drWidget != null)
                     {
                         MyChart.Annotations.Clear();
+                        foreach (Series oSeries in MyChart.Series)
+                        {
+                            oSeries.Points.Clear();
+                        }
                         string ChartType = drWidget["chart_type"].ToString();
                         if (SeriesBindingCharts.Contains(ChartType.Trim().ToLower()))
                         {

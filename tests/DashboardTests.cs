@@ -50,6 +50,11 @@ public class DashboardTests
 
         Assert.Equal(new[] { "North|120", "South|200", "West|300" }, Rows(html, "wgt_" + Chart, "</div>"));
         Assert.Equal(Sales, Rows(html, "wgt_" + Table, "</div>"));
+
+        fields[Field + "txt_param_1" + Chart] = "1000";
+        html = site.PostBack(fields, Field + "btn_" + Chart);
+        Assert.Empty(Rows(html, "wgt_" + Chart, "</div>"));
+        Assert.Matches("wgt_" + Chart + "\"[^>]*>\\s*Data not available\\s*</div>", html);
     }
 
     [Fact]
