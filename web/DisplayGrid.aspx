@@ -1,6 +1,8 @@
 <%@ Page Language="C#" MasterPageFile="~/Site.master" Inherits="DisplayGrid" %>
 <asp:Content ID="cntGrid" ContentPlaceHolderID="ContentPlaceHolder3" runat="server">
 <script type="text/javascript" src="scripts/grid.js"></script>
+<%-- no view state: the classes set labels, images and visibility for the request they draw --%>
+<asp:PlaceHolder ID="phList" runat="server" EnableViewState="false">
 <script type="text/javascript" src="scripts/views.js"></script>
 <asp:Label ID="lblDeleteMessage" runat="server" />
 <table id="table1" runat="server" width="100%"></table>
@@ -53,4 +55,5 @@
     <asp:HiddenField ID="hdnPagePermission" runat="server" />
     <asp:HiddenField ID="hdnCategoryEditPage" runat="server" />
 </div>
+</asp:PlaceHolder>
 </asp:Content>

@@ -47,6 +47,27 @@ public class DisplayGrid : Page
         new GridPaging().DisplayPage(strPageSetId, Form);
     }
 
+    protected void Page_PreRender(object sender, EventArgs e)
+    {
+        moveOnClick(Form);
+    }
+
+    //Mono renders an ImageButton's onclick attribute besides the onclick it builds with the cross-page
+    //post (PostBackUrl); browsers keep the first, so Edit and Copy would post back here
+    private void moveOnClick(Control ctrl)
+    {
+        foreach (Control child in ctrl.Controls)
+        {
+            ImageButton btn = child as ImageButton;
+            if (btn != null && btn.PostBackUrl != "" && btn.Attributes["onClick"] != null)
+            {
+                btn.OnClientClick = btn.Attributes["onClick"];
+                btn.Attributes.Remove("onClick");
+            }
+            moveOnClick(child);
+        }
+    }
+
     private void deleteRecord(string strPageSetId, string strKeys)
     {
         bool blnRead = false, blnCreate = false, blnEdit = false, blnDelete = false;
