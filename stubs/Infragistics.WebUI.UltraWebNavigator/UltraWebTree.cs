@@ -1,8 +1,8 @@
 // Stand-in for Infragistics.WebUI.UltraWebNavigator: the tree members TreeViewI.cs calls. The tree
 // renders its nodes as nested lists, each node's Text as given (it holds the caller's HTML). A node
 // marked LoadOnDemand that has no children gets an expand link that posts back with the node's
-// path; the tree keeps its nodes (Text, Tag, ...) in view state and on that postback takes them
-// back and raises DemandLoad for the node.
+// path; the tree keeps its nodes (Text, Tag, ...) in control state (kept also where view state is
+// off) and on that postback takes them back and raises DemandLoad for the node.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Web;
@@ -86,7 +86,7 @@ namespace Infragistics.WebUI.UltraWebNavigator
             writer.Write("</ul>");
         }
 
-        /// <summary>The nodes as view state: per node Text, Tag, CssClass, LoadOnDemand, ShowExpand, children.</summary>
+        /// <summary>The nodes as control state: per node Text, Tag, CssClass, LoadOnDemand, ShowExpand, children.</summary>
         internal object[] Save()
         {
             List<object> state = new List<object>();
@@ -142,15 +142,21 @@ namespace Infragistics.WebUI.UltraWebNavigator
             nodes.Render(writer, this, "");
         }
 
-        protected override object SaveViewState()
+        protected override void OnInit(System.EventArgs e)
         {
-            return new Pair(base.SaveViewState(), nodes.Save());
+            base.OnInit(e);
+            Page.RegisterRequiresControlState(this);
         }
 
-        protected override void LoadViewState(object savedState)
+        protected override object SaveControlState()
+        {
+            return new Pair(base.SaveControlState(), nodes.Save());
+        }
+
+        protected override void LoadControlState(object savedState)
         {
             Pair state = (Pair)savedState;
-            base.LoadViewState(state.First);
+            base.LoadControlState(state.First);
             postedNodes = (object[])state.Second;
         }
 
