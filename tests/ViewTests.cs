@@ -20,13 +20,15 @@ public class ViewTests
         return site.PostBack(fields, "ctl00$ContentPlaceHolder3$ddlPageViewType");
     }
 
-    /// <summary>Clicks the expand link of the node whose view link shows text.</summary>
+    /// <summary>Clicks the expand link of the node whose view link shows text (the browser posts the
+    /// chosen view with it).</summary>
     private static string Expand(SiteClient site, string text)
     {
         Match node = Regex.Match(site.Html, "__doPostBack\\(&#39;" + Regex.Escape(Tree) + "&#39;,&#39;([0-9_]+)&#39;\\)\" title=\"Expand\">\\+</a> (?:(?:(?!</li>).)*?>)?" + Regex.Escape(text) + "(</a>)?(<ul>|</li>)");
         Assert.True(node.Success, "no expand link for " + text);
         Dictionary<string, string> fields = new Dictionary<string, string>();
         fields["__EVENTARGUMENT"] = node.Groups[1].Value;
+        fields["ctl00$ContentPlaceHolder3$ddlPageViewType"] = "TV";
         return site.PostBack(fields, Tree);
     }
 
