@@ -20,13 +20,8 @@ public class DashboardDesigner : Page
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        if (Session["userid"] == null)
+        if (Session["userid"] == null || Request.QueryString["PK"] == null)
         {
-            return;
-        }
-        if (Request.QueryString["PK"] == null)
-        {
-            Response.Redirect(new security().GetDashboardNavigateURL(Request.QueryString["mn"], Request.QueryString["pgs_id"]));
             return;
         }
         if (!IsPostBack)
@@ -42,6 +37,15 @@ public class DashboardDesigner : Page
         int intColumns = Convert.ToInt32(ddlLayoutStyle.SelectedValue);
         int intRows = (arlWidgets.Count + intColumns - 1) / intColumns;
         new Dashboards().GenerateDashboards(ref td_dashboard, arlWidgets, intRows, intColumns, Form);
+    }
+
+    // After the master page has checked the menu: on to the user's default dashboard.
+    protected void Page_LoadComplete(object sender, EventArgs e)
+    {
+        if (Request.QueryString["PK"] == null)
+        {
+            Response.Redirect(new security().GetDashboardNavigateURL(Request.QueryString["mn"], Request.QueryString["pgs_id"]));
+        }
     }
 
     private void LoadDashboard(string strDashboard)
