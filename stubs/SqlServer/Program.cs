@@ -1,5 +1,6 @@
 // SQL Server stand-in: the program. Listens on 127.0.0.1 at the given port, keeps one SQLite file
-// per catalog in the data folder and, given --load, fills an empty data folder from *.sql files.
+// per catalog in the data folder and, given --load, fills an empty data folder from *.sql files
+// (a sub-folder of the load folder gives one more catalog).
 using System;
 using System.IO;
 using System.Linq;
@@ -44,6 +45,13 @@ namespace SqlServerStandIn
             {
                 server.CreateCatalog(catalog);
                 if (load != null && !Load(server, catalog, load)) return 1;
+                // each sub-folder of the load folder is one more catalog, named as the folder: the load
+                // folder's files, then the sub-folder's own
+                foreach (string sub in load == null ? new string[0] : Directory.GetDirectories(load).OrderBy(d => d, StringComparer.Ordinal).ToArray())
+                {
+                    server.CreateCatalog(Path.GetFileName(sub));
+                    if (!Load(server, Path.GetFileName(sub), load) || !Load(server, Path.GetFileName(sub), sub)) return 1;
+                }
             }
             var listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
