@@ -14,6 +14,7 @@ using System.IO;
 using Infragistics.WebUI.UltraWebGrid;
 using AFSecurity;
 using System.Text.RegularExpressions;
+using System.Linq;
 
 
 public class security
@@ -276,7 +277,7 @@ public class security
             }
 
             //Check DB version is less then freezed version
-            if (freezedVersion.ToLower().CompareTo(companyVersion.ToLower()) == 1)
+            if (new Version(freezedVersion).CompareTo(new Version(companyVersion)) == 1)
             {
                 LogWriter.WriteLog("DB lower than freezed version.");
                 message = "Organizational data is not upgradable.";
@@ -286,14 +287,15 @@ public class security
             //Check DB version is less than current version. if yes, go for upgradation.
             string currentVersion = "3.0.1.53";
 
-            if (companyVersion.ToLower().CompareTo(currentVersion.ToLower()) == -1)
+            if (new Version(companyVersion).CompareTo(new Version(currentVersion)) == -1)
             {
                 //Get the ddl and dml scripts to apply
                 DataSet dstScripts = new DataSet();
                 bool doRollback = false;
-                string StrSql = " select * from upgrade_scripts where version > '" + companyVersion + "' and version <= '" + currentVersion + "' order by version asc";
+                string StrSql = " select * from upgrade_scripts";
                 HDDatabase hd_db = new HDDatabase(modelConString);
                 dstScripts = hd_db.GetDataset(StrSql);
+                DataRow[] drScripts = dstScripts.Tables[0].Select().Where(drw => new Version(drw["version"].ToString()) > new Version(companyVersion) && new Version(drw["version"].ToString()) <= new Version(currentVersion)).OrderBy(drw => new Version(drw["version"].ToString())).ToArray();
                 hd_db = null;
 
                 if (dstScripts.Tables.Count < 0)
@@ -305,14 +307,14 @@ public class security
                 _sqlConn = new System.Data.SqlClient.SqlConnection(compConString);
                 System.Data.SqlClient.SqlTransaction sqltran = null;
 
-                if (dstScripts.Tables[0].Rows.Count > 0)
+                if (drScripts.Length > 0)
                 {
                     sqlCom.Connection = _sqlConn;
                     sqlCom.Connection.Open();
                     sqltran = _sqlConn.BeginTransaction("DBUPGRADE");
                     sqlCom.Transaction = sqltran;
 
-                    foreach (DataRow drScript in dstScripts.Tables[0].Rows)
+                    foreach (DataRow drScript in drScripts)
                     {
                         try
                         {
