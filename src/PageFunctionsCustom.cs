@@ -69,7 +69,7 @@ public class PageFunctionsCustom
 
             foreach (DataRow dr in dtDbServer.Rows)
             {
-                strSQL = "update ngcompanyserver set dbpassword='" + security.encrypt(dr["dbpassword"].ToString()) + "' where af_row_id='" + dr["af_row_id"].ToString().Replace("'", "''") + "'";
+                strSQL = "update ngcompanyserver set dbpassword='" + dr["dbpassword"].ToString().Replace("'", "''") + "' where af_row_id='" + dr["af_row_id"].ToString().Replace("'", "''") + "'";
                 updateCmdObj = new SqlCommand(strSQL);
                 localHDD.ExecuteCmdObj(updateCmdObj);
             }
@@ -146,7 +146,7 @@ public class PageFunctionsCustom
 
         foreach (DataRow dr in dtDbServer.Select())
         {
-            conn_str = BuildConnectionString(dr["server"].ToString(), dr["dbname"].ToString(), dr["dbuser"].ToString(), dr["dbpassword"].ToString());
+            conn_str = BuildConnectionString(dr["server"].ToString(), dr["dbname"].ToString(), dr["dbuser"].ToString(), security.decrypt(dr["dbpassword"].ToString()));
             cHDD = new HDDatabase(conn_str);
 
             if (cHDD.isValidConnection())
@@ -175,22 +175,22 @@ public class PageFunctionsCustom
             HDDatabase localHDD = new HDDatabase();
 
             strSQL = "insert into ngcompanyuser (company_id, user_id, password,af_row_id) values "
-                    + "('" + dr["company_id"].ToString().Replace("'", "''") + "','admin','<ADMIN_PASSWORD_ENCRYPTED>','650a333596bbf348')";
+                    + "('" + dr["company_id"].ToString().Replace("'", "''") + "','admin','N5w7Za26AuG20ROGIu6vKg==','650a333596bbf348')";
             insCmdObj = new SqlCommand(strSQL);
             localHDD.ExecuteCmdObj(insCmdObj);
 
             strSQL = "insert into ngcompanyuser (company_id, user_id, password,af_row_id) values "
-                    + "('" + dr["company_id"].ToString().Replace("'", "''") + "','update_user','<UPDATE_USER_PASSWORD_ENCRYPTED>','ea5ab41af276215a')";
+                    + "('" + dr["company_id"].ToString().Replace("'", "''") + "','update_user','TOKyKKg7RwlZkZFbmYlTCw==','ea5ab41af276215a')";
             insCmdObj = new SqlCommand(strSQL);
             localHDD.ExecuteCmdObj(insCmdObj);
 
             strSQL = "insert into ngcompanyuser (company_id, user_id, password,af_row_id) values "
-                    + "('" + dr["company_id"].ToString().Replace("'", "''") + "','view_user','<VIEW_USER_PASSWORD_ENCRYPTED>','322d53926d947f73')";
+                    + "('" + dr["company_id"].ToString().Replace("'", "''") + "','view_user','TOKyKKg7RwlZkZFbmYlTCw==','322d53926d947f73')";
             insCmdObj = new SqlCommand(strSQL);
             localHDD.ExecuteCmdObj(insCmdObj);
 
             strSQL = "insert into ngcompanyuser (company_id, user_id, password,af_row_id) values "
-                    + "('" + dr["company_id"].ToString().Replace("'", "''") + "','afadmin','<AFADMIN_PASSWORD_ENCRYPTED>','e51e0327224a2eb9')";
+                    + "('" + dr["company_id"].ToString().Replace("'", "''") + "','afadmin','N5w7Za26AuG20ROGIu6vKg==','e51e0327224a2eb9')";
             insCmdObj = new SqlCommand(strSQL);
             localHDD.ExecuteCmdObj(insCmdObj);
 
