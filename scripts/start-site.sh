@@ -17,6 +17,10 @@ if [ ! -f "$ROOT/web/bin/App.dll" ] || [ -n "$(find "$ROOT/src" "$ROOT/web" "$RO
     dotnet build "$ROOT/App.csproj" -nologo -v q
 fi
 
+# A new company's catalog gets web/DBScripts/ngschema.txt (PageFunctionsCustom.ExecuteDBScript):
+# the files of db/ in name order, batches split on GO lines.
+for f in $(ls "$ROOT"/db/*.sql | LC_ALL=C sort); do cat "$f"; printf '\nGO\n'; done >"$ROOT/web/DBScripts/ngschema.txt"
+
 if [ -x "$ROOT/scripts/start-db.sh" ]; then
     "$ROOT/scripts/start-db.sh"
 fi
