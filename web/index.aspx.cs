@@ -40,6 +40,7 @@ public class index : Page
         if (strCompanyId != "")
         {
             Session["user_afrowid"] = getValue("select af_row_id from sy_usr where user_id=@value", strUserId);
+            Session["hasCustomLogo"] = getValue("select count(*) from ngcompany where company_id=@value and logo_content is not null", strCompanyId, Session["servercon"].ToString());
         }
         Session["roleid"] = getValue("select role_id from sy_usr_rol where user_id=@value", Session["user_afrowid"].ToString());
         Session["custodian"] = getValue("select custodian_filter from sy_usr where af_row_id=@value", Session["user_afrowid"].ToString());
@@ -54,9 +55,9 @@ public class index : Page
         Response.Redirect(string.IsNullOrEmpty(strContinue) ? new Navigator().getUserHomePage() : strContinue);
     }
 
-    private string getValue(string strSql, string strValue)
+    private string getValue(string strSql, string strValue, string strConString = null)
     {
-        SqlCommand objCmd = new SqlCommand(strSql, new HDDatabase().GetConnection());
+        SqlCommand objCmd = new SqlCommand(strSql, (strConString == null ? new HDDatabase() : new HDDatabase(strConString)).GetConnection());
         try
         {
             objCmd.Parameters.AddWithValue("@value", strValue);
