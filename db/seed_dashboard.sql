@@ -23,13 +23,13 @@ GO
 -- Sales: afadmin's, one of clerk's and one without owner
 INSERT INTO ap_sales (af_row_id, region, product, amount, owner_id) VALUES
     ('0ac7b0060d5c91c8', 'North', 'Widgets', 120, 'e51e0327224a2eb9'),
-    ('ee4c00b99ad922d0', 'North', 'Gadgets', 80, 'e51e0327224a2eb9'),
+    ('ee4c00b99ad922d0', 'North', 'Nuts & Bolts', 80, 'e51e0327224a2eb9'),
     ('23d2e599d5edeb7c', 'South', 'Widgets', 200, 'e51e0327224a2eb9'),
-    ('048ce21898f4d444', 'South', 'Gadgets', 40, 'e51e0327224a2eb9'),
+    ('048ce21898f4d444', 'South', 'Nuts & Bolts', 40, 'e51e0327224a2eb9'),
     ('678d11725c08f317', 'East', 'Widgets', 60, 'e51e0327224a2eb9'),
-    ('0b9d84cbbe09e69d', 'West', 'Gadgets', 300, 'e51e0327224a2eb9'),
-    ('a4471003bb4b5930', 'North', 'Gadgets', 25, 'c1e5a0b2d3f40e01'),
-    ('0a8b16cccbc89adf', 'East', 'Gadgets', 15, NULL);
+    ('0b9d84cbbe09e69d', 'West', 'Nuts & Bolts', 300, 'e51e0327224a2eb9'),
+    ('a4471003bb4b5930', 'North', 'Nuts & Bolts', 25, 'c1e5a0b2d3f40e01'),
+    ('0a8b16cccbc89adf', 'East', 'Nuts & Bolts', 15, NULL);
 
 -- The sales object and its page (region and amount), source of the object reports
 INSERT INTO sy_obj (af_row_id, object_id, object_table, is_composite, is_child, associate_notes)

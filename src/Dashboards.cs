@@ -850,6 +850,7 @@ public class Dashboards
                 else if (Chart is UltraWebGrid)
                 {
                     UltraWebGrid objGrid = (UltraWebGrid)Chart;
+                    dt = dt.Copy();
                     CommonFunctions.encodeData(dt);
                     objGrid.DataSource = dt;
                     objGrid.DataBind();

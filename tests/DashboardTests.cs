@@ -17,8 +17,8 @@ public class DashboardTests
     private const string Region = "be78910b6d6b64dd";   // table, query with [Region][ap_sales.region] and $minimum$
     private const string Field = "ctl00$ContentPlaceHolder3$";
 
-    private static readonly string[] Sales = { "product|region|amount", "Gadgets|East|15", "Gadgets|North|25", "Gadgets|North|80",
-        "Gadgets|South|40", "Gadgets|West|300", "Widgets|East|60", "Widgets|North|120", "Widgets|South|200" };
+    private static readonly string[] Sales = { "product|region|amount", "Nuts & Bolts|East|15", "Nuts & Bolts|North|25", "Nuts & Bolts|North|80",
+        "Nuts & Bolts|South|40", "Nuts & Bolts|West|300", "Widgets|East|60", "Widgets|North|120", "Widgets|South|200" };
 
     // The rows inside the element with the given ID (chart points, grid rows), cells joined by "|".
     private static string[] Rows(string html, string id, string endTag)
@@ -40,7 +40,7 @@ public class DashboardTests
 
         Assert.Equal(new[] { "East|75", "North|225", "South|240", "West|300" }, Rows(html, "wgt_" + Chart, "</div>"));
         Assert.Equal(Sales, Rows(html, "wgt_" + Table, "</div>"));
-        Assert.Equal(new[] { "Widgets|120", "Gadgets|80", "Widgets|200", "Gadgets|40", "Widgets|60", "Gadgets|300", "Gadgets|25", "Gadgets|15" },
+        Assert.Equal(new[] { "Widgets|120", "Nuts & Bolts|80", "Widgets|200", "Nuts & Bolts|40", "Widgets|60", "Nuts & Bolts|300", "Nuts & Bolts|25", "Nuts & Bolts|15" },
             Rows(html, "wgt_" + Report, "</div>"));
         Assert.Contains("The widget \"Monthly trend\" is inactive.", html);
 
@@ -66,6 +66,9 @@ public class DashboardTests
         string html = site.Get("WidgetsView.aspx?pk=" + Chart + "&Action=data");
         Assert.Equal(new[] { "region|total", "East|75", "North|225", "South|240", "West|300" }, Rows(html, "wgt_GridView", "</table>"));
         Assert.DoesNotContain("wgt_" + Chart, html);
+
+        html = site.Get("WidgetsView.aspx?pk=" + Table + "&Action=data");
+        Assert.Equal(Sales, Rows(html, "wgt_GridView", "</table>"));
 
         html = site.Get("WidgetsView.aspx?pk=" + Table + "&Action=view");
         Assert.Contains("id=\"ctl00_ContentPlaceHolder3_wgt_" + Table + "\" style=\"border-color:LightGrey;height:500px;width:100%;\"", html);
@@ -93,7 +96,7 @@ public class DashboardTests
         SiteClient site = new SiteClient();
         site.SignIn("afadmin", "Admin#Pass1");
         string html = site.Get("WidgetsView.aspx?pk=" + Region + "&Action=view");
-        Assert.Equal(new[] { "product|amount", "Gadgets|25", "Gadgets|80", "Widgets|120" }, Rows(html, "wgt_" + Region, "</div>"));
+        Assert.Equal(new[] { "product|amount", "Nuts & Bolts|25", "Nuts & Bolts|80", "Widgets|120" }, Rows(html, "wgt_" + Region, "</div>"));
         Assert.Contains("name=\"" + Field + "txt_param_1" + Region + "\"", html);
 
         Dictionary<string, string> fields = new Dictionary<string, string>();
