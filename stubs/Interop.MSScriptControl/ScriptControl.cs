@@ -1,10 +1,13 @@
-// Stand-in for the COM interop assembly of the Windows script control (namespace MSScriptControl):
-// the members PageInfoLoad.cs and Master.cs call. Expressions are evaluated with System.Data's
-// expression evaluator (DataTable.Compute); a function added with AddCode is run by evaluating the
-// expression assigned to its name, its parameters replaced by the arguments.
+// Stand-in for the COM interop assembly of the Windows script control (namespace MSScriptControl),
+// a Windows script host these machines lack: the members PageInfoLoad.cs and Master.cs call.
+// A VBScript expression is evaluated with System.Data's expression evaluator (DataTable.Compute)
+// after its string literals ("a ""b""") and its & operator are written as that evaluator takes
+// them; a function added with AddCode is run by evaluating the expression assigned to its name,
+// its parameters replaced by the arguments.
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
+using System.Text;
 using System.Text.RegularExpressions;
 
 namespace MSScriptControl
@@ -38,7 +41,7 @@ namespace MSScriptControl
 
         public object Eval(string expression)
         {
-            return new DataTable().Compute(expression, "");
+            return new DataTable().Compute(Translate(expression, null), "");
         }
 
         public void AddCode(string code)
@@ -66,16 +69,56 @@ namespace MSScriptControl
             {
                 return null;
             }
-            string expression = assign.Groups[1].Value.Trim();
+            Dictionary<string, string> values = new Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase);
             for (int i = 0; i < p.Parameters.Length; i++)
             {
                 string value = System.Convert.ToString(parameters[i], CultureInfo.InvariantCulture);
                 double number;
-                string literal = double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number)
+                values[p.Parameters[i].Trim()] = double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number)
                     ? value : "'" + value.Replace("'", "''") + "'";
-                expression = Regex.Replace(expression, @"\b" + Regex.Escape(p.Parameters[i].Trim()) + @"\b", literal, RegexOptions.IgnoreCase);
             }
-            return Eval(expression);
+            return new DataTable().Compute(Translate(assign.Groups[1].Value.Trim(), values), "");
+        }
+
+        // VBScript text as the evaluator takes it: "…" literals become '…', & becomes +, and a name
+        // found in values (a function's parameters) becomes its value.
+        private static string Translate(string script, Dictionary<string, string> values)
+        {
+            StringBuilder sb = new StringBuilder();
+            int i = 0;
+            while (i < script.Length)
+            {
+                char c = script[i];
+                if (c == '"')
+                {
+                    StringBuilder text = new StringBuilder();
+                    i++;
+                    while (i < script.Length && !(script[i] == '"' && (i + 1 == script.Length || script[i + 1] != '"')))
+                    {
+                        text.Append(script[i]);
+                        i += script[i] == '"' ? 2 : 1;
+                    }
+                    sb.Append('\'').Append(text.ToString().Replace("'", "''")).Append('\'');
+                    i++;
+                }
+                else if (char.IsLetter(c) || c == '_')
+                {
+                    int start = i;
+                    while (i < script.Length && (char.IsLetterOrDigit(script[i]) || script[i] == '_'))
+                    {
+                        i++;
+                    }
+                    string name = script.Substring(start, i - start);
+                    string value;
+                    sb.Append(values != null && values.TryGetValue(name, out value) ? value : name);
+                }
+                else
+                {
+                    sb.Append(c == '&' ? '+' : c);
+                    i++;
+                }
+            }
+            return sb.ToString();
         }
     }
 }
