@@ -572,6 +572,7 @@ public class HDDatabase
                         {
                             if (!objPageInfo.triggerEvent(dseEvents, actType, ref hsValues, ref dseInputInfo, null))
                             {
+                                this.strErrMessage = objPageInfo.DeleteMessage;
                                 result = false;
                                 break;
                             }

@@ -10,10 +10,19 @@ public class PageInfoLoad
 {
     HDDatabase HDD = new HDDatabase();
     LoadEditPage LEP = new LoadEditPage();
+    Master mstObj = new Master();
 
     public PageInfoLoad()
 	{
 	}
+
+    public string DeleteMessage
+    {
+        get
+        {
+            return mstObj.DeleteMessage;
+        }
+    }
 
     public DataSet GetPageSetPageCtrlInfo(string strPgsId)
     {
@@ -316,7 +325,6 @@ public class PageInfoLoad
     {
         bool returnStatus = true;
         
-        Master mstObj = new Master();
         string FunctionName;
         try
         {
@@ -802,7 +810,6 @@ public class PageInfoLoad
         }
         catch (Exception ex)
         {
-            Master mstObj = new Master();
             LogWriter.WriteLog("executeEvent : Error : "+ex.Message);
             mstObj.DeleteMessage = FunctionName + " terminated execution with the error : " + ex.Message;
             result = false;
