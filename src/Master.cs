@@ -1198,7 +1198,7 @@ public class Master
         {
             if (drPageEvent["Event_Type"].ToString().ToLower() == "ad")
             {
-                dtInput = dsePageInfo.Tables["PageSet"];
+                dtInput = GlobalValues.dsAudit.Tables[0];
                 drAdv = HDD.GetTableRow("select * from sy_page_events_advanced where af_row_id = '" + drPageEvent["event_function"].ToString() + "'");
                 retValue = runMethod(HttpContext.Current.Server.MapPath(".") + "\\CustomFunctions\\" + drAdv["dll_name"].ToString().Trim() + ".dll", drAdv["namespace"].ToString().Trim() + "." + drAdv["class"].ToString().Trim(), drAdv["function_name"].ToString().Trim(), "AFTER_DELETE", dtInput);
                 drAdv = null;
@@ -1386,7 +1386,7 @@ public class Master
     {
         try
         {
-            string cmd = "select * from sy_pg_evnt where page_id=(select af_row_id from sy_pg where page_name='" + dsePageInfo.Tables[0].Rows[0]["pageset_name"].ToString() + "')";
+            string cmd = "select * from sy_pg_evnt where page_id=(select af_row_id from sy_pg where page_id='" + dsePageInfo.Tables["Page"].Rows[0]["page_id"].ToString() + "')";
             DataTable dtEvents = HDD.GetDataTable(cmd);
             foreach (DataRow drTemp in dtEvents.Rows)
             {
