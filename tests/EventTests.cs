@@ -97,16 +97,16 @@ public class EventTests
         string folder = Path.Combine(SiteClient.RepoRoot, "web", "CustomFunctions");
         string log = Path.Combine(folder, "VisitEvents.log");
         Directory.CreateDirectory(folder);
-        string source = Path.GetTempFileName();
+        string source = Path.Combine(folder, "VisitEvents.cs");
         File.WriteAllText(source, PlugIn.Replace("{0}", log));
-        using (Process mcs = Process.Start(new ProcessStartInfo("mcs", "-target:library -out:" + source + ".dll " + source) { UseShellExecute = false }))
+        using (Process mcs = Process.Start(new ProcessStartInfo("mcs", "-target:library -out:" + source + ".new " + source) { UseShellExecute = false }))
         {
             mcs.WaitForExit();
             Assert.Equal(0, mcs.ExitCode);
         }
         // a new file, not the one a running site may have loaded
         File.Delete(Path.Combine(folder, "VisitEvents.dll"));
-        File.Move(source + ".dll", Path.Combine(folder, "VisitEvents.dll"));
+        File.Move(source + ".new", Path.Combine(folder, "VisitEvents.dll"));
         File.Delete(log);
 
         SiteClient site = signIn();
