@@ -76,7 +76,7 @@ public class RemovePageRow
         //**** GET PREVIOUS ROWID AND APPEND ENDS ****
 
 
-        herDelPage = (HtmlInputHidden)(frmObj.FindControl("ctl00$_sys" + strDelPageId + "_RowCount"));
+        herDelPage = (HtmlInputHidden)(frmObj.FindControl("_sys" + strDelPageId + "_RowCount"));
         intPageRowCount = Convert.ToInt32(herDelPage.Value);
 
         intPageRowCount = Convert.ToInt32(herDelPage.Value);
@@ -177,10 +177,10 @@ public class RemovePageRow
                 DataRow drCtrl = droPageCtrl[j];
                 //Get control Id , Current and Next controls Id's
                 strCtrlId = drCtrl["control_attrib_id"].ToString();
-                // The full UniqueID form is used because FindControl on the form resolves ids with
-                // the "$" naming-container path.
-                strCurrentCtrlId = "ctl00$ContentPlaceHolder3$" + strTmpCtrlId + "_" + strCtrlId + "_" + i;
-                strNextCtrlId = "ctl00$ContentPlaceHolder3$" + strTmpCtrlId + "_" + strCtrlId + "_" + (i + 1);
+                // The path starts below the form's naming container (the master page), which
+                // holds ContentPlaceHolder3.
+                strCurrentCtrlId = "ContentPlaceHolder3$" + strTmpCtrlId + "_" + strCtrlId + "_" + i;
+                strNextCtrlId = "ContentPlaceHolder3$" + strTmpCtrlId + "_" + strCtrlId + "_" + (i + 1);
 
            
                 //Check the existence of current control
@@ -208,8 +208,8 @@ public class RemovePageRow
                                     // The ids are reassigned to the "txt_" TextBoxes. Because of
                                     // that, the last-line clear below empties the visible TextBox,
                                     // not the hidden value.
-                                    strCurrentCtrlId = "ctl00$ContentPlaceHolder3$txt_" + strTmpCtrlId + "_" + strCtrlId + "_" + i;
-                                    strNextCtrlId = "ctl00$ContentPlaceHolder3$txt_" + strTmpCtrlId + "_" + strCtrlId + "_" + (i + 1);
+                                    strCurrentCtrlId = "ContentPlaceHolder3$txt_" + strTmpCtrlId + "_" + strCtrlId + "_" + i;
+                                    strNextCtrlId = "ContentPlaceHolder3$txt_" + strTmpCtrlId + "_" + strCtrlId + "_" + (i + 1);
 
                                     TextBox txt1 = (TextBox)(frmObj.FindControl(strCurrentCtrlId));
                                     TextBox txt2 = (TextBox)(frmObj.FindControl(strNextCtrlId));
@@ -227,8 +227,8 @@ public class RemovePageRow
                                         HiddenField hfld2 = (HiddenField)(frmObj.FindControl(strNextCtrlId));
                                         hfld1.Value = hfld2.Value;
 
-                                        strCurrentCtrlId = "ctl00$ContentPlaceHolder3$txt_" + strTmpCtrlId + "_" + strCtrlId + "_" + i;
-                                        strNextCtrlId = "ctl00$ContentPlaceHolder3$txt_" + strTmpCtrlId + "_" + strCtrlId + "_" + (i + 1);
+                                        strCurrentCtrlId = "ContentPlaceHolder3$txt_" + strTmpCtrlId + "_" + strCtrlId + "_" + i;
+                                        strNextCtrlId = "ContentPlaceHolder3$txt_" + strTmpCtrlId + "_" + strCtrlId + "_" + (i + 1);
 
                                         TextBox txt1 = (TextBox)(frmObj.FindControl(strCurrentCtrlId));
                                         TextBox txt2 = (TextBox)(frmObj.FindControl(strNextCtrlId));
@@ -270,8 +270,8 @@ public class RemovePageRow
                                     HiddenField hfld2 = (HiddenField)(frmObj.FindControl(strNextCtrlId));
                                     hfld1.Value = hfld2.Value;
 
-                                    strCurrentCtrlId = "ctl00$ContentPlaceHolder3$txt_" + strTmpCtrlId + "_" + strCtrlId + "_" + i;
-                                    strNextCtrlId = "ctl00$ContentPlaceHolder3$txt_" + strTmpCtrlId + "_" + strCtrlId + "_" + (i + 1);
+                                    strCurrentCtrlId = "ContentPlaceHolder3$txt_" + strTmpCtrlId + "_" + strCtrlId + "_" + i;
+                                    strNextCtrlId = "ContentPlaceHolder3$txt_" + strTmpCtrlId + "_" + strCtrlId + "_" + (i + 1);
                                     TextBox txt1 = (TextBox)(frmObj.FindControl(strCurrentCtrlId));
                                     TextBox txt2 = (TextBox)(frmObj.FindControl(strNextCtrlId));
                                     txt1.Text = txt2.Text;
@@ -374,7 +374,7 @@ public class RemovePageRow
                 htaPageTable.Rows.RemoveAt(htaPageTable.Rows.Count - 1);
             }
         }
-        HtmlInputHidden herPageCount = (HtmlInputHidden)(frmObj.FindControl("ctl00$_sys" + strDelPageId + "_RowCount"));
+        HtmlInputHidden herPageCount = (HtmlInputHidden)(frmObj.FindControl("_sys" + strDelPageId + "_RowCount"));
 
         if (HttpContext.Current.Request.Url.ToString().ToLower().Contains("transdoc.aspx"))
         {
@@ -388,9 +388,9 @@ public class RemovePageRow
                 int pagerowcount = 2;
                 if (strPageView == "1")
                 {
-                    if (frmObj.FindControl("ctl00$ContentPlaceHolder3$hfdeladditionalrows") != null)
+                    if (frmObj.FindControl("ContentPlaceHolder3$hfdeladditionalrows") != null)
                     {
-                        HtmlInputHidden hfd_delrows = (HtmlInputHidden)(frmObj.FindControl("ctl00$ContentPlaceHolder3$hfdeladditionalrows"));
+                        HtmlInputHidden hfd_delrows = (HtmlInputHidden)(frmObj.FindControl("ContentPlaceHolder3$hfdeladditionalrows"));
                         int delnoofrows = Convert.ToInt32(hfd_delrows.Value);
                         pagerowcount = pagerowcount + delnoofrows;
                     }
@@ -553,9 +553,9 @@ public class RemovePageRow
         // Skips the two trailing table rows. Example: with 10 rows and hfdeladditionalrows = 1,
         // index 10-(1+2)=7 is removed.
         int removerow = htaPageTable.Rows.Count - 2;
-        if (frmObj.FindControl("ctl00$ContentPlaceHolder3$hfdeladditionalrows") != null)
+        if (frmObj.FindControl("ContentPlaceHolder3$hfdeladditionalrows") != null)
         {
-            HtmlInputHidden hfd = (HtmlInputHidden)(frmObj.FindControl("ctl00$ContentPlaceHolder3$hfdeladditionalrows"));
+            HtmlInputHidden hfd = (HtmlInputHidden)(frmObj.FindControl("ContentPlaceHolder3$hfdeladditionalrows"));
             // hfdeladditionalrows must hold an integer when the control exists.
             int delnoofrows = Convert.ToInt32(hfd.Value);
             removerow = htaPageTable.Rows.Count - (delnoofrows + 2);
