@@ -107,3 +107,17 @@ var clickStatus = '';
 function updateclickstatus(status) {
     clickStatus = status;
 }
+
+// Multi-record pages: Add asks for one line more (the page draws as many lines as the posted
+// line count), Remove names the line that RemovePageRow takes out on the post back.
+function AddRow(pageId) {
+    var count = document.getElementsByName('ctl00$_sys' + pageId + '_RowCount')[0];
+    count.value = parseInt(count.value, 10) + 1;
+    return true;
+}
+
+function RemoveRow(pageId, row) {
+    formElement('hih_DelPageId').value = pageId;
+    formElement('hih_DelRowId').value = row;
+    return true;
+}
