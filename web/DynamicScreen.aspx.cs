@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Data;
+using System.Data.SqlClient;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -12,6 +14,7 @@ public class DynamicScreen : System.Web.UI.Page
 {
     protected HtmlTableCell tdcPage;
     protected HtmlTableCell tdcDefaultFields;
+    protected HtmlTableCell tdRelatedRecords;
     protected Label lblErrorMessage;
     protected Button btnSave;
     private DataSet dsePageInfo;
@@ -48,6 +51,64 @@ public class DynamicScreen : System.Web.UI.Page
         {
             DDI.disableControls(tdcPage);
             btnSave.Visible = false;
+        }
+
+        // A stored record (not a copy) shows its related records and the grids of its detail objects.
+        if (Request.QueryString["PK"] != null && Request.QueryString["CPY"] == null)
+        {
+            // A child grid's Delete button posts the row's key (DPK) and its page set.
+            if (!string.IsNullOrEmpty(Request.Form["DPK"]))
+            {
+                deleteChildRecord(Request.Form["DeletePageset"], Request.Form["DPK"]);
+            }
+            storeRecordValues(dsePageInfo.Tables["Page"].Rows[0], Request.QueryString["PK"].Split('|', '~')[0]);
+            new AdditionalPageInfo().GenerateRelatedRecordsSections(dsePageInfo, strPgsId, ref tdRelatedRecords);
+            DDI.getPagesetandLoad(DDI.getAllChildObjects(strPgsId), Form);
+        }
+    }
+
+    private void deleteChildRecord(string strPageSetId, string strKeys)
+    {
+        bool blnRead = false, blnCreate = false, blnEdit = false, blnDelete = false;
+        new security().getPagesetRights(strPageSetId, ref blnRead, ref blnCreate, ref blnEdit, ref blnDelete);
+        if (!blnDelete)
+        {
+            return;
+        }
+        Session["DPK"] = strKeys;
+        global::Master objMaster = new global::Master();
+        objMaster.ProcessOperation(new PageInfoLoad().GetPageSetPageCtrlInfo(strPageSetId), strKeys, "DELETE");
+        lblErrorMessage.Text = objMaster.DeleteMessage;
+        Session.Remove("DPK");
+    }
+
+    /// <summary>
+    /// Puts the record's values into Session["sysvar"] as "&lt;table&gt;.&lt;column&gt;", which the
+    /// related-records queries read as $column$; those of an earlier record are dropped.
+    /// </summary>
+    private void storeRecordValues(DataRow drwPage, string strKey)
+    {
+        Hashtable htaSysVar = (Hashtable)Session["sysvar"];
+        foreach (string strName in new ArrayList(htaSysVar.Keys))
+        {
+            if (strName.Contains(".") && !strName.StartsWith("{"))
+            {
+                htaSysVar.Remove(strName);
+            }
+        }
+        DataTable dta = new DataTable();
+        using (SqlConnection objCon = new HDDatabase().GetConnection())
+        using (SqlCommand objCmd = new SqlCommand("select * from [" + drwPage["page_table_name"].ToString().Replace("]", "]]") + "] where [af_row_id] = @value", objCon))
+        {
+            objCmd.Parameters.AddWithValue("@value", strKey);
+            new SqlDataAdapter(objCmd).Fill(dta);
+        }
+        foreach (DataRow drw in dta.Rows)
+        {
+            foreach (DataColumn dcl in dta.Columns)
+            {
+                htaSysVar[drwPage["page_table_name"].ToString() + "." + dcl.ColumnName] = drw[dcl].ToString();
+            }
         }
     }
 
