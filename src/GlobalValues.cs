@@ -124,8 +124,17 @@ public static class GlobalValues
     public static bool loadeventwizard = false;
     public static bool loadpagemodewizard = false;
     /// <summary>
-    /// A single DataSet shared by every request. It is created once, when the class is first used,
-    /// and DataSet is not thread-safe for writes.
+    /// The record as it was before the change, kept per user session for the audit log.
     /// </summary>
-    public static System.Data.DataSet dsAudit = new System.Data.DataSet();
+    public static System.Data.DataSet dsAudit
+    {
+        get
+        {
+            if (System.Web.HttpContext.Current.Session["dsAudit"] == null)
+            {
+                System.Web.HttpContext.Current.Session["dsAudit"] = new System.Data.DataSet();
+            }
+            return (System.Data.DataSet)System.Web.HttpContext.Current.Session["dsAudit"];
+        }
+    }
 }

@@ -84,19 +84,17 @@ public class Limitations
                                         }
                                         else if (Operation == "UPDATE")
                                         {
-                                            DataTable retrieved = dbobject.GetDataTable("select * from " + pageset["page_table_name"].ToString() +
-                                                " where " + limit["condition"].ToString());
+                                            DataTable retrieved = dbobject.GetDataTable("select * from " + pageset["page_table_name"].ToString());
                                             // Tests whether the record being edited, taken as the
                                             // first input row, already matches the condition in
                                             // the stored rows.
-                                            if (retrieved.Select(limit["condition"].ToString() + " and af_row_id='" + InputInfo.Tables[pageset["page_id"].ToString()].Rows[0]["af_row_id"].ToString().Replace("'", "''") + "'").Length > 0)
+                                            if (retrieved.Select("af_row_id='" + InputInfo.Tables[pageset["page_id"].ToString()].Rows[0]["af_row_id"].ToString().Replace("'", "''") + "'").Length > 0)
                                             {
                                                 // When the edited row already counts, the stored
                                                 // count minus matching input rows is compared to the
                                                 // limit; otherwise stored plus matching input rows
                                                 // is used.
-                                                if ((dbobject.GetDataTable("select * from " + pageset["page_table_name"].ToString() + " where " +
-                                                    limit["condition"].ToString()).Rows.Count -
+                                                if ((retrieved.Rows.Count -
                                                     InputInfo.Tables[pageset["page_id"].ToString()].Select(limit["condition"].ToString()).Length) <= count_to_restrict)
                                                     continue;
                                                 else

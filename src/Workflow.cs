@@ -121,8 +121,6 @@ public class Workflow
             dsWorkflow.Tables.Add(HDD.GetDataTable(SQL, "sy_work_item").Copy());            
             SQL = "select * from sy_field_updates where rule_id in (" + strRuleset + ")";
             dsWorkflow.Tables.Add(HDD.GetDataTable(SQL, "sy_field_updates").Copy());
-            SQL = "select * from sy_workflow_history where rule_id in (" + strRuleset + ")";
-            dsWorkflow.Tables.Add(HDD.GetDataTable(SQL, "sy_workflow_history").Copy());
         }
         catch (Exception er)
         {
@@ -349,7 +347,7 @@ public class Workflow
         {
             DataTable dtTemp = dsWorkflow.Tables["workflow_data_temp"].Clone();
             dtTemp.Columns[Columnname].DataType = Type.GetType(Datatype);
-            foreach (DataRow dr in InputInfo.Tables[PageId].Rows)
+            foreach (DataRow dr in InputInfo.Tables[PageId].Copy().Rows)
             {
                 if (dr[Columnname].ToString() == "")
                 {
@@ -698,6 +696,7 @@ public class Workflow
     private void addWorkflowHistory(string Ruleset_Id,string Object_Id, DataRow drRule, string Key_Value,string object_rec_created_at,string object_rec_created_by)
     {   
         try{
+            drRuleChange = null;
             getWorkitem_User(drRule);
             if (drRuleChange != null)
             {
@@ -834,7 +833,7 @@ public class Workflow
 
             sqlPG = "select * from sy_obj_acc where object_id='" + escapeSql(object_id) + "' and role_id='" + escapeSql(sRoleId) + "'";
             DataTable dtObjAcc = HDD.GetDataTable(sqlPG);
-            if (dtObjAcc.Columns.Count > 0)
+            if (dtObjAcc.Rows.Count > 0)
             {
                 sPageSet = dtPgsMem.Rows[0]["pageset_id"].ToString();
                 parentPage = HDD.GetColumnValue("select pageset_id from sy_pgs where af_row_id='" + escapeSql(sPageSet) + "'");
@@ -887,13 +886,14 @@ public class Workflow
                     sWorkitem_User = getColumnValue("sy_usr", "af_row_id", HttpContext.Current.Session["user_afrowid"].ToString(), "reporting_to");
                 }
             }
-            bool self_approve_editable = Convert.ToBoolean(HDD.GetColumnValue("select mem_value1 from sy_acr_mem where acr_id = 'ed7b9ed9e0398d20'"));
+            bool self_approve_editable = Convert.ToBoolean(HDD.GetColumnValue("select mem_value1 from sy_acr_mem where af_row_id = 'ed7b9ed9e0398d20'"));
             if (!self_approve_editable)
             {
                 if (sWorkitem_User == HttpContext.Current.Session["user_afrowid"].ToString())
                 {
                     getPreviousOrNextRuleId(drRule, 1);
-                    getWorkitem_User(drRuleChange);
+                    if (drRuleChange != null && drRuleChange != drRule)
+                        getWorkitem_User(drRuleChange);
                 }
             }
         }
