@@ -1802,7 +1802,7 @@ public class GenerateGrid
                 }
                 if (strWhere != "")
                 {
-                    strret = strret + " where " + strWhere;
+                    strret = strret + " where " + strWhere + (culroweadmin != "" ? " and " + culroweadmin : "");
                 }
                 else if (culroweadmin != "")
                 {
