@@ -3,6 +3,7 @@
 -- project_id) and of the notes object (sy_notes, key column related_af_row_id); its edit page
 -- shows both child grids and a related-records query. The milestone page is a multi-record page:
 -- its add form takes several lines. Two projects with milestones and notes; menu "Projects".
+-- The clerk's role may read and edit projects; one milestone of Harbor Bridge is the clerk's own.
 
 CREATE TABLE ap_project (
     af_row_id nvarchar(16), project_name nvarchar(100), budget int,
@@ -14,7 +15,7 @@ CREATE TABLE ap_milestone (
 );
 GO
 
--- Objects, attributes, master/detail keys and rights of the administrator role
+-- Objects, attributes, master/detail keys and rights of the administrator and clerk roles
 INSERT INTO sy_obj (af_row_id, object_id, object_table, is_composite, is_child, associate_notes) VALUES
     ('de7a000000000001', 'project', 'ap_project', 0, 0, 1),
     ('de7a000000000002', 'milestone', 'ap_milestone', 0, 1, 0),
@@ -39,7 +40,10 @@ INSERT INTO sy_obj_mas_detail (af_row_id, object_id, master_obj, attrib_id, attr
 INSERT INTO sy_obj_acc (af_row_id, role_id, object_id, [read], [create], [edit], [delete], [change_owner]) VALUES
     ('de7a000000000301', 'e7029dafbe379f85', 'project', 1, 1, 1, 1, 1),
     ('de7a000000000302', 'e7029dafbe379f85', 'milestone', 1, 1, 1, 1, 1),
-    ('de7a000000000303', 'e7029dafbe379f85', 'notes', 1, 1, 1, 1, 1);
+    ('de7a000000000303', 'e7029dafbe379f85', 'notes', 1, 1, 1, 1, 1),
+    ('de7a000000000304', 'c1e5a0b2d3f40e02', 'project', 1, 0, 1, 0, 0),
+    ('de7a000000000305', 'c1e5a0b2d3f40e02', 'milestone', 1, 1, 1, 0, 0),
+    ('de7a000000000306', 'c1e5a0b2d3f40e02', 'notes', 1, 1, 1, 0, 0);
 
 -- Page sets, pages and controls; the notes page set has the id the grid code knows
 INSERT INTO sy_pgs (af_row_id, pageset_id, pageset_name) VALUES
@@ -104,18 +108,19 @@ INSERT INTO sy_pg_rel_info (af_row_id, page_id, active, seq, type, title, value)
 INSERT INTO ap_project (af_row_id, project_name, budget) VALUES
     ('de7a00000000a001', 'Harbor Bridge', 250000),
     ('de7a00000000a002', 'City Library', 90000);
-INSERT INTO ap_milestone (af_row_id, project_id, milestone_name, hours) VALUES
-    ('de7a00000000b001', 'de7a00000000a001', 'Survey', 12),
-    ('de7a00000000b002', 'de7a00000000a001', 'Foundations', 60),
-    ('de7a00000000b003', 'de7a00000000a001', 'Deck', 80),
-    ('de7a00000000b004', 'de7a00000000a002', 'Design', 30),
-    ('de7a00000000b005', 'de7a00000000a002', 'Fit-out', 45);
+INSERT INTO ap_milestone (af_row_id, project_id, milestone_name, hours, owner_id) VALUES
+    ('de7a00000000b001', 'de7a00000000a001', 'Survey', 12, 'e51e0327224a2eb9'),
+    ('de7a00000000b002', 'de7a00000000a001', 'Foundations', 60, 'e51e0327224a2eb9'),
+    ('de7a00000000b003', 'de7a00000000a001', 'Deck', 80, 'e51e0327224a2eb9'),
+    ('de7a00000000b004', 'de7a00000000a002', 'Design', 30, 'e51e0327224a2eb9'),
+    ('de7a00000000b005', 'de7a00000000a002', 'Fit-out', 45, 'e51e0327224a2eb9'),
+    ('de7a00000000b006', 'de7a00000000a001', 'Lighting', 20, 'c1e5a0b2d3f40e01');
 INSERT INTO sy_notes (af_row_id, related_af_row_id, related_object_id, notes_date, title, notes) VALUES
     ('de7a00000000c001', 'de7a00000000a001', 'de7a000000000003', '2024-03-01 00:00:00', 'Kick-off', 'Crew of six starts on the north bank.'),
     ('de7a00000000c002', 'de7a00000000a001', 'de7a000000000003', '2024-03-12 00:00:00', 'Permit', 'Harbor office approved the night shifts.'),
     ('de7a00000000c003', 'de7a00000000a002', 'de7a000000000003', '2024-04-02 00:00:00', 'Shelving', 'Oak shelving ordered.');
 
--- Menu "Projects" with its page sets, for the administrator role
+-- Menu "Projects" with its page sets, for the administrator role (the clerk's role: projects)
 INSERT INTO sy_mnu (af_row_id, menu_id, parent_menu_id, menu_seq, menu_name, pageset_id, pageset_url, pageset_url_type, menu_click, is_active) VALUES
     ('de7a000000001201', 140, NULL, 4, 'Projects', NULL, NULL, '1', '1', 1),
     ('de7a000000001202', 141, 140, 1, 'Projects', 'ps_project', NULL, '1', '1', 1),
@@ -123,14 +128,16 @@ INSERT INTO sy_mnu (af_row_id, menu_id, parent_menu_id, menu_seq, menu_name, pag
 INSERT INTO sy_rol_acc (af_row_id, role_id, menu_id, is_accessible) VALUES
     ('de7a000000001211', 'e7029dafbe379f85', 140, 1),
     ('de7a000000001212', 'e7029dafbe379f85', 141, 1),
-    ('de7a000000001213', 'e7029dafbe379f85', 142, 1);
+    ('de7a000000001213', 'e7029dafbe379f85', 142, 1),
+    ('de7a000000001214', 'c1e5a0b2d3f40e02', 140, 1),
+    ('de7a000000001215', 'c1e5a0b2d3f40e02', 141, 1);
 
 -- Audit columns of the rows above
 UPDATE sy_obj SET owner_id = 'e51e0327224a2eb9', created_by = 'e51e0327224a2eb9', modified_by = 'e51e0327224a2eb9',
     created_at = '2024-01-01 00:00:00', modified_at = '2024-01-01 00:00:00' WHERE af_row_id LIKE 'de7a%';
 UPDATE ap_project SET owner_id = 'e51e0327224a2eb9', created_by = 'e51e0327224a2eb9', modified_by = 'e51e0327224a2eb9',
     created_at = '2024-02-01 00:00:00', modified_at = '2024-02-01 00:00:00';
-UPDATE ap_milestone SET owner_id = 'e51e0327224a2eb9', created_by = 'e51e0327224a2eb9', modified_by = 'e51e0327224a2eb9',
+UPDATE ap_milestone SET created_by = 'e51e0327224a2eb9', modified_by = 'e51e0327224a2eb9',
     created_at = '2024-02-01 00:00:00', modified_at = '2024-02-01 00:00:00';
 UPDATE sy_notes SET owner_id = 'e51e0327224a2eb9', created_by = 'e51e0327224a2eb9', modified_by = 'e51e0327224a2eb9',
     created_at = '2024-03-01 00:00:00', modified_at = '2024-03-01 00:00:00' WHERE af_row_id LIKE 'de7a%';
