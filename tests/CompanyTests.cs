@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>
+/// Jobs 2 and 15 from the browser's side: sign-in with a company id into the company's own catalog,
+/// the upgrade of an older company at sign-in, and a company provisioned by saving a company server
+/// (companies "acme" and "oldco" of db/seed_company.sql, their catalogs from db/acme_data, db/oldco_data).
+/// </summary>
+public class CompanyTests
+{
+    private static SiteClient signIn(string company, string user, string password)
+    {
+        SiteClient site = new SiteClient();
+        site.Get("");
+        Dictionary<string, string> fields = new Dictionary<string, string>();
+        fields["txtCompanyId"] = company;
+        fields["txtUserId"] = user;
+        fields["txtPassword"] = password;
+        fields["btnLogin"] = "Sign in";
+        site.PostBack(fields, null);
+        return site;
+    }
+
+    // The SQL Server stand-in as the INI file in web/ names it, in the given catalog.
+    private static SqlConnectionStringBuilder server(string catalog)
+    {
+        SqlConnectionStringBuilder con = new SqlConnectionStringBuilder();
+        foreach (string line in File.ReadAllLines(Directory.GetFiles(Path.Combine(SiteClient.RepoRoot, "web"), "*.ini")[0]))
+        {
+            string[] pair = line.Split(new[] { '=' }, 2);
+            if (pair[0] == "NAME") con.DataSource = pair[1];
+            if (pair[0] == "USERNAME") con.UserID = pair[1];
+            if (pair[0] == "PASSWORD") con.Password = security.decrypt(pair[1]);
+        }
+        con.InitialCatalog = catalog;
+        return con;
+    }
+
+    private static DataTable query(string catalog, string sql)
+    {
+        DataTable table = new DataTable();
+        using (SqlConnection con = new SqlConnection(server(catalog).ConnectionString))
+        {
+            new SqlDataAdapter(sql, con).Fill(table);
+        }
+        return table;
+    }
+
+    [Fact]
+    public void CompanyUser_SignsIn_AndSeesTheCompanysOwnData()
+    {
+        SiteClient site = signIn("acme", "afadmin", "Admin#Pass1");
+        Assert.Equal("/welcome.aspx", site.Url.AbsolutePath);
+
+        string html = site.Get("DisplayGrid.aspx?mn=101&pgs_id=ps_customer");
+        Assert.Contains("Acme Anvils", html);
+        Assert.Contains("Acme Rockets", html);
+        Assert.DoesNotContain("Nordic Timber", html);
+    }
+
+    [Fact]
+    public void CompanyUser_WrongPassword_IsRefused()
+    {
+        SiteClient site = signIn("acme", "afadmin", "Admin#Pass2");
+        Assert.Contains("Login failed, please try again", site.Html);
+
+        site.Get("welcome.aspx");
+        Assert.Equal("/index.aspx", site.Url.AbsolutePath);
+    }
+
+    [Fact]
+    public void OlderCompany_IsUpgradedToTheCurrentVersionAtSignIn()
+    {
+        // oldco as seeded: version 3.0.1.6, no credit_limit (again, when an earlier run upgraded it)
+        SiteClient.Query("update ngcompanyserver set company_version='3.0.1.6' where dbname=@value", "oldco_data");
+        if (query("oldco_data", "select * from ap_customer").Columns.Contains("credit_limit"))
+        {
+            query("oldco_data", "alter table ap_customer drop column credit_limit");
+        }
+
+        SiteClient site = signIn("oldco", "afadmin", "Admin#Pass1");
+        Assert.Equal("/welcome.aspx", site.Url.AbsolutePath);
+        Assert.Equal("3.0.1.53", SiteClient.Query("select company_version from ngcompanyserver where dbname=@value", "oldco_data").Rows[0][0]);
+
+        // 3.0.1.9 added the column, 3.0.1.10 filled it; the list shows it
+        string html = site.Get("DisplayGrid.aspx?mn=101&pgs_id=ps_customer");
+        Assert.Matches("Old Mill Bakery.*5000", Regex.Replace(html, "\\s+", " "));
+    }
+
+    [Fact]
+    public void NewCompanyServer_CreatesACatalogWhoseUserCanSignIn()
+    {
+        string company = "co" + DateTime.Now.Ticks.ToString("x");
+        SiteClient admin = new SiteClient();
+        admin.SignIn("afadmin", "Admin#Pass1");
+
+        admin.Get("DynamicScreen.aspx?pgs_id=ps_company&mn=115");
+        Dictionary<string, string> fields = new Dictionary<string, string>();
+        fields["ctl00$ContentPlaceHolder3$p_ngcompany_company_id"] = company;
+        fields["ctl00$ContentPlaceHolder3$btnSave"] = "Save";
+        admin.PostBack(fields, null);
+
+        // the company server form as a browser posts it: its defaults (server setting, current version) and the entries
+        string html = admin.Get("DynamicScreen.aspx?pgs_id=ps_company_server&mn=116");
+        fields.Clear();
+        foreach (Match input in Regex.Matches(html, "<input type=\"text\" value=\"([^\"]*)\"[^>]*name=\"([^\"]*)\""))
+        {
+            fields[input.Groups[2].Value] = input.Groups[1].Value;
+        }
+        const string prefix = "ctl00$ContentPlaceHolder3$p_ngcompanyserver_";
+        Assert.Equal(server("").DataSource, fields[prefix + "server"]);
+        fields[prefix + "company_id"] = Regex.Match(html, "<option value=\"([0-9a-f]+)\">" + company + "<").Groups[1].Value;
+        fields[prefix + "dbname"] = company + "_db";
+        fields[prefix + "dbuser"] = server("").UserID;
+        fields[prefix + "dbpassword"] = server("").Password;
+        fields["ctl00$ContentPlaceHolder3$btnSave"] = "Save";
+        admin.PostBack(fields, null);
+        Assert.Equal("/DisplayGrid.aspx", admin.Url.AbsolutePath);
+        Assert.Single(SiteClient.Query("select name from master..sysdatabases where name=@value", company + "_db").Rows);
+
+        SiteClient user = signIn(company, "admin", "Admin#Pass1");
+        Assert.Equal("/welcome.aspx", user.Url.AbsolutePath);
+        Assert.Matches("Showing record\\(s\\) 1 to \\d+ of \\d+", user.Get("DisplayGrid.aspx?mn=101&pgs_id=ps_customer"));
+        Assert.Equal(company, query(company + "_db", "select last_name from sy_usr where user_id='admin'").Rows[0][0]);
+    }
+}
