@@ -306,7 +306,7 @@ public class DynamicDisplayI
                 if (frmObj.Page.IsPostBack)
                 {
                     intRowCnt = System.Convert.ToInt32(System.Web.HttpContext.Current.Session["hfrowcount"].ToString());
-                    HiddenField hf = (HiddenField)frmObj.FindControl("ctl00$ContentPlaceHolder3$hfrowcount");
+                    HiddenField hf = (HiddenField)frmObj.FindControl("ContentPlaceHolder3$hfrowcount");
                     if (hf != null)
                     {
                         string strevent = hf.Value;
@@ -713,9 +713,9 @@ public class DynamicDisplayI
                         {
                             if (dsInput != null)
                             {
-                                if (frmMainObj.FindControl("ctl00$ContentPlaceHolder3$UpdatePanel1") != null)
+                                if (frmMainObj.FindControl("ContentPlaceHolder3$UpdatePanel1") != null)
                                 {
-                                    UpdatePanel updPnl = (UpdatePanel)frmMainObj.FindControl("ctl00$ContentPlaceHolder3$UpdatePanel1");
+                                    UpdatePanel updPnl = (UpdatePanel)frmMainObj.FindControl("ContentPlaceHolder3$UpdatePanel1");
                                     updPnl.ContentTemplateContainer.Controls.Add(hf);
                                 }
 
@@ -793,13 +793,12 @@ public class DynamicDisplayI
                 for (int i = 0; i < dr.Length; i++)
                 {
                     htcGrandTotalCell = new HtmlTableCell();
+                    if (System.Convert.ToBoolean(dr[i]["control_visible"].ToString()))
+                    {
+                        totpos++;
+                    }
                     for (int iFand = 0; iFand < totalfield.Length; iFand++)
                     {
-                        if (System.Convert.ToBoolean(dr[i]["control_visible"].ToString()))
-                        {
-                            totpos++;
-                        }
-
                         if (dr[i]["control_attrib_id"].ToString().ToLower() == totalfield[iFand]["attrib_id"].ToString().ToLower())
                         {
                             Label lb = new Label();

@@ -1,0 +1,25 @@
+<%@ Page Language="C#" MasterPageFile="~/Site.master" Inherits="TransDoc" EnableEventValidation="false" %>
+<asp:Content ID="Content1" ContentPlaceHolderID="ContentPlaceHolder3" runat="server">
+    <script type="text/javascript" src="scripts/form.js"></script>
+    <script type="text/javascript" src="scripts/transdoc.js"></script>
+    <asp:ScriptManager ID="ScriptManager1" runat="server" EnablePartialRendering="false" />
+    <table width="100%" cellpadding="0" cellspacing="0">
+        <tr><td id="tdcDefaultFields" runat="server"></td></tr>
+        <tr><td><asp:Label ID="lblErrorMessage" runat="server" ForeColor="Red" EnableViewState="false"></asp:Label></td></tr>
+        <tr><td id="tdcPage" runat="server"></td></tr>
+        <tr><td id="tdcPagedetail" runat="server"></td></tr>
+        <tr>
+            <td align="center">
+                <asp:Button ID="btnSave" runat="server" Text="Save" OnClick="btnSave_Click" />
+                <input type="button" value="Back" onclick="history.back();" />
+            </td>
+        </tr>
+    </table>
+    <asp:UpdatePanel ID="UpdatePanel1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
+    <asp:HiddenField ID="hfrowcount" runat="server" />
+    <asp:HiddenField ID="hfrequiredfield" runat="server" />
+    <asp:HiddenField ID="hfdelafrowids" runat="server" />
+    <input type="hidden" id="hfdeladditionalrows" runat="server" />
+    <input type="hidden" id="hih_DelPageId" runat="server" />
+    <input type="hidden" id="hih_DelRowId" runat="server" />
+</asp:Content>
