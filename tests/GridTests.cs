@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
@@ -48,53 +46,15 @@ public class GridTests
         return site;
     }
 
-    // Every user has every right in the master catalog (security.allRightsForNGMODEL); rights apply
-    // in a company's catalog. Once per site: a company whose catalog holds db/, as provisioning leaves it.
-    private const string Company = "gridco";
-
-    private static SiteClient OpenInCompany(string user, string password)
+    // a company's catalog (db/seed_company.sql): rights apply there, in the master catalog every
+    // user has them all (security.allRightsForNGMODEL)
+    private static SiteClient OpenInCompany(string company, string user, string password)
     {
-        if (SiteClient.Query("select company_id from ngcompanyserver where company_id=@value", Company).Rows.Count == 0)
-        {
-            SqlConnectionStringBuilder con = new SqlConnectionStringBuilder();
-            foreach (string line in File.ReadAllLines(Directory.GetFiles(Path.Combine(SiteClient.RepoRoot, "web"), "*.ini")[0]))
-            {
-                string[] pair = line.Split(new[] { '=' }, 2);
-                if (pair[0] == "NAME") con.DataSource = pair[1];
-                if (pair[0] == "CATALOG") con.InitialCatalog = pair[1];
-                if (pair[0] == "USERNAME") con.UserID = pair[1];
-                if (pair[0] == "PASSWORD") con.Password = security.decrypt(pair[1]);
-            }
-            Run(con.ConnectionString, "create database [" + Company + "]");
-            Run(con.ConnectionString, "sp_addlogin '" + Company + "', '" + Company + "_123', '" + Company + "'");
-            con.InitialCatalog = Company;
-            foreach (string file in Directory.GetFiles(Path.Combine(SiteClient.RepoRoot, "db"), "*.sql").OrderBy(f => f, StringComparer.Ordinal))
-            {
-                foreach (string batch in Regex.Split(File.ReadAllText(file), @"^\s*GO\s*$", RegexOptions.Multiline).Where(b => b.Trim() != ""))
-                {
-                    Run(con.ConnectionString, batch);
-                }
-            }
-            SiteClient.Query("insert into ngcompanyuser (af_row_id, company_id, user_id, password) values ('a5c0c0c000000002', @value, 'clerk', '"
-                + security.encrypt("Clerk#Pass1") + "')", Company);
-            SiteClient.Query("insert into ngcompanyserver (af_row_id, company_id, server, dbname, company_version) values ('a5c0c0c000000001', @value, '"
-                + con.DataSource + "', @value, '3.0.1.53')", Company);
-        }
         SiteClient site = new SiteClient();
         site.Get("");
-        site.PostBack(Fields("txtCompanyId", Company, "txtUserId", user, "txtPassword", password, "btnLogin", "Sign in"), null);
+        site.PostBack(Fields("txtCompanyId", company, "txtUserId", user, "txtPassword", password, "btnLogin", "Sign in"), null);
         site.Get(List);
         return site;
-    }
-
-    private static void Run(string conString, string sql)
-    {
-        using (SqlConnection con = new SqlConnection(conString))
-        using (SqlCommand cmd = new SqlCommand(sql, con))
-        {
-            con.Open();
-            cmd.ExecuteNonQuery();
-        }
     }
 
     private static Dictionary<string, string> Fields(params string[] pairs)
@@ -194,14 +154,14 @@ public class GridTests
     [Fact]
     public void Rights_WithoutCreateAndDeleteNoAddButtonAndNoDelete()
     {
-        Assert.Contains("id=\"ctl00_ContentPlaceHolder3_btnAddNew\"", Open("afadmin", "Admin#Pass1").Html);
+        Assert.Contains("id=\"ctl00_ContentPlaceHolder3_btnAddNew\"", OpenInCompany("acme", "afadmin", "Admin#Pass1").Html);
 
-        SiteClient clerk = OpenInCompany("clerk", "Clerk#Pass1");
-        Assert.Equal(Range(34, 25), Rows(clerk.Html));
+        SiteClient clerk = OpenInCompany("acme", "clerk", "Clerk#Pass1");
+        Assert.Equal(new[] { "Acme Rockets" }, Rows(clerk.Html));
         Assert.DoesNotContain("btnAddNew", clerk.Html);
         Assert.DoesNotContain("DeleteClick(", clerk.Html);
 
-        clerk.PostBack(Fields("DPK", "a5c0c05700000034"), null);
-        Assert.Equal(Range(34, 25), Rows(clerk.Html));
+        clerk.PostBack(Fields("DPK", "cc0000000000a002"), null);
+        Assert.Equal(new[] { "Acme Rockets" }, Rows(clerk.Html));
     }
 }
