@@ -44,7 +44,8 @@ public class PageFunctionsCustom
                         DataTable dtDbServerU = dseInputInfo.Tables["p_ngcompanyserver"];
                         loadCompanyID(dtDbServerU);
                         bRes = processExistingCompany(dtDbServerU);
-                        EncryptCompanyPassword(dtDbServerU);
+                        if (bRes)
+                            EncryptCompanyPassword(dtDbServerU);
                         break;
                     case "DELETE": break;
                 }
