@@ -93,6 +93,34 @@ public class CompanyTests
     }
 
     [Fact]
+    public void EditedCompanyServer_IsSavedOnlyWhenItsLoginConnects()
+    {
+        const string edit = "DynamicScreen.aspx?pgs_id=ps_company_server&mn=116&PK=cc00000000000011";
+        const string prefix = "ctl00$ContentPlaceHolder3$p_ngcompanyserver_";
+        SiteClient admin = new SiteClient();
+        admin.SignIn("afadmin", "Admin#Pass1");
+        Dictionary<string, string> fields = new Dictionary<string, string>();
+        fields[prefix + "company_id"] = "cc00000000000001";
+        fields[prefix + "server"] = server("").DataSource;
+        fields[prefix + "dbname"] = "acme_data";
+        fields[prefix + "dbuser"] = server("").UserID;
+        fields[prefix + "company_version"] = "3.0.1.53";
+        fields["ctl00$ContentPlaceHolder3$btnSave"] = "Save";
+
+        fields[prefix + "dbpassword"] = "Wrong#Pass1";
+        admin.Get(edit);
+        admin.PostBack(fields, null);
+        Assert.Contains("Error in connecting the server, database information mismatch", admin.Html);
+        Assert.NotEqual(security.encrypt("Wrong#Pass1"), SiteClient.Query("select dbpassword from ngcompanyserver where af_row_id=@value", "cc00000000000011").Rows[0][0]);
+
+        fields[prefix + "dbpassword"] = server("").Password;
+        admin.Get(edit);
+        admin.PostBack(fields, null);
+        Assert.Equal("/DisplayGrid.aspx", admin.Url.AbsolutePath);
+        Assert.Equal(server("").Password, security.decrypt(SiteClient.Query("select dbpassword from ngcompanyserver where af_row_id=@value", "cc00000000000011").Rows[0][0].ToString()));
+    }
+
+    [Fact]
     public void NewCompanyServer_CreatesACatalogWhoseUserCanSignIn()
     {
         string company = "co" + DateTime.Now.Ticks.ToString("x");
