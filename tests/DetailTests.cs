@@ -161,6 +161,23 @@ public class DetailTests
     }
 
     [Fact]
+    public void EditPage_DetailGridDelete_DeletesTheRow()
+    {
+        SiteClient site = signIn("planner");
+        string name = "Drop " + Guid.NewGuid().ToString("N").Substring(0, 6);
+        site.Get(MilestoneUrl + "&MK=" + Library);
+        site.PostBack(lines("City Library", new[] { name }, Field + "btnSave", "Save"), null);
+        string key = SiteClient.Query("select af_row_id from ap_milestone where milestone_name = @value", name).Rows[0][0].ToString();
+        Assert.Contains(">" + name + "<", site.Get(ProjectUrl + "&PK=" + Library));
+
+        // DeleteClick, UpdateMK and UpdateDeletePageset of the row's Delete button
+        string html = site.PostBack(new Dictionary<string, string> { { "DPK", key }, { "MK", Library }, { "DeletePageset", "ps_milestone" } }, null);
+        Assert.Empty(SiteClient.Query("select * from ap_milestone where af_row_id = @value", key).Rows);
+        Assert.DoesNotContain(">" + name + "<", html);
+        Assert.Contains(">Design<", html);
+    }
+
+    [Fact]
     public void ViewAllNotes_ListsTheRecordsNotesWithEditAndCopy()
     {
         SiteClient site = signIn("planner");
