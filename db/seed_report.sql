@@ -30,11 +30,11 @@ CREATE TABLE report_grouping_grand_total (
 );
 CREATE TABLE ap_order (
     af_row_id nvarchar(16), order_no nvarchar(20), customer nvarchar(16), region nvarchar(50), order_date datetime,
-    amount decimal(18,2),
+    order_amount decimal(18,2),
     owner_id nvarchar(16), created_by nvarchar(16), created_at datetime, modified_by nvarchar(16), modified_at datetime
 );
 
-INSERT INTO ap_order (af_row_id, order_no, customer, region, order_date, amount, owner_id, created_by, created_at, modified_by, modified_at) VALUES
+INSERT INTO ap_order (af_row_id, order_no, customer, region, order_date, order_amount, owner_id, created_by, created_at, modified_by, modified_at) VALUES
     ('b13e0000000000e1', 'SO-1001', 'a5c0c05700000001', 'North', '2024-03-05 00:00:00', 1200.50, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-03-05 14:30:00', 'e51e0327224a2eb9', '2024-03-05 14:30:00'),
     ('b13e0000000000e2', 'SO-1002', 'a5c0c05700000002', 'South', '2024-03-06 00:00:00', 800.00, 'c1e5a0b2d3f40e01', 'c1e5a0b2d3f40e01', '2024-03-06 09:15:00', 'c1e5a0b2d3f40e01', '2024-03-06 09:15:00'),
     ('b13e0000000000e3', 'SO-1003', 'a5c0c05700000003', 'North', '2024-03-07 00:00:00', 300.25, 'c1e5a0b2d3f40e01', 'c1e5a0b2d3f40e01', '2024-03-07 16:45:00', 'c1e5a0b2d3f40e01', '2024-03-07 16:45:00'),
@@ -49,7 +49,7 @@ INSERT INTO sy_obj_att (af_row_id, object_id, attrib_id, attrib_name, attrib_dat
     ('b13e000000000012', 'b13e000000000001', 'customer', 'Customer', 'TX', '16', 2, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
     ('b13e000000000013', 'b13e000000000001', 'region', 'Region', 'TX', '50', 3, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
     ('b13e000000000014', 'b13e000000000001', 'order_date', 'Order date', 'DA', '', 4, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
-    ('b13e000000000015', 'b13e000000000001', 'amount', 'Amount', 'DC', '', 5, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('b13e000000000015', 'b13e000000000001', 'order_amount', 'Amount', 'DC', '', 5, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
     ('b13e000000000016', 'b13e000000000001', 'created_by', 'Created by', 'TX', '16', 6, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
     ('b13e000000000017', 'b13e000000000001', 'created_at', 'Created at', 'DT', '', 7, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
     ('b13e000000000018', 'b13e000000000002', 'rpt_name', 'Report', 'TX', '255', 1, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
@@ -98,12 +98,12 @@ INSERT INTO sy_report_att (af_row_id, rpt_id, attrib_sequence, object_id, attrib
     ('b13e000000000072', 'b13e000000000061', 2, 'order', 'order_no', 'Order', 'Order', 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
     ('b13e000000000073', 'b13e000000000061', 3, 'order', 'customer', 'Customer', 'Customer', 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
     ('b13e000000000074', 'b13e000000000061', 4, 'order', 'order_date', 'Order date', 'Order date', 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
-    ('b13e000000000075', 'b13e000000000061', 5, 'order', 'amount', 'Amount', 'Amount', 1, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('b13e000000000075', 'b13e000000000061', 5, 'order', 'order_amount', 'Amount', 'Amount', 1, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
     ('b13e000000000076', 'b13e000000000061', 6, 'order', 'created_by', 'Created by', 'Created by', 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
     ('b13e000000000077', 'b13e000000000061', 7, 'order', 'created_at', 'Created at', 'Created at', 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
     ('b13e000000000078', 'b13e000000000062', 1, 'orders_of_region', 'order_no', 'Order', 'Order', 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
     ('b13e000000000079', 'b13e000000000062', 2, 'orders_of_region', 'region', 'Region', 'Region', 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
-    ('b13e00000000007a', 'b13e000000000062', 3, 'orders_of_region', 'amount', 'Amount', 'Amount', 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
+    ('b13e00000000007a', 'b13e000000000062', 3, 'orders_of_region', 'order_amount', 'Amount', 'Amount', 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
 INSERT INTO report_header_footer (af_row_id, rpt_id, rpt_title, rpt_logo, rpt_page_no, rpt_Date, rpt_foot_text, owner_id, created_by, created_at, modified_by, modified_at) VALUES
     ('b13e000000000081', 'b13e000000000061', 'Orders by region', 0, 1, 1, 'Internal', 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
     ('b13e000000000082', 'b13e000000000062', 'Orders of a region', 0, 1, 0, '', 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
@@ -118,7 +118,7 @@ INSERT INTO report_grouping_grand_total (af_row_id, rpt_id, grand_total_field, o
 
 -- SQL report: the orders of the region given as $region$
 INSERT INTO sy_report_sql (af_row_id, report_base_id, report_base_sql, report_base_param, owner_id, created_by, created_at, modified_by, modified_at) VALUES
-    ('b13e000000000091', 'orders_of_region', 'select order_no, region, amount from ap_order where region = ''$region$''', '', 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
+    ('b13e000000000091', 'orders_of_region', 'select order_no, region, order_amount from ap_order where region = ''$region$''', '', 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
 
 -- Report access of the roles
 INSERT INTO sy_report_acc (af_row_id, report_id, role_id, is_accessible, owner_id, created_by, created_at, modified_by, modified_at) VALUES

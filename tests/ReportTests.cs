@@ -42,8 +42,8 @@ public class ReportTests
         Assert.StartsWith("Orders by region", report);
         Assert.Contains("Region\tOrder\tCustomer\tOrder date\tAmount\tCreated by\tCreated at", report);
         Assert.Contains("Group: =Fields!region.Value", report);
-        Assert.Contains("Group total: =FormatNumber(Sum(Fields!amount.Value),2)", report);
-        Assert.Contains("Total: =Sum(Fields!amount.Value)", report);
+        Assert.Contains("Group total: =FormatNumber(Sum(Fields!order_amount.Value),2)", report);
+        Assert.Contains("Total: =Sum(Fields!order_amount.Value)", report);
         Assert.Contains(FirstOrderRow(), report);
         Assert.Contains("South\tSO-1002\tAlder Foods\t03/06/2024\t800.00\tclerk\t", report);
         Assert.DoesNotContain("a5c0c05700000001", report);
