@@ -1,6 +1,6 @@
 #!/bin/sh
 # Starts the site on 127.0.0.1: builds App.dll if needed, starts the SQL Server stand-in
-# (scripts/start-db.sh), Debian's mono-fastcgi-server4 and nginx, then prints the URL.
+# (scripts/start-db.sh), the mail server, Debian's mono-fastcgi-server4 and nginx, then prints the URL.
 # Logs, pid files and the generated nginx config go to .data/. Stop with scripts/stop-site.sh.
 set -e
 ROOT=$(cd "$(dirname "$0")/.." && pwd)
@@ -24,6 +24,12 @@ for f in $(ls "$ROOT"/db/*.sql | LC_ALL=C sort); do cat "$f"; printf '\nGO\n'; d
 if [ -x "$ROOT/scripts/start-db.sh" ]; then
     "$ROOT/scripts/start-db.sh"
 fi
+
+# Mail server (Debian's python3-aiosmtpd) on the port of the mail-settings rows (db/seed_mail.sql);
+# what the site sends is stored in the Maildir .data/mail.
+setsid /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox "$DATA/mail" \
+    >"$DATA/smtp.log" 2>&1 </dev/null &
+echo $! >"$DATA/smtp.pid"
 
 # FastCGI server; MONO_IOMAP=all maps the code's '\' path separators.
 cd "$ROOT/web"

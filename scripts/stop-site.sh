@@ -1,9 +1,9 @@
 #!/bin/sh
-# Stops nginx and the FastCGI server started by scripts/start-site.sh, then the SQL Server
+# Stops nginx, the FastCGI server and the mail server started by scripts/start-site.sh, then the SQL Server
 # stand-in (scripts/stop-db.sh, if present) unless called with --keep-db.
 ROOT=$(cd "$(dirname "$0")/.." && pwd)
 DATA="$ROOT/.data"
-for f in "$DATA/nginx/nginx.pid" "$DATA/fastcgi.pid"; do
+for f in "$DATA/nginx/nginx.pid" "$DATA/fastcgi.pid" "$DATA/smtp.pid"; do
     if [ -f "$f" ]; then
         pid=$(cat "$f")
         kill "$pid" 2>/dev/null
