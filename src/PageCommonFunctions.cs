@@ -1315,8 +1315,7 @@ public class PageCommonFunctions
     /// </summary>
     public void provideEmailValidation(ref HtmlTableCell htc, Control ctrl,string strctrlid,DataRow drtemp,string afrowid,DataTable dtaPageKeys,string strpageid)
     {
-        char[] chars = { 'p', '_' };
-        string pgsid = strpageid.TrimStart(chars);
+        string pgsid = strpageid.StartsWith("p_") ? strpageid.Substring(2) : strpageid;
         if (ctrl != null && htc != null)
         {
             if (ctrl is TextBox)
