@@ -425,9 +425,8 @@ public class CommonFunctions
                     int len = emailInfo.GetLength(0);
                     for (int i = 0; i < len; i++)
                     {
-                        // Entries that had no parseable address are skipped. A null entry here
-                        // throws, so the rest of the list is dropped and the error is only logged.
-                        if (emailInfo[i, 1].ToString().Trim() != "")
+                        // Entries that had no parseable address are skipped.
+                        if (emailInfo[i, 1] != null && emailInfo[i, 1].ToString().Trim() != "")
                         {
                             // An unknown type string adds nothing.
                             switch (type.ToLower())
