@@ -85,3 +85,6 @@ function contrlevnt_handleEvent(pageId, target, expression, eventType, row, sour
     field.value = transdoc_round(value);
     if (field.onchange) field.onchange();
 }
+
+// After a line is added or removed on the server the tax and grand total follow the lines drawn.
+window.addEventListener('load', transdoc_refreshTotalFields);
