@@ -107,17 +107,19 @@ public class CompanyTests
         fields[prefix + "company_version"] = "3.0.1.53";
         fields["ctl00$ContentPlaceHolder3$btnSave"] = "Save";
 
-        fields[prefix + "dbpassword"] = "Wrong#Pass1";
+        const string stored = "select dbpassword from ngcompanyserver where af_row_id=@value";
+        object before = SiteClient.Query(stored, "cc00000000000011").Rows[0][0];
+        fields[prefix + "dbpassword"] = "Wrong#" + DateTime.Now.Ticks;
         admin.Get(edit);
         admin.PostBack(fields, null);
         Assert.Contains("Error in connecting the server, database information mismatch", admin.Html);
-        Assert.NotEqual(security.encrypt("Wrong#Pass1"), SiteClient.Query("select dbpassword from ngcompanyserver where af_row_id=@value", "cc00000000000011").Rows[0][0]);
+        Assert.Equal(before, SiteClient.Query(stored, "cc00000000000011").Rows[0][0]);
 
         fields[prefix + "dbpassword"] = server("").Password;
         admin.Get(edit);
         admin.PostBack(fields, null);
         Assert.Equal("/DisplayGrid.aspx", admin.Url.AbsolutePath);
-        Assert.Equal(server("").Password, security.decrypt(SiteClient.Query("select dbpassword from ngcompanyserver where af_row_id=@value", "cc00000000000011").Rows[0][0].ToString()));
+        Assert.Equal(server("").Password, security.decrypt(SiteClient.Query(stored, "cc00000000000011").Rows[0][0].ToString()));
     }
 
     [Fact]
