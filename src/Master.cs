@@ -448,7 +448,8 @@ public class Master
         arInsertCmds = insInput.InsertOperation(dsePageInfo, dseInputInfo);
 
         blnRes = HDD.ExecuteTransaction(arInsertCmds, "INSERT",dsePageInfo,dseInputInfo );
-        PageSetInsertProcess(dsePageInfo, dseInputInfo);
+        if (blnRes)
+            PageSetInsertProcess(dsePageInfo, dseInputInfo);
         if (!blnRes)
             strErrMessage = HDD.ErrorMessage;
         return blnRes;
@@ -1016,13 +1017,13 @@ public class Master
 
         if (rebuildMode)
         {
-            hd.ExecuteCmdObj(new SqlCommand("delete from sy_pg_ctr where page_id ='" + pageId + "'"));
-            hd.ExecuteCmdObj(new SqlCommand("delete from sy_pg_key where page_id ='" + pageId + "'"));
+            hd.ExecuteCmdObj(new SqlCommand("delete from sy_pg_ctr where page_id in (select af_row_id from sy_pg where page_id ='" + pageId + "')"));
+            hd.ExecuteCmdObj(new SqlCommand("delete from sy_pg_key where page_id in (select af_row_id from sy_pg where page_id ='" + pageId + "')"));
             hd.ExecuteCmdObj(new SqlCommand("delete from sy_pg where page_id ='" + pageId + "'"));
         }
         if (hd.GetDataTable("select * from sy_pg where page_id = '" + pageId + "'").Rows.Count > 0 
-            || hd.GetDataTable("select * from sy_pg_key where page_id = '" + pageId + "'").Rows.Count > 0
-            || hd.GetDataTable("select * from sy_pg_ctr where page_id = '" + pageId + "'").Rows.Count > 0)
+            || hd.GetDataTable("select * from sy_pg_key where page_id in (select af_row_id from sy_pg where page_id = '" + pageId + "')").Rows.Count > 0
+            || hd.GetDataTable("select * from sy_pg_ctr where page_id in (select af_row_id from sy_pg where page_id = '" + pageId + "')").Rows.Count > 0)
         {
             LogWriter.WriteLog("Page already exists: " + pageId);
             return false;
