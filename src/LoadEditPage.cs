@@ -285,7 +285,7 @@ public class LoadEditPage
         if (DDI.FindControl(frmObj.Controls, "tblDynamicMain") != null)
         {
             tblMain = (HtmlTable)DDI.FindControl(frmObj.Controls, "tblDynamicMain");
-            if (dtaData.Rows.Count > 1)
+            if (dtaData.Rows.Count > 1 && !frmObj.Page.IsPostBack)
             {
                 DDI.LoadPageMember(dtaPage, frmObj, tblMain, droPageCtrl, dtaPageKeys, intPageSeq, 1, dtaData.Rows.Count, null, null);
             }
