@@ -190,10 +190,14 @@ public class PageInfoLoad
     {
         try
         {
-            dtPageKey = getMasterDetailKey(Table_Name);
-            if (dtPageKey.Rows.Count > 0) {
-                updateAF_ROW_KEY(ref dtPageKey, AF_ROW_ID);
+            DataTable dtaKeys = getMasterDetailKey(Table_Name);
+            if (dtaKeys.Rows.Count > 0) {
+                updateAF_ROW_KEY(ref dtaKeys, AF_ROW_ID);
             }
+            if (dtPageKey == null)
+                dtPageKey = dtaKeys;
+            else
+                dtPageKey.Merge(dtaKeys);
         }
         catch (Exception ex)
         {
@@ -233,7 +237,10 @@ public class PageInfoLoad
                 dtTable = HDD.GetDataTable(sql, PageId);
                 dsPageSetProps.Tables.Add(dtTable.Copy());
                 dtTable.TableName = "Page Controls";
-                dsPageSetProps.Tables.Add(dtTable.Copy());
+                if (dsPageSetProps.Tables.Contains("Page Controls"))
+                    dsPageSetProps.Tables["Page Controls"].Merge(dtTable);
+                else
+                    dsPageSetProps.Tables.Add(dtTable.Copy());
                 getPageKeyValues(ref tPageKeys, PageId, dr["page_table_name"].ToString());
             }
             tPageKeys.TableName = "PageKeys";

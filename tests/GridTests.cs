@@ -164,4 +164,16 @@ public class GridTests
         clerk.PostBack(Fields("DPK", "cc0000000000a002"), null);
         Assert.Equal(new[] { "Acme Rockets" }, Rows(clerk.Html));
     }
+
+    // db/seed_multipage.sql: a page set of two pages (risks, milestones), both details of a project,
+    // is a child grid of the project's edit page
+    [Fact]
+    public void PageSetOfTwoPages_ChildGridListsTheRecordsRowsOfEachPage()
+    {
+        SiteClient site = new SiteClient();
+        site.SignIn("afadmin", "Admin#Pass1");
+        string html = site.Get("DynamicScreen.aspx?pgs_id=ps_project&mn=141&PK=de7a00000000a002");
+        Assert.Contains("ps_project_risk&amp;PK=7e1100000000a002%7cde7a00000000b004", html);
+        Assert.DoesNotContain("Storm season", html);
+    }
 }
