@@ -223,6 +223,7 @@ public class InsertInput
                             }
                         }
                         break;
+                    case "CU":
                     case "DC":
                         if (strDbColVal == "")
                         {

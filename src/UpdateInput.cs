@@ -247,6 +247,7 @@ public class UpdateInput
                         }
                         #endregion
                         break;
+                    case "CU":
                     case "DC":
                         #region Control Type Decimal
                         if (strCntrlAttribValue == "")

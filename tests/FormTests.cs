@@ -148,4 +148,22 @@ public class FormTests
         Assert.Contains("Data entered already exists in contact_name,customer_id", html);
         Assert.Single(contact(name).Rows);
     }
+
+    [Fact]
+    public void BlankBudget_IsSavedEmptyOnAddAndEdit()
+    {
+        SiteClient site = signIn();
+        string name = "Dora " + Guid.NewGuid().ToString("N").Substring(0, 8);
+        Dictionary<string, string> form = fields(name);
+        form[Prefix + "budget"] = "";
+        add(site, form);
+        DataRow row = contact(name).Rows[0];
+        Assert.Equal(DBNull.Value, row["budget"]);
+
+        site.Get(FormUrl + "&PK=" + row["af_row_id"]);
+        form[Prefix + "city"] = "Shelbyville";
+        site.PostBack(form, null);
+        Assert.Equal("Shelbyville", contact(name).Rows[0]["city"]);
+        Assert.Equal(DBNull.Value, contact(name).Rows[0]["budget"]);
+    }
 }
