@@ -363,7 +363,7 @@ public class LoadEditPage
                 if (strCtrlValue != "")
                 {
                     strUsrValue = strCtrlValue;
-                    if (!strCtrlId.EndsWith("_created_at"))
+                    if (Convert.ToBoolean(control_visible == "" ? "false" : control_visible))
                     {
                         strCtrlValue = DDI.getUsersDT(strCtrlValue, sUTC_Offset);
                     }

@@ -166,4 +166,23 @@ public class FormTests
         Assert.Equal("Shelbyville", contact(name).Rows[0]["city"]);
         Assert.Equal(DBNull.Value, contact(name).Rows[0]["budget"]);
     }
+
+    // A multi-record page (db/seed_detail.sql) keeps created_at in a hidden field per line
+    [Fact]
+    public void EditOnAMultiRecordPage_KeepsCreatedAt()
+    {
+        SiteClient site = signIn();
+        string name = "Kept " + Guid.NewGuid().ToString("N").Substring(0, 8);
+        Dictionary<string, string> form = new Dictionary<string, string>();
+        form["ctl00$ContentPlaceHolder3$txt_p_milestone_project_id_1"] = "City Library";
+        form["ctl00$ContentPlaceHolder3$p_milestone_milestone_name_1"] = name;
+        form["ctl00$ContentPlaceHolder3$btnSave"] = "Save";
+        site.Get("DynamicScreen.aspx?pgs_id=ps_milestone&mn=141&MK=de7a00000000a002");
+        site.PostBack(form, null);
+        DataRow row = SiteClient.Query("select af_row_id, created_at from ap_milestone where milestone_name = @value", name).Rows[0];
+
+        site.Get("DynamicScreen.aspx?pgs_id=ps_milestone&mn=141&MK=de7a00000000a002&PK=" + row["af_row_id"]);
+        site.PostBack(form, null);
+        Assert.Equal(row["created_at"], SiteClient.Query("select created_at from ap_milestone where milestone_name = @value", name).Rows[0][0]);
+    }
 }
