@@ -193,9 +193,9 @@ public class RDLCStyle
         for (int i = 0; i < alist.Count; i++)
         {
             string str = (string)alist[i];
-            // A line splits on ':' into key and value, for example "Color: Red". With three tokens
-            // the third one is dropped, and lines with more colons or none are ignored.
-            string[] tokens = str.Split(':');
+            // A line splits at its first ':' into key and value, for example "Color: Red"; lines
+            // without a colon are ignored.
+            string[] tokens = str.Split(new char[] { ':' }, 2);
 
 
             if (tokens.Length == 3)
