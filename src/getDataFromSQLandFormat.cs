@@ -370,22 +370,22 @@ public class getDataFromSQLandFormat
 
                 //for size of full attributes those which are related to other tables
                 // insert multiple rows and dc columns
-                if ((drReportAttrib["attrib_id"].ToString().ToLower() == "created_by") ||
-                    (drReportAttrib["attrib_id"].ToString().ToLower() == "modified_by") || 
-                    (drReportAttrib["attrib_id"].ToString().ToLower() == "owner_id"))
+                if ((dc.ColumnName.ToLower() == "created_by") ||
+                    (dc.ColumnName.ToLower() == "modified_by") || 
+                    (dc.ColumnName.ToLower() == "owner_id"))
                 {
 
                     // find max length
                     
                     foreach (DataRow dr in dtReturnData.Rows)
                     {
-                        if (dr[drReportAttrib["attrib_id"].ToString().ToLower()] != DBNull.Value && dsTables.Tables["sy_usr_temp"].Select("af_row_id='" + dr[drReportAttrib["attrib_id"].ToString().ToLower()].ToString().Replace("'", "''") + "'").Length > 0)
+                        if (dr[dc.ColumnName] != DBNull.Value && dsTables.Tables["sy_usr_temp"].Select("af_row_id='" + dr[dc.ColumnName].ToString().Replace("'", "''") + "'").Length > 0)
                         {
-                            dr[drReportAttrib["attrib_id"].ToString().ToLower()] = dsTables.Tables["sy_usr_temp"].Select("af_row_id='" + dr[drReportAttrib["attrib_id"].ToString().ToLower()].ToString().Replace("'", "''") + "'")[0]["display_name"].ToString();
+                            dr[dc.ColumnName] = dsTables.Tables["sy_usr_temp"].Select("af_row_id='" + dr[dc.ColumnName].ToString().Replace("'", "''") + "'")[0]["display_name"].ToString();
 
-                            if (row_field_Length < dr[drReportAttrib["attrib_id"].ToString().ToLower()].ToString().Length)
+                            if (row_field_Length < dr[dc.ColumnName].ToString().Length)
                             {
-                                row_field_Length = dr[drReportAttrib["attrib_id"].ToString().ToLower()].ToString().Length;
+                                row_field_Length = dr[dc.ColumnName].ToString().Length;
                             }
 
                         }
