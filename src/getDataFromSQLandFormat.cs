@@ -678,13 +678,13 @@ public class getDataFromSQLandFormat
                     foreach (DataRow drRows in drObjectsInEntities)
                     {
 
-                        drChildObject = dsTables.Tables["sy_obj_temp"].Select("object_id='" + drObjectsInEntities[0]["object_id"].ToString().Replace("'", "''") + "'");
+                        drChildObject = dsTables.Tables["sy_obj_temp"].Select("object_id='" + drRows["object_id"].ToString().Replace("'", "''") + "'");
 
 
                         if (drChildObject.Length > 0)
                         {
                             //parse for masterdetail only if the object id is master and parent object id is selected object_id
-                            strObjectId = drObjectsInEntities[0]["object_id"].ToString();
+                            strObjectId = drRows["object_id"].ToString();
 
                             string sSelectedObject = dsTables.Tables["sy_obj_temp"].Select("object_id='" + dsReportInfo.Tables["p_sy_report_obj"].Rows[0]["object_id"].ToString().Replace("'","''") + "'")[0]["af_row_id"].ToString();
                             string strAttribId="";
@@ -693,7 +693,8 @@ public class getDataFromSQLandFormat
                             if (getMasterDetailInfo(ref dsTables, ref strObjectId, ref strAttribId, ref strAttribDisplay, sSelectedObject))
                             {
                                 string strObjectValue = "select * from " + quoteName(drChildObject[0]["object_table"].ToString());
-                                dsTables.Tables.Add(sobj.GetDataTable(strObjectValue, drChildObject[0]["object_table"].ToString()).Copy());
+                                if (!dsTables.Tables.Contains(drChildObject[0]["object_table"].ToString()))
+                                    dsTables.Tables.Add(sobj.GetDataTable(strObjectValue, drChildObject[0]["object_table"].ToString()).Copy());
 
                                 substituteData(ref dtData, dsTables.Tables[drChildObject[0]["object_table"].ToString()], "af_row_id", strAttribId, strAttribDisplay);
 
