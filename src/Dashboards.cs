@@ -3312,10 +3312,9 @@ public class Dashboards
                             retVal = retVal.Replace(Convert.ToString(cnt) + " ", "$" + Convert.ToString(cnt)).Replace(" " + Convert.ToString(cnt), "$" + Convert.ToString(cnt));
 
                         }
-                        int iCount = 0;
-                        foreach (DataRow drCond in dt.Rows)
+                        for (int iCount = dt.Rows.Count; iCount >= 1; iCount--)
                         {
-                            iCount = iCount + 1;
+                            DataRow drCond = dt.Rows[iCount - 1];
                             sCond = getCondition(drCond["cndid"].ToString(), drCond["fldid"].ToString(), drCond["val"].ToString(), sTableName, dsData);
                             retVal = retVal.Replace("$" + Convert.ToString(iCount), sCond);
                         }
