@@ -3285,7 +3285,7 @@ public class Dashboards
     
     private string getWhereCondForObj(string sTableName,DataRow drReport, DataTable dtPgCtr, HDDatabase HDD)
     {
-        string retVal = String.Empty;
+        string retVal = "1=1";
         string sCond;
         //source filter variables
         DataSet dsData = new DataSet();

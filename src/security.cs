@@ -513,7 +513,7 @@ public class security
         {
             MenuItem mi_child = new MenuItem();
 
-            if (dr["parent_menu_id"].ToString() == "")
+            if (dr["parent_menu_id"].ToString() == "" || dr["parent_menu_id"].ToString() == "0")
             {
                 mi_child.Text = CommonFunctions.SafeEncode(dr["menu_name"].ToString());
                 mi_child.Value = dr["menu_id"].ToString();

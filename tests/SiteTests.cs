@@ -50,6 +50,20 @@ public class SiteTests
     }
 
     [Fact]
+    public void SignIn_RootMenuStoredWithParentZero_IsShownWithItsItems()
+    {
+        SiteClient.Query("delete from sy_mnu where menu_id in (9001, 9002) and '' = @value", "");
+        SiteClient.Query("insert into sy_mnu (af_row_id, menu_id, parent_menu_id, menu_seq, menu_name, pageset_id, pageset_url, pageset_url_type, menu_click, is_active) values "
+            + "('5b1f0c2e7a9d4e91', 9001, 0, 9, 'Zero root', null, null, '1', '1', 1), ('5b1f0c2e7a9d4e92', 9002, 9001, 1, @value, 'ps_customer', null, '1', '1', 1)", "Zero item");
+        SiteClient.Query("delete from sy_rol_acc where menu_id in (9001, 9002) and '' = @value", "");
+        SiteClient.Query("insert into sy_rol_acc (af_row_id, role_id, menu_id, is_accessible) values ('5b1f0c2e7a9d4e93', @value, 9001, 1), ('5b1f0c2e7a9d4e94', @value, 9002, 1)", "e7029dafbe379f85");
+
+        string html = new SiteClient().SignIn("afadmin", "Admin#Pass1");
+        Assert.Contains("Zero root", html);
+        Assert.Contains("Zero item", html);
+    }
+
+    [Fact]
     public void MenuClick_IsRecordedInLastAccessedMenus()
     {
         SiteClient.Query("delete from sy_las_acc_mnu where user_id=@value", "clerk");
