@@ -290,7 +290,7 @@ public class BindControl
 
             if (strBindParameter != "") strBindParameter = strBindParameter + " and ";
             if (strBindField == "") strBindField = strBindValue;
-            strSQL = "select " + strBindField + "  from [" + strBindTable.Replace("'", "''") + "] where " + strBindParameter.Replace("'", "''") + " [" + strBindValue + "] = ";
+            strSQL = "select " + strBindField + "  from [" + strBindTable.Replace("'", "''") + "] where " + strBindParameter + " [" + strBindValue + "] = ";
         }
         return strSQL;
     }
