@@ -25,7 +25,7 @@ public class security
     private DataTable dt_menu;
     private DataTable dtPageset;
     public HDFunctions hdfu;
-    private static string sRedirectUrl = System.Configuration.ConfigurationManager.AppSettings["LoginPage"];
+    private string sRedirectUrl = System.Configuration.ConfigurationManager.AppSettings["LoginPage"];
 
     public security()
     {
