@@ -378,6 +378,7 @@ public class Workflow
             DataRow[] drTriggers = dsWorkflow.Tables["sy_workflow_triggers"].Select("ruleset_id='" + Ruleset_Id + "'", "sequence asc");
             if (drTriggers.Length > 0)
             {
+                int last = Array.FindLastIndex(drTriggers, drw => PageInfo.Tables["PageCtrl"].Select("control_id = '" + drw["field"].ToString() + "'").Length > 0);
                 for (int i = 0; i < drTriggers.Length; i++)
                 {
                     if (PageInfo.Tables["PageCtrl"].Select("control_id = '" + drTriggers[i]["field"].ToString() + "'").Length > 0)
@@ -403,7 +404,7 @@ public class Workflow
                             default:
                                 break;
                         }
-                        if (i == drTriggers.Length - 1)
+                        if (i == last)
                         {
                             strConditionTemp = strConditionTemp + drTriggers[i]["field"].ToString() + " "
                             + drTriggers[i]["operator"].ToString().Replace("'", "").Replace("%C%", fieldIndicator + drTriggers[i]["value"].ToString().Replace("'", "''") + fieldIndicator);

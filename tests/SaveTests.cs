@@ -97,6 +97,10 @@ public class SaveTests
     [Fact]
     public void Workflow_SavedRecordOverTheTriggerGoesToTheRuleUserAndTheManager()
     {
+        // a second trigger, on a field the contact page does not show, is skipped with the "and" before it
+        query("update sy_workflow_triggers set and_or = 'and' where af_row_id = @value", "5a7e000000000302");
+        query("delete from sy_workflow_triggers where af_row_id = @value", "5a7e000000000303");
+        query("insert into sy_workflow_triggers (af_row_id, ruleset_id, sequence, field, operator, value) values (@value, '5a7e000000000301', 2, 'rating', '> %C%', '5')", "5a7e000000000303");
         SiteClient site = signIn("planner");
         string key = add(site, unique("Flow"), "Elsewhere", "2500");
 
