@@ -807,7 +807,6 @@ public class HDDatabase
                         {
                             LogWriter.WriteLog("Re-attempting deadlock query");
                             System.Threading.Thread.Sleep(1000);
-                            cmdObj.Connection.Open();
                             result = cmdObj.ExecuteNonQuery();
                             LogWriter.WriteLog("Result : " + result.ToString());
                             cmdObj.Connection.Close();
