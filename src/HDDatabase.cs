@@ -988,7 +988,8 @@ public class HDDatabase
         }
         
         SqlCommand  cmd = new SqlCommand(strSQL, con);  
-        cmd.ExecuteNonQuery();
+        if (strSQL != "")
+            cmd.ExecuteNonQuery();
         con.Close();
         con.Dispose();
         con = null;
