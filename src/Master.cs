@@ -216,7 +216,7 @@ public class Master
 
     private void getAuditLogData(ref DataSet PageInfo, string KeyValue)
     {
-        string Command = "Select * from " + PageInfo.Tables["Page"].Rows[0]["page_table_name"].ToString() + " where af_row_id ='" + (KeyValue == null ? "" : KeyValue.Replace("'", "''")) + "'";
+        string Command = "Select * from " + PageInfo.Tables["Page"].Rows[0]["page_table_name"].ToString() + " where af_row_id ='" + (KeyValue == null ? "" : KeyValue.Split(GlobalValues.PageSetKeyChar)[0].Replace("'", "''")) + "'";
         GlobalValues.dsAudit.Tables.Clear();
         GlobalValues.dsAudit.Tables.Add(HDD.GetDataTable(Command, PageInfo.Tables["Page"].Rows[0]["page_id"].ToString()).Copy());
     }

@@ -181,4 +181,26 @@ public class SaveTests
         Assert.Equal(name, rows("sy_audit_log_key", log)["contact_name"]["key_value"]);
         Assert.Equal("Lasttown", rows("sy_audit_log_value", log)["city"]["new_value"]);
     }
+
+    [Fact]
+    public void Audit_DeleteOfATwoPageRecordLogsItsFirstPagesValues()
+    {
+        string risk = Guid.NewGuid().ToString("N").Substring(0, 16), milestone = Guid.NewGuid().ToString("N").Substring(0, 16);
+        query("delete from sy_audit_settings where af_row_id = @value", "5a7e000000000402");
+        query("insert into sy_audit_settings (af_row_id, object_id, [INSERT], [UPDATE], [DELETE], log_all_values) values (@value, 'risk', 0, 0, 1, 1)", "5a7e000000000402");
+        query("insert into ap_risk (af_row_id, project_id, risk_name, impact, owner_id) values (@value, 'de7a00000000a002', 'Flooded basement', 2, 'e51e0327224a2eb9')", risk);
+        query("insert into ap_milestone (af_row_id, project_id, milestone_name, hours, owner_id) values (@value, 'de7a00000000a002', 'Pumps', 5, 'e51e0327224a2eb9')", milestone);
+        SiteClient site = new SiteClient();
+        site.SignIn("afadmin", "Admin#Pass1");
+        site.Get("DisplayGrid.aspx?pgs_id=ps_project_risk&mn=143");
+        site.PostBack(new Dictionary<string, string> { { "DPK", risk + "|" + milestone } }, null);
+        Assert.Empty(query("select * from ap_risk where af_row_id = @value", risk).Rows);
+        Assert.Empty(query("select * from ap_milestone where af_row_id = @value", milestone).Rows);
+
+        DataTable actions = audit(risk);
+        Assert.Equal("DELETE", actions.Rows[actions.Rows.Count - 1]["action"]);
+        string log = actions.Rows[actions.Rows.Count - 1]["af_row_id"].ToString();
+        Assert.Equal("Flooded basement", rows("sy_audit_log_key", log)["risk_name"]["key_value"]);
+        Assert.Equal("2", rows("sy_audit_log_value", log)["impact"]["new_value"]);
+    }
 }
