@@ -840,7 +840,7 @@ public class AdditionalPageInfo
                             if (arstr.Length > 0)
                             {
                                 int i = arstr.Length;
-                                htqry.Add("$" + arstr[i - 1].Trim() + "$", ht[key].ToString());
+                                htqry["$" + arstr[i - 1].Trim() + "$"] = ht[key].ToString();
                             }
                         }
                         else
