@@ -89,11 +89,11 @@ public class PageFunctionsCustom
 
         try
         {
-            string company_id = "";
             if (dtDbServer.Rows.Count > 0)
             {
                 foreach (DataRow dr in dtDbServer.Rows)
                 {
+                    string company_id = "";
                     string af_row_id = dr["company_id"].ToString();
                     DataSet dsGetCompanyId = HDD.GetDataset("select company_id from ngcompany where af_row_id='" + af_row_id.Replace("'", "''") + "'");
                     if (dsGetCompanyId != null && dsGetCompanyId.Tables.Count > 0 && dsGetCompanyId.Tables[0].Rows.Count > 0)
