@@ -265,7 +265,7 @@ using System.CodeDom;
             {
                 strKey = "af_row_id"; 
                 if (strWhereCon != "")
-                    strWhereCon += " and ";
+                    strWhereCon += " or ";
                 strWhereCon = strWhereCon + " [" + strTableName + "].[" + strKey + "] " +
                     "= '" + SqlValue(strPageValues[i]) + "' ";
             }
