@@ -1466,7 +1466,7 @@ public class DynamicDisplayI
 
             //Append section header row if htmlcell contains caption and it is first element of the 
             //arraylist.
-            if (htaCell.Controls.Count == 1 && checkandAppendSectionHeader(ref htaPageTable, intControlPerRow, intCurrentRow.ToString(), htaCell, ref strSectionHeaderId))
+            if (htaCell.Controls.Count == 1 && checkandAppendSectionHeader(ref htaPageTable, intControlPerRow, sPageId + "_" + intCurrentRow, htaCell, ref strSectionHeaderId))
             {
                 if (bAddClone && arlCtr == 0)
                 {
@@ -1492,7 +1492,7 @@ public class DynamicDisplayI
                 }
 
 
-                htapageRow.ID = strSectionHeaderId + "_" + intCurrentRow + "__Child" + arlCtr;
+                htapageRow.ID = strSectionHeaderId + "_" + sPageId + "_" + intCurrentRow + "__Child" + arlCtr;
                 htapageRow.Cells.Add(htapageCell);
 
                 for (int c = arlCtr; c < arlCtr + intControlPerRow; c++)
@@ -2119,7 +2119,7 @@ public class DynamicDisplayI
             if (!HttpContext.Current.Request.Url.AbsoluteUri.ToLower().Contains("transdoc.aspx") && HttpContext.Current.Request.QueryString["PK"] != null)
             {
                 Label l = new Label();
-                l.ID = "PFP" + HttpContext.Current.Request.QueryString["PK"];
+                l.ID = "PFP" + sPageId + HttpContext.Current.Request.QueryString["PK"];
                 l.Text = "<img src=\"Images/mb_button_print.GIF\" onclick=\"javascript:Popup=(window.open('Print.aspx?pgs_id=" + encodePopupQueryValue(userRight) + "&PK=" + encodePopupQueryValue(HttpContext.Current.Request.QueryString["PK"].ToString()) + "&mn=" + encodePopupQueryValue(HttpContext.Current.Request.QueryString["mn"].ToString()) + "','Popup','toolbar=no,location=no,status=yes,menubar=no,scrollbars=yes,resizable=yes,width=800,height=630,left=100,top=30')||window).focus(); return false;\" ></img>";
                 l.ToolTip = "Printer friendly page";
                 l.CssClass = "SearchPopup";
@@ -2142,7 +2142,7 @@ public class DynamicDisplayI
         }
         else
         {
-            helpbuttonheader.ID = "imgHelp";
+            helpbuttonheader.ID = htaMain.Rows.Count < 1 ? "imgHelp" : "imgHelp_" + sPageId;
         }
         helpbuttonheader.ImageUrl = "images/ic_help.png";
         helpbuttonheader.Visible = false;

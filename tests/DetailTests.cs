@@ -101,6 +101,27 @@ public class DetailTests
         Assert.Equal(70, Convert.ToInt32(stored.Rows[0]["hours"]));
     }
 
+    // db/seed_multipage.sql: the two pages of a page set (a risk, then milestone lines) drawn on one
+    // form, each saving and loading its own row
+    [Fact]
+    public void PageSetOfTwoPages_AddsAndEditsARowOfEachPage()
+    {
+        SiteClient site = signIn("planner");
+        string name = "Pair " + Guid.NewGuid().ToString("N").Substring(0, 6);
+        site.Get("DynamicScreen.aspx?pgs_id=ps_project_risk&mn=143");
+        site.PostBack(lines("City Library", new[] { name }, Field + "txt_p_risk_project_id", "City Library", Field + "p_risk_risk_name", name, Field + "btnSave", "Save"), null);
+        string key = SiteClient.Query("select af_row_id from ap_risk where risk_name = @value", name).Rows[0][0] + "|"
+            + SiteClient.Query("select af_row_id from ap_milestone where milestone_name = @value", name).Rows[0][0];
+
+        site.Get("DynamicScreen.aspx?pgs_id=ps_project_risk&mn=143&PK=" + key);
+        Assert.Equal(name, value(site.Html, Field + "p_risk_risk_name"));
+        Assert.Equal("11", value(site.Html, Field + "p_milestone_hours_1"));
+        site.PostBack(lines("City Library", new[] { name }, Field + "txt_p_risk_project_id", "City Library", Field + "p_risk_risk_name", name,
+            Field + "p_risk_impact", "4", Field + "p_milestone_hours_1", "70", Field + "btnSave", "Save"), null);
+        Assert.Equal(4, Convert.ToInt32(SiteClient.Query("select impact from ap_risk where risk_name = @value", name).Rows[0][0]));
+        Assert.Equal(70, Convert.ToInt32(SiteClient.Query("select hours from ap_milestone where milestone_name = @value", name).Rows[0][0]));
+    }
+
     [Fact]
     public void EditPage_ListsOnlyTheProjectsMilestonesAndNotes_AddNewCarriesTheMasterKey()
     {
