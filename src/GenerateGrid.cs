@@ -1911,7 +1911,8 @@ public class GenerateGrid
                     fieldName = "modified_date";
                 }
 
-                strret = strret + ", [" + strPageId + "].[" + fieldName + "]";
+                if (i == 0)
+                    strret = strret + ", [" + strPageId + "].[" + fieldName + "]";
             }
 
         }

@@ -172,9 +172,10 @@ public class GridPaging
                 string CombinedOrderBy="";
                 String Order = " desc";
                 string SortField=getSortField(dtPageControls, ref Order);
+                string PageSortField = SortField.StartsWith("[") ? SortField : "[" + dtaPage.Rows[0]["page_id"].ToString() + "].[" + SortField + "]";
                 
                 
-                string sPageSelect = PageSetSelectSql(dtaPage, dtaPageKeys, dtaPageSrch, ref dtPageControls, ref hsDataType, "", ref sFieldAliases, frmObj, sObjectSearchSql, ref IsCombinedOrderBy,SortField,ref CombinedOrderBy);
+                string sPageSelect = PageSetSelectSql(dtaPage, dtaPageKeys, dtaPageSrch, ref dtPageControls, ref hsDataType, "", ref sFieldAliases, frmObj, sObjectSearchSql, ref IsCombinedOrderBy,PageSortField,ref CombinedOrderBy);
 
                 if (sPageSelect != "")
                 {
@@ -188,12 +189,12 @@ public class GridPaging
                     if (Order.Trim() == "asc")
                     {
                         sPageSelect = sPageSelect.TrimEnd(new char[] { }) + " order by "
-                        + SortField + "  desc ,[keys] desc ";
+                        + PageSortField + "  desc ,[keys] desc ";
                     }
                     else
                     {
                         sPageSelect = sPageSelect.TrimEnd(new char[] { }) + " order by "
-                        + SortField + "  asc ,[keys] desc ";
+                        + PageSortField + "  asc ,[keys] desc ";
                     }
 
                     
