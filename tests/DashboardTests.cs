@@ -91,6 +91,36 @@ public class DashboardTests
     }
 
     [Fact]
+    public void ObjectReportWidget_TenFiltersOrAFilterOffThePage_StillGiveRows()
+    {
+        SiteClient site = new SiteClient();
+        site.SignIn("afadmin", "Admin#Pass1");
+        try
+        {
+            // "North" stays filter 1, "South" becomes filter 10, eight that match nothing come between
+            SiteClient.Query("update sy_report_source_filter set sequence = 10 where af_row_id = @value", "70409f89126c5deb");
+            for (int i = 2; i <= 9; i++)
+            {
+                SiteClient.Query("insert into sy_report_source_filter (af_row_id, rpt_id, sequence, field, condition, field_value) values ('f17e00000000000" + i + "', '677c37bde44e625a', " + i + ", 'd568085bb89384c6', 'EQ', @value)", "Nowhere");
+            }
+            SiteClient.Query("update sy_report set source_filter_grouping = @value where af_row_id = '677c37bde44e625a'", "1 or 2 or 3 or 4 or 5 or 6 or 7 or 8 or 9 or 10");
+            string html = site.Get("WidgetsView.aspx?pk=" + Filtered + "&Action=data");
+            Assert.Equal(new[] { "Region|Amount", "North|120", "North|80", "South|200", "South|40", "North|25" }, Rows(html, "wgt_GridView", "</table>"));
+
+            // a filter on a field that is not among the page's controls leaves the rows unfiltered
+            SiteClient.Query("update sy_report_source_filter set field = 'f17e000000000000' where af_row_id = @value", "70409f89126c5deb");
+            html = site.Get("WidgetsView.aspx?pk=" + Filtered + "&Action=data");
+            Assert.Equal(9, Rows(html, "wgt_GridView", "</table>").Length);
+        }
+        finally
+        {
+            SiteClient.Query("delete from sy_report_source_filter where af_row_id like @value", "f17e%");
+            SiteClient.Query("update sy_report_source_filter set sequence = 2, field = 'd568085bb89384c6' where af_row_id = @value", "70409f89126c5deb");
+            SiteClient.Query("update sy_report set source_filter_grouping = @value where af_row_id = '677c37bde44e625a'", "1 or 2");
+        }
+    }
+
+    [Fact]
     public void QueryWidget_ParametersOfBothForms_AreShownAndApplied()
     {
         SiteClient site = new SiteClient();
