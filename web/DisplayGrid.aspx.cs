@@ -35,7 +35,7 @@ public class DisplayGrid : Page
 
         if (!string.IsNullOrEmpty(Request["DPK"]))
         {
-            deleteRecord(Request.Form["DeletePageset"] ?? strPageSetId, Request["DPK"]);
+            deleteRecord(Request.Form["DeletePageset"] ?? strPageSetId, Request["DPK"], lblDeleteMessage);
         }
 
         GenerateGrid objGrid = new GenerateGrid();
@@ -68,7 +68,11 @@ public class DisplayGrid : Page
         }
     }
 
-    private void deleteRecord(string strPageSetId, string strKeys)
+    /// <summary>
+    /// Delete of a list's row, here and in the form's child grids: with the delete right on the page set, Master
+    /// deletes the rows of strKeys (Session DPK meanwhile) and its message goes into lblMessage.
+    /// </summary>
+    public static void deleteRecord(string strPageSetId, string strKeys, Label lblMessage)
     {
         bool blnRead = false, blnCreate = false, blnEdit = false, blnDelete = false;
         new security().getPagesetRights(strPageSetId, ref blnRead, ref blnCreate, ref blnEdit, ref blnDelete);
@@ -76,10 +80,10 @@ public class DisplayGrid : Page
         {
             return;
         }
-        Session["DPK"] = strKeys;
+        HttpContext.Current.Session["DPK"] = strKeys;
         global::Master objMaster = new global::Master();
         objMaster.ProcessOperation(new PageInfoLoad().GetPageSetPageCtrlInfo(strPageSetId), strKeys, "DELETE");
-        lblDeleteMessage.Text = objMaster.DeleteMessage;
-        Session.Remove("DPK");
+        lblMessage.Text = objMaster.DeleteMessage;
+        HttpContext.Current.Session.Remove("DPK");
     }
 }

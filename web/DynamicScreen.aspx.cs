@@ -59,27 +59,12 @@ public class DynamicScreen : System.Web.UI.Page
             // A child grid's Delete button posts the row's key (DPK) and its page set.
             if (!string.IsNullOrEmpty(Request.Form["DPK"]))
             {
-                deleteChildRecord(Request.Form["DeletePageset"], Request.Form["DPK"]);
+                DisplayGrid.deleteRecord(Request.Form["DeletePageset"], Request.Form["DPK"], lblErrorMessage);
             }
             storeRecordValues(dsePageInfo.Tables["Page"].Rows[0], Request.QueryString["PK"].Split('|', '~')[0]);
             new AdditionalPageInfo().GenerateRelatedRecordsSections(dsePageInfo, strPgsId, ref tdRelatedRecords);
             DDI.getPagesetandLoad(DDI.getAllChildObjects(strPgsId), Form);
         }
-    }
-
-    private void deleteChildRecord(string strPageSetId, string strKeys)
-    {
-        bool blnRead = false, blnCreate = false, blnEdit = false, blnDelete = false;
-        new security().getPagesetRights(strPageSetId, ref blnRead, ref blnCreate, ref blnEdit, ref blnDelete);
-        if (!blnDelete)
-        {
-            return;
-        }
-        Session["DPK"] = strKeys;
-        global::Master objMaster = new global::Master();
-        objMaster.ProcessOperation(new PageInfoLoad().GetPageSetPageCtrlInfo(strPageSetId), strKeys, "DELETE");
-        lblErrorMessage.Text = objMaster.DeleteMessage;
-        Session.Remove("DPK");
     }
 
     /// <summary>
