@@ -17,41 +17,18 @@ public class DynamicScreen : System.Web.UI.Page
     protected HtmlTableCell tdRelatedRecords;
     protected Label lblErrorMessage;
     protected Button btnSave;
-    private DataSet dsePageInfo;
-    private DynamicDisplayI DDI;
+    protected DataSet dsePageInfo;
+    protected DynamicDisplayI DDI;
 
-    protected void Page_Load(object sender, EventArgs e)
+    protected virtual void Page_Load(object sender, EventArgs e)
     {
-        //signed out: the master page sends the user to the sign-in page
-        if (Session["userid"] == null)
+        if (!loadPageInfo())
         {
             return;
         }
         string strPgsId = Request.QueryString["pgs_id"];
-        DDI = new DynamicDisplayI();
-        if (Session["sysvar"] == null)
-        {
-            // Loads the system variables ({!name} default values) into the session.
-            new BuildParameters().ReplaceVariablesinQueries("");
-        }
-        dsePageInfo = new PageInfoLoad().GetPageSetPageCtrlInfo(strPgsId);
         DDI.Load(strPgsId, Form, ref dsePageInfo, null, null);
-
-        // The stored values fill the form on every request, so that the fields a browser does not
-        // post (disabled key and auto-number fields) keep them; posted values then replace the rest.
-        if (Request.QueryString["PK"] != null)
-        {
-            global::Master objMaster = new global::Master();
-            if (!objMaster.EditOperation(dsePageInfo, Form, Request.QueryString["PK"]))
-            {
-                lblErrorMessage.Text = HttpUtility.HtmlEncode(objMaster.ErrorMessage);
-            }
-        }
-        if (Request.QueryString["VMODE"] == "1")
-        {
-            DDI.disableControls(tdcPage);
-            btnSave.Visible = false;
-        }
+        loadRecord(tdcPage);
 
         // A stored record (not a copy) shows its related records and the grids of its detail objects.
         if (Request.QueryString["PK"] != null && Request.QueryString["CPY"] == null)
@@ -64,6 +41,50 @@ public class DynamicScreen : System.Web.UI.Page
             storeRecordValues(dsePageInfo.Tables["Page"].Rows[0], Request.QueryString["PK"].Split('|', '~')[0]);
             new AdditionalPageInfo().GenerateRelatedRecordsSections(dsePageInfo, strPgsId, ref tdRelatedRecords);
             DDI.getPagesetandLoad(DDI.getAllChildObjects(strPgsId), Form);
+        }
+    }
+
+    /// <summary>
+    /// Signed in: the page set's definition in dsePageInfo, the system variables in the session.
+    /// </summary>
+    protected bool loadPageInfo()
+    {
+        //signed out: the master page sends the user to the sign-in page
+        if (Session["userid"] == null)
+        {
+            return false;
+        }
+        DDI = new DynamicDisplayI();
+        if (Session["sysvar"] == null)
+        {
+            // Loads the system variables ({!name} default values) into the session.
+            new BuildParameters().ReplaceVariablesinQueries("");
+        }
+        dsePageInfo = new PageInfoLoad().GetPageSetPageCtrlInfo(Request.QueryString["pgs_id"]);
+        return true;
+    }
+
+    /// <summary>
+    /// The stored values fill the form on every request, so that the fields a browser does not post (disabled
+    /// key and auto-number fields) keep them; posted values then replace the rest. View mode disables the cells.
+    /// </summary>
+    protected void loadRecord(params HtmlTableCell[] htcCells)
+    {
+        if (Request.QueryString["PK"] != null)
+        {
+            global::Master objMaster = new global::Master();
+            if (!objMaster.EditOperation(dsePageInfo, Form, Request.QueryString["PK"]))
+            {
+                lblErrorMessage.Text = HttpUtility.HtmlEncode(objMaster.ErrorMessage);
+            }
+        }
+        if (Request.QueryString["VMODE"] == "1")
+        {
+            foreach (HtmlTableCell htc in htcCells)
+            {
+                DDI.disableControls(htc);
+            }
+            btnSave.Visible = false;
         }
     }
 
@@ -97,58 +118,85 @@ public class DynamicScreen : System.Web.UI.Page
         }
     }
 
-    protected void btnSave_Click(object sender, EventArgs e)
+    protected virtual void btnSave_Click(object sender, EventArgs e)
     {
-        if (!IsValid)
+        DataSet dsInput = readInput(dsePageInfo);
+        if (dsInput == null)
         {
             return;
         }
-        DataTable dtaPage = dsePageInfo.Tables["Page"];
-        DataTable dtaPageCtrl = dsePageInfo.Tables["PageCtrl"];
-        DataTable dtaPageKeys = dsePageInfo.Tables["PageKeys"];
-        DataTable dtaObjAtt = dsePageInfo.Tables["ObjectAttributes"];
+        global::Master objMaster = new global::Master();
+        endSave(objMaster, objMaster.ProcessOperation(dsePageInfo, dsInput, getOperation()));
+    }
+
+    /// <summary>
+    /// The posted values of the pages of the page infos given: one input table a page, one column a control, one
+    /// row a line; null when the page is not valid or a value is wrong (its message shown).
+    /// </summary>
+    protected DataSet readInput(params DataSet[] dsePages)
+    {
+        if (!IsValid)
+        {
+            return null;
+        }
         DataSet dsInput = new DataSet();
         ControlReader objCR = new ControlReader();
-
-        for (int intPageSeq = 0; intPageSeq < dtaPage.Rows.Count; intPageSeq++)
+        foreach (DataSet dsePage in dsePages)
         {
-            DataRow drwPage = dtaPage.Rows[intPageSeq];
-            string strPageId = drwPage["page_id"].ToString();
-            bool blnMultiRecs = Convert.ToBoolean(drwPage["multiple_recs_page"].ToString());
-            int intRows = 1;
-            if (blnMultiRecs)
+            DataTable dtaPage = dsePage.Tables["Page"];
+            DataTable dtaPageCtrl = dsePage.Tables["PageCtrl"];
+            DataTable dtaPageKeys = dsePage.Tables["PageKeys"];
+            DataTable dtaObjAtt = dsePage.Tables["ObjectAttributes"];
+            for (int intPageSeq = 0; intPageSeq < dtaPage.Rows.Count; intPageSeq++)
             {
-                HtmlInputHidden hihRowCount = (HtmlInputHidden)DDI.FindControl(Form.Controls, "_sys" + strPageId + "_RowCount");
-                intRows = Convert.ToInt32(hihRowCount.Value);
-            }
-            DataRow[] drwCtrls = dtaPageCtrl.Select("page_id='" + drwPage["af_row_id"].ToString() + "'");
-            DataTable dta = new DataTable(strPageId);
-            foreach (DataRow drwCtrl in drwCtrls)
-            {
-                dta.Columns.Add(drwCtrl["control_attrib_id"].ToString());
-            }
-            dsInput.Tables.Add(dta);
-            for (int intRow = 1; intRow <= intRows; intRow++)
-            {
-                DataRow drw = dta.NewRow();
+                DataRow drwPage = dtaPage.Rows[intPageSeq];
+                string strPageId = drwPage["page_id"].ToString();
+                bool blnMultiRecs = Convert.ToBoolean(drwPage["multiple_recs_page"].ToString());
+                int intRows = blnMultiRecs ? getRowCount(strPageId) : 1;
+                DataRow[] drwCtrls = dtaPageCtrl.Select("page_id='" + drwPage["af_row_id"].ToString() + "'");
+                DataTable dta = new DataTable(strPageId);
                 foreach (DataRow drwCtrl in drwCtrls)
                 {
-                    string strAttrib = drwCtrl["control_attrib_id"].ToString();
-                    bool blnRequired = dtaObjAtt.Select("attrib_id='" + strAttrib.Replace("'", "''") + "' and is_primary=true").Length > 0;
-                    drw[strAttrib] = objCR.CaptureCtrlData(drwCtrl, dtaPage, dtaPageKeys, Form, dsInput, dtaPageCtrl, intPageSeq, blnMultiRecs, intRow, blnRequired);
+                    dta.Columns.Add(drwCtrl["control_attrib_id"].ToString());
                 }
-                dta.Rows.Add(drw);
+                dsInput.Tables.Add(dta);
+                for (int intRow = 1; intRow <= intRows; intRow++)
+                {
+                    DataRow drw = dta.NewRow();
+                    foreach (DataRow drwCtrl in drwCtrls)
+                    {
+                        string strAttrib = drwCtrl["control_attrib_id"].ToString();
+                        bool blnRequired = dtaObjAtt.Select("attrib_id='" + strAttrib.Replace("'", "''") + "' and is_primary=true").Length > 0;
+                        drw[strAttrib] = objCR.CaptureCtrlData(drwCtrl, dtaPage, dtaPageKeys, Form, dsInput, dtaPageCtrl, intPageSeq, blnMultiRecs, intRow, blnRequired);
+                    }
+                    dta.Rows.Add(drw);
+                }
             }
         }
         if (objCR.errormessage != "")
         {
             lblErrorMessage.Text = HttpUtility.HtmlEncode(objCR.errormessage);
-            return;
+            return null;
         }
+        return dsInput;
+    }
 
-        string strOpr = (Request.QueryString["PK"] == null || Request.QueryString["CPY"] != null) ? "INSERT" : "UPDATE";
-        global::Master objMaster = new global::Master();
-        if (objMaster.ProcessOperation(dsePageInfo, dsInput, strOpr))
+    // The lines drawn of a multi-record page (DynamicDisplayI keeps their count in a hidden field).
+    protected virtual int getRowCount(string strPageId)
+    {
+        HtmlInputHidden hihRowCount = (HtmlInputHidden)DDI.FindControl(Form.Controls, "_sys" + strPageId + "_RowCount");
+        return Convert.ToInt32(hihRowCount.Value);
+    }
+
+    protected string getOperation()
+    {
+        return (Request.QueryString["PK"] == null || Request.QueryString["CPY"] != null) ? "INSERT" : "UPDATE";
+    }
+
+    // Saved: back to the list; otherwise Master's message.
+    protected void endSave(global::Master objMaster, bool blnSaved)
+    {
+        if (blnSaved)
         {
             Response.Redirect("DisplayGrid.aspx?mn=" + HttpUtility.UrlEncode(Request.QueryString["mn"]) + "&pgs_id=" + HttpUtility.UrlEncode(Request.QueryString["pgs_id"]));
         }

@@ -10,37 +10,24 @@ using System.Web.UI.HtmlControls;
 /// <summary>
 /// Transaction document: the header form of a page set with its line items, their totals, tax and
 /// grand total (TransactionDocument): TransDoc.aspx?pgs_id=&mn=[&PK=<header key>][&VMODE=1]
+/// Loads, reads and saves as the form page DynamicScreen, the lines counted by the session's hfrowcount.
 /// </summary>
-public class TransDoc : System.Web.UI.Page
+public class TransDoc : DynamicScreen
 {
-    protected HtmlTableCell tdcPage;
-    protected HtmlTableCell tdcDefaultFields;
     protected HtmlTableCell tdcPagedetail;
-    protected Label lblErrorMessage;
-    protected Button btnSave;
     protected HiddenField hfdelafrowids;
     protected HtmlInputHidden hfdeladditionalrows;
-    private DataSet dsePageInfo;
     private DataSet dseLineInfo;
     private DataSet dsTax;
-    private DynamicDisplayI DDI;
     private TransactionDocument objTD;
 
-    protected void Page_Load(object sender, EventArgs e)
+    protected override void Page_Load(object sender, EventArgs e)
     {
-        //signed out: the master page sends the user to the sign-in page
-        if (Session["userid"] == null)
+        if (!loadPageInfo())
         {
             return;
         }
         string strPgsId = Request.QueryString["pgs_id"];
-        DDI = new DynamicDisplayI();
-        if (Session["sysvar"] == null)
-        {
-            // Loads the system variables ({!name} default values) into the session.
-            new BuildParameters().ReplaceVariablesinQueries("");
-        }
-        dsePageInfo = new PageInfoLoad().GetPageSetPageCtrlInfo(strPgsId);
         string strMasterPageId = dsePageInfo.Tables["Page"].Rows[0]["af_row_id"].ToString();
         dsTax = getTaxInfo(strMasterPageId);
 
@@ -66,20 +53,7 @@ public class TransDoc : System.Web.UI.Page
             "', taxes:" + toScript(dsTax.Tables["TaxRecords"]) + ", grandtotals:" + toScript(dsTax.Tables["GrandTotal"]) + "};", true);
 
         // The stored header fills the form on every request; posted values then replace it.
-        if (Request.QueryString["PK"] != null)
-        {
-            global::Master objMaster = new global::Master();
-            if (!objMaster.EditOperation(dsePageInfo, Form, Request.QueryString["PK"]))
-            {
-                lblErrorMessage.Text = HttpUtility.HtmlEncode(objMaster.ErrorMessage);
-            }
-        }
-        if (Request.QueryString["VMODE"] == "1")
-        {
-            DDI.disableControls(tdcPage);
-            DDI.disableControls(tdcPagedetail);
-            btnSave.Visible = false;
-        }
+        loadRecord(tdcPage, tdcPagedetail);
     }
 
     // After the add and remove events: the totals of the lines drawn.
@@ -91,23 +65,15 @@ public class TransDoc : System.Web.UI.Page
         }
     }
 
-    protected void btnSave_Click(object sender, EventArgs e)
+    protected override void btnSave_Click(object sender, EventArgs e)
     {
-        if (!IsValid)
+        DataSet dsInput = readInput(dsePageInfo, dseLineInfo);
+        if (dsInput == null)
         {
             return;
         }
-        DataSet dsInput = new DataSet();
-        ControlReader objCR = new ControlReader();
-        readInput(dsePageInfo, dsInput, objCR);
-        readInput(dseLineInfo, dsInput, objCR);
-        if (objCR.errormessage != "")
-        {
-            lblErrorMessage.Text = HttpUtility.HtmlEncode(objCR.errormessage);
-            return;
-        }
+        string strOpr = getOperation();
 
-        string strOpr = (Request.QueryString["PK"] == null || Request.QueryString["CPY"] != null) ? "INSERT" : "UPDATE";
         // The lines carry the header's key; a new document's lines are new rows.
         DataRow drwHeader = dsInput.Tables[0].Rows[0];
         if (drwHeader["af_row_id"].ToString() == "")
@@ -140,53 +106,13 @@ public class TransDoc : System.Web.UI.Page
                 blnSaved = blnSaved && objMaster.ProcessOperation(dseLineInfo, strKey, "DELETE");
             }
         }
-        if (blnSaved)
-        {
-            Response.Redirect("DisplayGrid.aspx?mn=" + HttpUtility.UrlEncode(Request.QueryString["mn"]) + "&pgs_id=" + HttpUtility.UrlEncode(Request.QueryString["pgs_id"]));
-        }
-        else
-        {
-            lblErrorMessage.Text = HttpUtility.HtmlEncode(objMaster.ErrorMessage);
-        }
+        endSave(objMaster, blnSaved);
     }
 
-    // One input table for each page of the page set, one column for each control, one row for each line.
-    private void readInput(DataSet dsePage, DataSet dsInput, ControlReader objCR)
+    // the lines drawn (DynamicDisplayI and RemovePageRow keep their count in the session)
+    protected override int getRowCount(string strPageId)
     {
-        DataTable dtaPage = dsePage.Tables["Page"];
-        DataTable dtaPageCtrl = dsePage.Tables["PageCtrl"];
-        DataTable dtaPageKeys = dsePage.Tables["PageKeys"];
-        DataTable dtaObjAtt = dsePage.Tables["ObjectAttributes"];
-        for (int intPageSeq = 0; intPageSeq < dtaPage.Rows.Count; intPageSeq++)
-        {
-            DataRow drwPage = dtaPage.Rows[intPageSeq];
-            string strPageId = drwPage["page_id"].ToString();
-            bool blnMultiRecs = Convert.ToBoolean(drwPage["multiple_recs_page"].ToString());
-            int intRows = 1;
-            if (blnMultiRecs)
-            {
-                // the lines drawn (DynamicDisplayI and RemovePageRow keep their count in the session)
-                intRows = Convert.ToInt32(Session["hfrowcount"].ToString());
-            }
-            DataRow[] drwCtrls = dtaPageCtrl.Select("page_id='" + drwPage["af_row_id"].ToString() + "'");
-            DataTable dta = new DataTable(strPageId);
-            foreach (DataRow drwCtrl in drwCtrls)
-            {
-                dta.Columns.Add(drwCtrl["control_attrib_id"].ToString());
-            }
-            dsInput.Tables.Add(dta);
-            for (int intRow = 1; intRow <= intRows; intRow++)
-            {
-                DataRow drw = dta.NewRow();
-                foreach (DataRow drwCtrl in drwCtrls)
-                {
-                    string strAttrib = drwCtrl["control_attrib_id"].ToString();
-                    bool blnRequired = dtaObjAtt.Select("attrib_id='" + strAttrib.Replace("'", "''") + "' and is_primary=true").Length > 0;
-                    drw[strAttrib] = objCR.CaptureCtrlData(drwCtrl, dtaPage, dtaPageKeys, Form, dsInput, dtaPageCtrl, intPageSeq, blnMultiRecs, intRow, blnRequired);
-                }
-                dta.Rows.Add(drw);
-            }
-        }
+        return Convert.ToInt32(Session["hfrowcount"].ToString());
     }
 
     private bool isTaxField(string strControlId)
