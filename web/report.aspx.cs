@@ -89,6 +89,8 @@ public class report : Page
         if (showReport())
         {
             new ReportPrintHelper().ExportReport(ref rptViewer, EXPORT_TYPE.TYPE_PDF, Context, true, Convert.ToString(Session["ReportWidth"]));
+            //the abort of Response.End in ExportReport is caught there and, under Mono, not always raised again
+            Response.End();
         }
     }
 
@@ -97,6 +99,8 @@ public class report : Page
         if (showReport())
         {
             new ReportPrintHelper().ExportReport(ref rptViewer, EXPORT_TYPE.TYPE_XLS, Context, true, Convert.ToString(Session["ReportWidth"]));
+            //the abort of Response.End in ExportReport is caught there and, under Mono, not always raised again
+            Response.End();
         }
     }
 
