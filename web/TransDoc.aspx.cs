@@ -1,11 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
-using System.Text;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using System.Web.Script.Serialization;
 using System.Web.UI.HtmlControls;
+using JsonFunctions;
 
 /// <summary>
 /// Transaction document: the header form of a page set with its line items, their totals, tax and
@@ -48,9 +50,10 @@ public class TransDoc : DynamicScreen
         dseLineInfo = objTD.createChildPage(strMasterPageId, ref frmObj, objTD.getChildSortBy(strMasterPageId), dsTax);
         // the rows that follow the lines' total row (RemovePageRow)
         hfdeladditionalrows.Value = (dsTax.Tables["TaxRecords"].Rows.Count + dsTax.Tables["GrandTotal"].Rows.Count).ToString();
-        ClientScript.RegisterClientScriptBlock(GetType(), "transdoc", "var transdoc_document = {master:'" + HttpUtility.JavaScriptStringEncode(dsePageInfo.Tables["Page"].Rows[0]["page_id"].ToString()) +
-            "', lines:'" + HttpUtility.JavaScriptStringEncode(dseLineInfo.Tables["Page"].Rows[0]["page_id"].ToString()) +
-            "', taxes:" + toScript(dsTax.Tables["TaxRecords"]) + ", grandtotals:" + toScript(dsTax.Tables["GrandTotal"]) + "};", true);
+        Dictionary<string, object> dicTax = JsonMethods.ToJson(dsTax);
+        ClientScript.RegisterClientScriptBlock(GetType(), "transdoc", "var transdoc_document = " + new JavaScriptSerializer().Serialize(new Dictionary<string, object> {
+            { "master", dsePageInfo.Tables["Page"].Rows[0]["page_id"].ToString() }, { "lines", dseLineInfo.Tables["Page"].Rows[0]["page_id"].ToString() },
+            { "taxes", dicTax["TaxRecords"] }, { "grandtotals", dicTax["GrandTotal"] } }) + ";", true);
 
         // The stored header fills the form on every request; posted values then replace it.
         loadRecord(tdcPage, tdcPagedetail);
@@ -154,21 +157,5 @@ public class TransDoc : DynamicScreen
             LogWriter.WriteLog("Error : TransDoc.getTable : " + ex.Message);
         }
         return dta;
-    }
-
-    // The rows of a table as a script array of objects, for transdoc_refreshTotalFields.
-    private static string toScript(DataTable dta)
-    {
-        StringBuilder sbd = new StringBuilder("[");
-        foreach (DataRow drw in dta.Rows)
-        {
-            sbd.Append(sbd.Length > 1 ? ",{" : "{");
-            foreach (DataColumn dcl in dta.Columns)
-            {
-                sbd.Append(dcl.Ordinal > 0 ? "," : "").Append(dcl.ColumnName).Append(":'").Append(HttpUtility.JavaScriptStringEncode(drw[dcl].ToString())).Append("'");
-            }
-            sbd.Append("}");
-        }
-        return sbd.Append("]").ToString();
     }
 }

@@ -54,7 +54,7 @@ function transdoc_refreshTotalFields() {
     for (i = 0; i < doc.taxes.length; i++) {
         tax = doc.taxes[i];
         taxField = formElement(doc.master + '_' + tax.master_field);
-        if (tax.percentage_field != '' && taxField) {
+        if (tax.percentage_field && taxField) {
             taxField.value = transdoc_round(transdoc_sum(doc.lines, tax.child_field, tax.taxable_field) *
                 transdoc_value(doc.master + '_' + tax.percentage_field) / 100);
         }
