@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Data;
-using System.Data.SqlClient;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
@@ -50,25 +49,13 @@ public class DashboardDesigner : Page
 
     private void LoadDashboard(string strDashboard)
     {
-        HDDatabase hdd = new HDDatabase();
-        SqlCommand objCmd = new SqlCommand("select a.layout_style, c.af_row_id, c.name from sy_dashboard a inner join sy_dashboard_widgets b on b.dashboard_id = a.af_row_id inner join sy_widgets c on c.af_row_id = b.widget_id where a.af_row_id = @dashboard order by b.seq", hdd.GetConnection());
-        objCmd.Parameters.AddWithValue("@dashboard", strDashboard ?? "");
-        try
+        foreach (DataRow drw in PageData.getTable("dashboard", "select a.layout_style, c.af_row_id, c.name from sy_dashboard a inner join sy_dashboard_widgets b on b.dashboard_id = a.af_row_id inner join sy_widgets c on c.af_row_id = b.widget_id where a.af_row_id = @value order by b.seq", strDashboard).Rows)
         {
-            DataTable dta = new DataTable();
-            new SqlDataAdapter(objCmd).Fill(dta);
-            foreach (DataRow drw in dta.Rows)
+            lstSelectedDashboards.Items.Add(new ListItem(drw["name"].ToString(), drw["af_row_id"].ToString()));
+            if (ddlLayoutStyle.Items.FindByValue(drw["layout_style"].ToString()) != null)
             {
-                lstSelectedDashboards.Items.Add(new ListItem(drw["name"].ToString(), drw["af_row_id"].ToString()));
-                if (ddlLayoutStyle.Items.FindByValue(drw["layout_style"].ToString()) != null)
-                {
-                    ddlLayoutStyle.SelectedValue = drw["layout_style"].ToString();
-                }
+                ddlLayoutStyle.SelectedValue = drw["layout_style"].ToString();
             }
-        }
-        catch (Exception ex)
-        {
-            LogWriter.WriteLog("Error : DashboardDesigner.LoadDashboard : " + ex.Message);
         }
     }
 }

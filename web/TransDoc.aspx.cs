@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -131,31 +130,12 @@ public class TransDoc : DynamicScreen
     private DataSet getTaxInfo(string strMasterPageId)
     {
         DataSet dsTax = new DataSet();
-        dsTax.Tables.Add(getTable("TaxRecords", "select percentage_field, master_field, child_field, taxable_field from sy_trans_doc_tax where master_object = @value", strMasterPageId));
-        dsTax.Tables.Add(getTable("GrandTotal", "select grand_total_attrib_id, associated_child_attrib_id from sy_trans_doc_grand_total where master_object = @value", strMasterPageId));
-        dsTax.Tables.Add(getTable("PageObjects", "select b.attrib_id, b.attrib_size, b.is_key, b.is_primary, b.attrib_description, b.object_tooltip from sy_obj a inner join sy_obj_att b on b.object_id = a.af_row_id where a.object_id = @value", dsePageInfo.Tables["Page"].Rows[0]["object_id"].ToString()));
+        dsTax.Tables.Add(PageData.getTable("TaxRecords", "select percentage_field, master_field, child_field, taxable_field from sy_trans_doc_tax where master_object = @value", strMasterPageId));
+        dsTax.Tables.Add(PageData.getTable("GrandTotal", "select grand_total_attrib_id, associated_child_attrib_id from sy_trans_doc_grand_total where master_object = @value", strMasterPageId));
+        dsTax.Tables.Add(PageData.getTable("PageObjects", "select b.attrib_id, b.attrib_size, b.is_key, b.is_primary, b.attrib_description, b.object_tooltip from sy_obj a inner join sy_obj_att b on b.object_id = a.af_row_id where a.object_id = @value", dsePageInfo.Tables["Page"].Rows[0]["object_id"].ToString()));
         dsTax.Tables.Add(dsePageInfo.Tables["Page"].Copy());
         dsTax.Tables.Add(dsePageInfo.Tables["PageCtrl"].Copy());
         dsTax.Tables.Add(dsePageInfo.Tables["PageKeys"].Copy());
         return dsTax;
-    }
-
-    private DataTable getTable(string strName, string strSql, string strValue)
-    {
-        DataTable dta = new DataTable(strName);
-        try
-        {
-            using (SqlConnection objCon = new HDDatabase().GetConnection())
-            using (SqlCommand objCmd = new SqlCommand(strSql, objCon))
-            {
-                objCmd.Parameters.AddWithValue("@value", strValue);
-                new SqlDataAdapter(objCmd).Fill(dta);
-            }
-        }
-        catch (Exception ex)
-        {
-            LogWriter.WriteLog("Error : TransDoc.getTable : " + ex.Message);
-        }
-        return dta;
     }
 }

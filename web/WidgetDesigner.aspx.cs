@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Data;
-using System.Data.SqlClient;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
@@ -25,28 +24,17 @@ public class WidgetDesigner : Page
         Dashboards objDashboards = new Dashboards();
         if (!IsPostBack)
         {
-            HDDatabase hdd = new HDDatabase();
-            SqlCommand objCmd = new SqlCommand("select source_type, source from sy_widgets where af_row_id = @widget", hdd.GetConnection());
-            objCmd.Parameters.AddWithValue("@widget", Request.QueryString["PK"]);
-            try
+            DataTable dta = PageData.getTable("widget", "select source_type, source from sy_widgets where af_row_id = @value", Request.QueryString["PK"]);
+            if (dta.Rows.Count > 0)
             {
-                DataTable dta = new DataTable();
-                new SqlDataAdapter(objCmd).Fill(dta);
-                if (dta.Rows.Count > 0)
+                string str = "";
+                DataTable dtaData = new DataTable();
+                Hashtable htColumns = new Hashtable();
+                objDashboards.GetWidgetQuery(dta.Rows[0]["source_type"].ToString(), dta.Rows[0]["source"].ToString(), ref str, ref dtaData, Form, ref htColumns);
+                foreach (DictionaryEntry de in htColumns)
                 {
-                    string str = "";
-                    DataTable dtaData = new DataTable();
-                    Hashtable htColumns = new Hashtable();
-                    objDashboards.GetWidgetQuery(dta.Rows[0]["source_type"].ToString(), dta.Rows[0]["source"].ToString(), ref str, ref dtaData, Form, ref htColumns);
-                    foreach (DictionaryEntry de in htColumns)
-                    {
-                        lstColumns.Items.Add(new ListItem(de.Value.ToString(), de.Key.ToString()));
-                    }
+                    lstColumns.Items.Add(new ListItem(de.Value.ToString(), de.Key.ToString()));
                 }
-            }
-            catch (Exception ex)
-            {
-                LogWriter.WriteLog("Error : WidgetDesigner.Page_Load : " + ex.Message);
             }
         }
         objDashboards.GenerateWidgets(Request.QueryString["PK"], ref tdPreview, true, Form, false);

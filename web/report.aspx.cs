@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Data;
-using System.Data.SqlClient;
 using System.IO;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
@@ -34,15 +33,15 @@ public class report : Page
         }
 
         string strReportId = Convert.ToString(Request.QueryString["PK"]);
-        string strGroups = "(select af_row_id from report_grouping where rpt_id=@id)";
-        loadTable("p_sy_report", "select * from sy_report where af_row_id=@id", strReportId);
-        loadTable("p_sy_report_att", "select * from sy_report_att where rpt_id=@id order by attrib_sequence", strReportId);
-        loadTable("p_sy_report_obj", "select * from sy_report_obj where rpt_id=@id", strReportId);
-        loadTable("p_report_header_footer", "select * from report_header_footer where rpt_id=@id", strReportId);
-        loadTable("p_report_grouping", "select * from report_grouping where rpt_id=@id order by af_row_id", strReportId);
+        string strGroups = "(select af_row_id from report_grouping where rpt_id=@value)";
+        loadTable("p_sy_report", "select * from sy_report where af_row_id=@value", strReportId);
+        loadTable("p_sy_report_att", "select * from sy_report_att where rpt_id=@value order by attrib_sequence", strReportId);
+        loadTable("p_sy_report_obj", "select * from sy_report_obj where rpt_id=@value", strReportId);
+        loadTable("p_report_header_footer", "select * from report_header_footer where rpt_id=@value", strReportId);
+        loadTable("p_report_grouping", "select * from report_grouping where rpt_id=@value order by af_row_id", strReportId);
         loadTable("p_report_grouping_header", "select * from report_grouping_header where rpt_group_id in " + strGroups, strReportId);
         loadTable("p_report_grouping_subtotal", "select * from report_grouping_subtotal where rpt_group_id in " + strGroups, strReportId);
-        loadTable("p_report_grouping_grand_total", "select * from report_grouping_grand_total where rpt_id=@id", strReportId);
+        loadTable("p_report_grouping_grand_total", "select * from report_grouping_grand_total where rpt_id=@value", strReportId);
 
         if (dsReport.Tables["p_sy_report"].Rows.Count == 0 || dsReport.Tables["p_sy_report_obj"].Rows.Count == 0)
         {
@@ -50,7 +49,7 @@ public class report : Page
         }
         if (isSqlReport())
         {
-            DataTable dtSql = loadTable("sy_report_sql", "select * from sy_report_sql where report_base_id=@id", dsReport.Tables["p_sy_report_obj"].Rows[0]["object_id"].ToString());
+            DataTable dtSql = loadTable("sy_report_sql", "select * from sy_report_sql where report_base_id=@value", dsReport.Tables["p_sy_report_obj"].Rows[0]["object_id"].ToString());
             if (dtSql.Rows.Count > 0)
             {
                 strReportSql = dtSql.Rows[0]["report_base_sql"].ToString();
@@ -159,17 +158,7 @@ public class report : Page
 
     private DataTable loadTable(string strTableName, string strSql, string strId)
     {
-        DataTable dtTable = new DataTable(strTableName);
-        SqlCommand objCmd = new SqlCommand(strSql, new HDDatabase().GetConnection());
-        try
-        {
-            objCmd.Parameters.AddWithValue("@id", strId);
-            new SqlDataAdapter(objCmd).Fill(dtTable);
-        }
-        catch (Exception ex)
-        {
-            LogWriter.WriteLog("report : loadTable : Error : " + ex.Message);
-        }
+        DataTable dtTable = PageData.getTable(strTableName, strSql, strId);
         if (strTableName.StartsWith("p_"))
         {
             dsReport.Tables.Add(dtTable);

@@ -1,0 +1,29 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+
+/// <summary>
+/// The pages' own queries: a table filled by SQL that takes one value as @value (HDDatabase runs SQL
+/// without parameters); an error is logged and gives an empty table.
+/// </summary>
+public static class PageData
+{
+    public static DataTable getTable(string strName, string strSql, string strValue)
+    {
+        DataTable dta = new DataTable(strName);
+        try
+        {
+            using (SqlConnection objCon = new HDDatabase().GetConnection())
+            using (SqlCommand objCmd = new SqlCommand(strSql, objCon))
+            {
+                objCmd.Parameters.AddWithValue("@value", strValue);
+                new SqlDataAdapter(objCmd).Fill(dta);
+            }
+        }
+        catch (Exception ex)
+        {
+            LogWriter.WriteLog("Error : PageData.getTable " + strName + " : " + ex.Message);
+        }
+        return dta;
+    }
+}
