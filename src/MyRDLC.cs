@@ -35,6 +35,15 @@ public class MyRDLC
     {
     }
 
+    /// <summary>
+    /// SQL reports are stored with rpt_base_object 'sql' or 'true'.
+    /// </summary>
+    public bool isSqlReport(DataSet dsReportInput)
+    {
+        string strBase = dsReportInput.Tables["p_sy_report"].Rows[0]["rpt_base_object"].ToString().ToLower();
+        return strBase == "sql" || strBase == "true";
+    }
+
     public bool EnableHyperLink
     {
         get { return m_EnableHyperLink; }
@@ -1667,7 +1676,7 @@ public class MyRDLC
         ArrayList totalFields = new ArrayList();
         foreach (DataRow row in dsReportInput.Tables["p_report_grouping_grand_total"].Rows)
         {
-            if (dsReportInput.Tables["p_sy_report"].Rows[0]["rpt_base_object"].ToString().ToLower() == "sql" || dsReportInput.Tables["p_sy_report"].Rows[0]["rpt_base_object"].ToString().ToLower() == "true")
+            if (isSqlReport(dsReportInput))
             {
                 totalFields.Add(row["grand_total_field"].ToString());
             }
@@ -1847,7 +1856,7 @@ public class MyRDLC
         {
             headerFields = new ArrayList();
             subtotalFields = new ArrayList();
-            if (dsReportInput.Tables["p_sy_report"].Rows[0]["rpt_base_object"].ToString().ToUpper().Equals("SQL") || dsReportInput.Tables["p_sy_report"].Rows[0]["rpt_base_object"].ToString().ToUpper().Equals("TRUE"))
+            if (isSqlReport(dsReportInput))
             {
                 groupField = groupRow["grouping_field"].ToString();
                 DataRow[] headerRows = dsReportInput.Tables["p_report_grouping_header"].Select("rpt_group_id='" + groupRow["af_row_id"].ToString() + "'");
@@ -1991,7 +2000,7 @@ public class MyRDLC
                 {
                     foreach (DataRow subtotalRow in subtotalRows)
                     {
-                        subtotalFields.Add(dsReportInput.Tables["p_sy_report"].Rows[0]["rpt_base_object"].ToString().ToUpper().Equals("SQL") || dsReportInput.Tables["p_sy_report"].Rows[0]["rpt_base_object"].ToString().ToUpper().Equals("TRUE") ? subtotalRow["subtotal_field"].ToString() : getColumnName(subtotalRow["subtotal_field"].ToString()));
+                        subtotalFields.Add(isSqlReport(dsReportInput) ? subtotalRow["subtotal_field"].ToString() : getColumnName(subtotalRow["subtotal_field"].ToString()));
                     }
                 }
             }

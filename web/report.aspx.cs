@@ -47,7 +47,7 @@ public class report : Page
         {
             return;
         }
-        if (isSqlReport())
+        if (new MyRDLC().isSqlReport(dsReport))
         {
             DataTable dtSql = loadTable("sy_report_sql", "select * from sy_report_sql where report_base_id=@value", dsReport.Tables["p_sy_report_obj"].Rows[0]["object_id"].ToString());
             if (dtSql.Rows.Count > 0)
@@ -103,12 +103,6 @@ public class report : Page
         }
     }
 
-    private bool isSqlReport()
-    {
-        string strBase = dsReport.Tables["p_sy_report"].Rows[0]["rpt_base_object"].ToString().ToLower();
-        return strBase == "true" || strBase == "sql";
-    }
-
     private bool showReport()
     {
         try
@@ -120,7 +114,7 @@ public class report : Page
             }
 
             string strSql;
-            if (isSqlReport())
+            if (new MyRDLC().isSqlReport(dsReport))
             {
                 BuildParameters objParams = new BuildParameters();
                 Hashtable htParameters = objParams.updateParameters(strReportSql, strReportParam, phParameters, "");
