@@ -198,14 +198,7 @@ public class RDLCStyle
             string[] tokens = str.Split(new char[] { ':' }, 2);
 
 
-            if (tokens.Length == 3)
-            {
-                mkp = new MyKeyValuePair();
-                mkp.key = tokens[0].Trim();
-                mkp.value = (tokens[1]).Trim();
-                m_style.Add(mkp);
-            }
-            else if (tokens.Length == 2)
+            if (tokens.Length == 2)
             {
                 mkp = new MyKeyValuePair();
                 mkp.key = tokens[0].Trim();
