@@ -500,7 +500,7 @@ public class GenerateGrid
             btnAddTop.Visible = false;
         }
     }
-    protected string btnAdd_URL(string Pageset_Id)
+    public string btnAdd_URL(string Pageset_Id)
     {
         string MenuId = HttpContext.Current.Request.QueryString["mn"].ToString();
         string EditPage = "DynamicScreen.aspx";

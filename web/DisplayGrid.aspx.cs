@@ -38,10 +38,7 @@ public class DisplayGrid : Page
             deleteRecord(Request.Form["DeletePageset"] ?? strPageSetId, Request["DPK"], lblDeleteMessage);
         }
 
-        GenerateGrid objGrid = new GenerateGrid();
-        string strMenuId = Request.QueryString["mn"];
-        btnAddNew.Attributes["onclick"] = "window.location.href='" + objGrid.addMasterPrimaryKey(objGrid.getEditPage(null, strMenuId)
-            + "?pgs_id=" + HttpUtility.UrlEncode(strPageSetId) + "&mn=" + HttpUtility.UrlEncode(strMenuId)) + "';";
+        btnAddNew.Attributes["onclick"] = "window.location.href='" + new GenerateGrid().btnAdd_URL(strPageSetId) + "';";
         btnAddNewTop.Attributes["onclick"] = btnAddNew.Attributes["onclick"];
 
         new GridPaging().DisplayPage(strPageSetId, Form);
