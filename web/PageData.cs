@@ -4,16 +4,17 @@ using System.Data.SqlClient;
 
 /// <summary>
 /// The pages' own queries: a table filled by SQL that takes one value as @value (HDDatabase runs SQL
-/// without parameters); an error is logged and gives an empty table.
+/// without parameters), on the session's connection or the one given; an error is logged and gives an
+/// empty table.
 /// </summary>
 public static class PageData
 {
-    public static DataTable getTable(string strName, string strSql, string strValue)
+    public static DataTable getTable(string strName, string strSql, string strValue, string strConString = null)
     {
         DataTable dta = new DataTable(strName);
         try
         {
-            using (SqlConnection objCon = new HDDatabase().GetConnection())
+            using (SqlConnection objCon = (strConString == null ? new HDDatabase() : new HDDatabase(strConString)).GetConnection())
             using (SqlCommand objCmd = new SqlCommand(strSql, objCon))
             {
                 objCmd.Parameters.AddWithValue("@value", strValue);

@@ -1,5 +1,5 @@
 using System;
-using System.Data.SqlClient;
+using System.Data;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
@@ -55,24 +55,10 @@ public class index : Page
         Response.Redirect(string.IsNullOrEmpty(strContinue) ? new Navigator().getUserHomePage() : strContinue);
     }
 
+    // The first column of the first row, "" when there is none.
     private string getValue(string strSql, string strValue, string strConString = null)
     {
-        SqlCommand objCmd = new SqlCommand(strSql, (strConString == null ? new HDDatabase() : new HDDatabase(strConString)).GetConnection());
-        try
-        {
-            objCmd.Parameters.AddWithValue("@value", strValue);
-            objCmd.Connection.Open();
-            object objValue = objCmd.ExecuteScalar();
-            return objValue == null ? "" : objValue.ToString();
-        }
-        catch (Exception ex)
-        {
-            LogWriter.WriteLog("Sign-in: " + ex.Message);
-            return "";
-        }
-        finally
-        {
-            objCmd.Connection.Close();
-        }
+        DataTable dta = PageData.getTable("value", strSql, strValue, strConString);
+        return dta.Rows.Count > 0 ? dta.Rows[0][0].ToString() : "";
     }
 }
