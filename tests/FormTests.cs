@@ -127,6 +127,22 @@ public class FormTests
     }
 
     [Fact]
+    public void PrintPage_ShowsTheRecordReadOnly_WithoutSave()
+    {
+        SiteClient site = signIn();
+        string name = "Carl " + Guid.NewGuid().ToString("N").Substring(0, 8);
+        add(site, fields(name));
+        string key = contact(name).Rows[0]["af_row_id"].ToString();
+
+        string html = site.Get("Print.aspx?pgs_id=ps_contact&PK=" + key + "&mn=104");
+        Assert.Contains("Contact - View", html);
+        Assert.Matches("value=\"" + name + "\"[^>]*name=\"p_contact_contact_name\"[^>]*disabled=\"disabled\"", html);
+        Assert.Contains("value=\"Springfield\"", html);
+        Assert.DoesNotContain("btnSave", html);
+        Assert.DoesNotContain("Printer friendly page", html);
+    }
+
+    [Fact]
     public void EmptyRequiredField_IsRefusedWithTheValidatorMessage()
     {
         SiteClient site = signIn();
