@@ -127,3 +127,31 @@ INSERT INTO sy_report_acc (af_row_id, report_id, role_id, is_accessible, owner_i
     ('b13e0000000000a3', 'b13e000000000062', 'e7029dafbe379f85', 1, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
     ('b13e0000000000a4', 'b13e000000000062', 'c1e5a0b2d3f40e02', 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
 GO
+
+-- Object report (rpt_base_object 'object'): its attributes, grouping, subtotal and grand total name the
+-- order attributes by their sy_obj_att af_row_id; orders grouped by region, amount totalled
+INSERT INTO sy_report (af_row_id, rpt_id, rpt_name, rpt_desc, rpt_base_object, owner_id, created_by, created_at, modified_by, modified_at) VALUES
+    ('2500000000000001', 'order_totals_by_region', 'Order totals by region', 'Order amounts totalled per region', 'object', 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
+INSERT INTO sy_report_obj (af_row_id, rpt_id, object_id, owner_id, created_by, created_at, modified_by, modified_at) VALUES
+    ('2500000000000002', '2500000000000001', 'order', 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
+INSERT INTO sy_report_att (af_row_id, rpt_id, attrib_sequence, object_id, attrib_id, attrib_name, caption, is_bold, owner_id, created_by, created_at, modified_by, modified_at) VALUES
+    ('2500000000000011', '2500000000000001', 1, 'order', 'b13e000000000013', 'Region', 'Region', 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2500000000000012', '2500000000000001', 2, 'order', 'b13e000000000011', 'Order', 'Order', 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2500000000000013', '2500000000000001', 3, 'order', 'b13e000000000012', 'Customer', 'Customer', 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2500000000000014', '2500000000000001', 4, 'order', 'b13e000000000015', 'Amount', 'Amount', 1, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2500000000000015', '2500000000000001', 5, 'order', 'b13e000000000016', 'Created by', 'Created by', 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2500000000000016', '2500000000000001', 6, 'order', 'b13e000000000017', 'Created at', 'Created at', 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
+INSERT INTO report_header_footer (af_row_id, rpt_id, rpt_title, rpt_logo, rpt_page_no, rpt_Date, rpt_foot_text, owner_id, created_by, created_at, modified_by, modified_at) VALUES
+    ('2500000000000021', '2500000000000001', 'Order totals by region', 0, 1, 1, '', 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
+INSERT INTO report_grouping (af_row_id, rpt_id, grouping_field, owner_id, created_by, created_at, modified_by, modified_at) VALUES
+    ('2500000000000022', '2500000000000001', 'b13e000000000013', 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
+INSERT INTO report_grouping_header (af_row_id, rpt_group_id, header_field, owner_id, created_by, created_at, modified_by, modified_at) VALUES
+    ('2500000000000023', '2500000000000022', 'b13e000000000013', 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
+INSERT INTO report_grouping_subtotal (af_row_id, rpt_group_id, subtotal_field, owner_id, created_by, created_at, modified_by, modified_at) VALUES
+    ('2500000000000024', '2500000000000022', 'b13e000000000015', 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
+INSERT INTO report_grouping_grand_total (af_row_id, rpt_id, grand_total_field, owner_id, created_by, created_at, modified_by, modified_at) VALUES
+    ('2500000000000025', '2500000000000001', 'b13e000000000015', 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
+INSERT INTO sy_report_acc (af_row_id, report_id, role_id, is_accessible, owner_id, created_by, created_at, modified_by, modified_at) VALUES
+    ('2500000000000026', '2500000000000001', 'e7029dafbe379f85', 1, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2500000000000027', '2500000000000001', 'c1e5a0b2d3f40e02', 1, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
+GO

@@ -2078,7 +2078,7 @@ public class MyRDLC
         writer.WriteEndElement();
     }
 
-    private string getColumnName(string afRowID)
+    public string getColumnName(string afRowID)
     {
         string sql = "select attrib_id from sy_obj_att where af_row_id='" + afRowID.Replace("'", "''") + "'";
         HDDatabase database = new HDDatabase();

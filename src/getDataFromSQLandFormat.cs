@@ -127,22 +127,14 @@ public class getDataFromSQLandFormat
 
                     foreach (DataColumn dc in dtData.Columns)
                     {
-                        DataRow[] drReportAttributes = null;
-
-                        if (dsPageInfo.Tables["p_sy_report"].Rows[0]["rpt_base_object"].ToString().ToLower() == "object")
-                        { 
-                             drReportAttributes = dsPageInfo.Tables["p_sy_report_att"].Select("attrib_name='" + dc.ColumnName.Replace("'","''") + "'");
-                        }
-                        else{
-                             drReportAttributes = dsPageInfo.Tables["p_sy_report_att"].Select("attrib_id='" + dc.ColumnName.Replace("'", "''") + "'");
-                        }
+                        DataRow[] drReportAttributes = dsPageInfo.Tables["p_sy_report_att"].Select("attrib_id='" + dc.ColumnName.Replace("'", "''") + "'");
                       
                         if (drReportAttributes.Length > 0)
                         {
                             DataRow[] drObjAttributes = null;
                             if (dsPageInfo.Tables["p_sy_report"].Rows[0]["rpt_base_object"].ToString().ToLower() == "object")
                             {
-                                drObjAttributes = dsTables.Tables[drReportAttributes[0]["object_id"].ToString() + "_att"].Select("af_row_id='" + drReportAttributes[0]["attrib_id"].ToString().Replace("'", "''") + "'");
+                                drObjAttributes = dsTables.Tables[drReportAttributes[0]["object_id"].ToString() + "_att"].Select("af_row_id='" + drReportAttributes[0]["temp_attrib_id"].ToString().Replace("'", "''") + "'");
                             }
                             else { 
                                 drObjAttributes = dsTables.Tables[drReportAttributes[0]["object_id"].ToString() + "_att"].Select("attrib_id='" + drReportAttributes[0]["attrib_id"].ToString().Replace("'", "''") + "'");
@@ -912,6 +904,18 @@ public class getDataFromSQLandFormat
         {
             string sqlStat = "";
             string objectName = getObjectName(dsInputInfo.Tables["p_sy_report_obj"].Rows[0]["object_id"].ToString());
+
+            //an object report names its attributes by their sy_obj_att row id: the row id is kept as temp_attrib_id,
+            //where MyRDLC reads it, and attrib_id takes the column name that the query, the formatting and MyRDLC read
+            if (dsInputInfo.Tables["p_sy_report"].Rows[0]["rpt_base_object"].ToString().ToLower() == "object")
+            {
+                dsInputInfo.Tables["p_sy_report_att"].Columns.Add("temp_attrib_id");
+                foreach (DataRow dr in dsInputInfo.Tables["p_sy_report_att"].Rows)
+                {
+                    dr["temp_attrib_id"] = dr["attrib_id"];
+                    dr["attrib_id"] = new MyRDLC().getColumnName(dr["temp_attrib_id"].ToString());
+                }
+            }
         
         string attribNames = getFieldNames(dsInputInfo.Tables["p_sy_report_att"],objectName);
 

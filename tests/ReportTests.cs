@@ -50,6 +50,21 @@ public class ReportTests
     }
 
     [Fact]
+    public void ObjectReportNamingAttributesByRowId_ShowsItsRowsGroupAndTotal()
+    {
+        SiteClient site = new SiteClient();
+        site.SignIn("afadmin", "Admin#Pass1");
+        string report = Viewer(site.Get("report.aspx?pgs_id=ps_report&PK=2500000000000001&mn=130"));
+        Assert.StartsWith("Order totals by region", report);
+        Assert.Contains("Region\tOrder\tCustomer\tAmount\tCreated by\tCreated at", report);
+        Assert.Contains("Group: =Fields!region.Value", report);
+        Assert.Contains("Group total: =FormatNumber(Sum(Fields!order_amount.Value),2)", report);
+        Assert.Contains("Total: =Sum(Fields!order_amount.Value)", report);
+        Assert.Contains("North\tSO-1001\tNordic Timber\t1200.50\tafadmin\t", report);
+        Assert.Contains("South\tSO-1002\tAlder Foods\t800.00\tclerk\t", report);
+    }
+
+    [Fact]
     public void SqlReport_TakesItsParameter()
     {
         SiteClient site = new SiteClient();
