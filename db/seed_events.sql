@@ -2,8 +2,8 @@
 -- page set ps_visit, menu "Visits" under Sales. On load the visitor's name is the signed-in user's
 -- first name (av, a sy_var query); before an insert a script function refuses the third visit of a
 -- user (v) and another gives the reference "VIS-<user>-<n>" (a); after insert and after delete the
--- method VisitPlugin.VisitEvents.OnVisit of CustomFunctions\VisitEvents.dll runs (ad). That DLL is a
--- user's plug-in: none is shipped (tests/EventTests.cs builds one).
+-- method VisitPlugin.VisitEvents.OnVisit of CustomFunctions\VisitEvents.dll runs (ad), the example plug-in
+-- examples/VisitEvents built with the site.
 
 CREATE TABLE ap_visit (
     af_row_id nvarchar(16), visit_name nvarchar(50), visited_by nvarchar(50), reference nvarchar(50),

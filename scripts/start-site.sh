@@ -12,8 +12,11 @@ URL="http://127.0.0.1:$PORT/"
 mkdir -p "$DATA/nginx"
 "$ROOT/scripts/stop-site.sh" --keep-db
 
-# Build when App.dll is missing or older than a source file.
-if [ ! -f "$ROOT/web/bin/App.dll" ] || [ -n "$(find "$ROOT/src" "$ROOT/web" "$ROOT/stubs" "$ROOT/App.csproj" \( -name '*.cs' -o -name '*.csproj' -o -name '*.props' \) -newer "$ROOT/web/bin/App.dll" 2>/dev/null | head -1)" ]; then
+# Build when App.dll or the example plug-in (examples/VisitEvents, built with it) is missing or older
+# than a source file.
+PLUGIN="$ROOT/web/CustomFunctions/VisitEvents.dll"
+if [ ! -f "$ROOT/web/bin/App.dll" ] || [ ! -f "$PLUGIN" ] || [ -n "$(find "$ROOT/examples" \( -name '*.cs' -o -name '*.csproj' \) -newer "$PLUGIN" | head -1)" ] \
+    || [ -n "$(find "$ROOT/src" "$ROOT/web" "$ROOT/stubs" "$ROOT/App.csproj" \( -name '*.cs' -o -name '*.csproj' -o -name '*.props' \) -newer "$ROOT/web/bin/App.dll" 2>/dev/null | head -1)" ]; then
     dotnet build "$ROOT/App.csproj" -nologo -v q
 fi
 

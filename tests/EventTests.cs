@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -17,19 +16,6 @@ public class EventTests
     private const string ListUrl = "DisplayGrid.aspx?pgs_id=ps_visit&mn=160";
     private const string Prefix = "ctl00$ContentPlaceHolder3$p_visit_";
     private const string Planner = "f07a000000001201";
-
-    // A user's plug-in as sy_page_events_advanced names it: writes each call to a log file.
-    private const string PlugIn = @"namespace VisitPlugin
-{
-    public class VisitEvents
-    {
-        public string OnVisit(object dbcon, object companyId, object userAfRowId, string rowId, string mn, string eventName)
-        {
-            System.IO.File.AppendAllText(@""{0}"", eventName + "" "" + rowId + "" "" + userAfRowId + "" "" + mn + ""\n"");
-            return eventName;
-        }
-    }
-}";
 
     private static SiteClient signIn()
     {
@@ -94,30 +80,17 @@ public class EventTests
     [Fact]
     public void PlugIn_RunsAfterInsertAndAfterDelete()
     {
-        string folder = Path.Combine(SiteClient.RepoRoot, "web", "CustomFunctions");
-        string log = Path.Combine(folder, "VisitEvents.log");
-        Directory.CreateDirectory(folder);
-        string source = Path.Combine(folder, "VisitEvents.cs");
-        File.WriteAllText(source, PlugIn.Replace("{0}", log));
-        using (Process mcs = Process.Start(new ProcessStartInfo("mcs", "-target:library -out:" + source + ".new " + source) { UseShellExecute = false }))
-        {
-            mcs.WaitForExit();
-            Assert.Equal(0, mcs.ExitCode);
-        }
-        // a new file, not the one a running site may have loaded
-        File.Delete(Path.Combine(folder, "VisitEvents.dll"));
-        File.Move(source + ".new", Path.Combine(folder, "VisitEvents.dll"));
-        File.Delete(log);
-
+        // the example plug-in (examples/VisitEvents) writes each call to its log
+        string log = Path.Combine(SiteClient.RepoRoot, ".data", "VisitEvents.log");
         SiteClient site = signIn();
         save(site, "Zenith Print");
         string key = visits().Rows[0]["af_row_id"].ToString();
-        Assert.Equal("AFTER_INSERT " + key + " " + Planner + " 160\n", File.ReadAllText(log));
+        Assert.Contains("AFTER_INSERT " + key + " " + Planner + " 160\n", File.ReadAllText(log));
 
         site.Get(ListUrl);
         site.PostBack(new Dictionary<string, string> { { "DPK", key } }, null);
         Assert.Contains("Deleted Successfully", site.Html);
         Assert.Empty(visits().Rows);
-        Assert.EndsWith("AFTER_DELETE " + key + " " + Planner + " 160\n", File.ReadAllText(log));
+        Assert.Contains("AFTER_DELETE " + key + " " + Planner + " 160\n", File.ReadAllText(log));
     }
 }
