@@ -220,7 +220,7 @@ using System.CodeDom;
             {
                 DeleteChildRecords(ref arlCmdObj, dtaPage, strPageKeyValues, HDD);
                 RelationOperation objRelationOp = new RelationOperation();
-                objRelationOp.ApplyRelationOperation(ref  arlCmdObj, HttpContext.Current.Session["DPK"].ToString(), dtaPage, null, "DELETE");
+                objRelationOp.ApplyRelationOperation(ref  arlCmdObj, strPageKeyValues, new DataRow[] { drPage }.CopyToDataTable(), null, "DELETE");
                 objRelationOp = null;
             }
             HDD = null;
