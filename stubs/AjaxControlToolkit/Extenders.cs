@@ -2,7 +2,8 @@
 // LoadEditPage.cs, RemovePageRow.cs and Dashboards.cs set. The real extenders only add client
 // script to their target control, so these keep the settings; the calendar writes its selected
 // date into its target box, the callout shows its validator's message when the server found the
-// value invalid, and the masked-edit validator checks the value on the server.
+// value invalid and, by a small script around the validator's own check, when the browser finds it
+// invalid, and the masked-edit validator checks the value on the server.
 using System;
 using System.Globalization;
 using System.Text.RegularExpressions;
@@ -49,12 +50,32 @@ namespace AjaxControlToolkit
         public string WarningIconImageUrl { get; set; }
         public string HighlightCssClass { get; set; }
 
+        private BaseValidator Validator
+        {
+            get { return NamingContainer.FindControl(TargetControlID ?? "") as BaseValidator; }
+        }
+
+        // The validator's check in the browser is wrapped so that its result shows or hides the message.
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            BaseValidator validator = Validator;
+            if (validator != null && Enabled && validator.EnableClientScript && validator.Visible)
+            {
+                Page.ClientScript.RegisterStartupScript(typeof(ValidatorCalloutExtender), ClientID,
+                    "(function () { var val = document.getElementById('" + validator.ClientID + "'), callout = document.getElementById('" + ClientID + "');\n"
+                    + "var check = typeof val.evaluationfunction == 'string' ? window[val.evaluationfunction] : val.evaluationfunction;\n"
+                    + "if (check) val.evaluationfunction = function (v) { var valid = check.call(this, v); callout.style.display = valid ? 'none' : 'inline'; return valid; };\n"
+                    + "})();\n", true);
+            }
+        }
+
         protected override void Render(HtmlTextWriter writer)
         {
-            BaseValidator validator = NamingContainer.FindControl(TargetControlID ?? "") as BaseValidator;
-            if (validator != null && !validator.IsValid && Enabled)
+            BaseValidator validator = Validator;
+            if (validator != null && Enabled)
             {
-                writer.Write("<span class=\"" + HttpUtility.HtmlAttributeEncode(HighlightCssClass) + "\"><img src=\""
+                writer.Write("<span id=\"" + ClientID + "\" class=\"" + HttpUtility.HtmlAttributeEncode(HighlightCssClass) + "\"" + (validator.IsValid ? " style=\"display:none\"" : "") + "><img src=\""
                     + HttpUtility.HtmlAttributeEncode(WarningIconImageUrl) + "\" alt=\"\" />&nbsp;" + HttpUtility.HtmlEncode(validator.ErrorMessage) + "</span>");
             }
         }
