@@ -416,7 +416,7 @@ public class PageCommonFunctions
                     if (dsInput != null)
                         lbl.Visible = false;
 
-                    txtb = new TextBox();
+                    txtb = new MultiLineTextBox();
                     txtb.TextMode = System.Web.UI.WebControls.TextBoxMode.MultiLine;
                     txtb.Rows = 4;
                     txtb.ID = strCtrlId;
