@@ -313,7 +313,7 @@ public class LoadEditPage
                     }
                     if (dr[iRow][strAttrib_id] != DBNull.Value)
                     {
-                        AssignValue(strActualCtrlId, strCtrlHtml, dr[iRow][strAttrib_id].ToString(),
+                        AssignValue(strActualCtrlId, strCtrlHtml, (HttpContext.Current.Request.QueryString["CPY"] != null && strAttrib_id == "af_row_id") ? "" : dr[iRow][strAttrib_id].ToString(),
                             strDataType, frmObj,
                             droPageCtrl[iMem]["control_visible"].ToString(), sUTC_Offset, strBindID, dtaPageKeys, dr[iRow]["owner_id"].ToString());
                     }
@@ -374,7 +374,7 @@ public class LoadEditPage
             {
                 //we're just adding this block, so that we can show created_at, and created_by dates, even when it is not visible.
                 HiddenField hf = (HiddenField)ctrlObj;
-                hf.Value = (HttpContext.Current.Request.QueryString["CPY"] != null && strCtrlId.Contains("_af_row_id")) ? "" : strCtrlValue;
+                hf.Value = strCtrlValue;
                 return true;
             }
 
