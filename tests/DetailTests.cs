@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -50,6 +51,21 @@ public class DetailTests
     {
         Match input = Regex.Match(html, "<input[^>]*name=\"" + Regex.Escape(name) + "\"[^>]*>");
         return input.Success ? Regex.Match(input.Value, "value=\"([^\"]*)\"").Groups[1].Value : null;
+    }
+
+    // The note form's fields as a browser posts them, then Save; text null keeps the text area's text
+    // (the browser drops the line break right after <textarea>, and keeps all else).
+    private static Dictionary<string, string> note(string html, string title, string text)
+    {
+        Match area = Regex.Match(html, "<textarea[^>]*name=\"" + Regex.Escape(Field + "p_notes_notes") + "\"[^>]*>\r?\n?([^<]*)</textarea>");
+        return new Dictionary<string, string> { { Field + "p_notes_title", title }, { Field + "p_notes_notes_date", value(html, Field + "p_notes_notes_date") },
+            { Field + "p_notes_notes", text ?? WebUtility.HtmlDecode(area.Groups[1].Value) }, { Field + "btnSave", "Save" } };
+    }
+
+    private static string addNote(SiteClient site, string title, string text)
+    {
+        site.PostBack(note(site.Get("DynamicScreen.aspx?pgs_id=ps_notes&mn=141&MK=" + Library), title, text), null);
+        return SiteClient.Query("select af_row_id from sy_notes where title = @value", title).Rows[0][0].ToString();
     }
 
     [Fact]
@@ -211,5 +227,27 @@ public class DetailTests
 
         html = site.Get("DynamicScreen.aspx?pgs_id=ps_notes&PK=de7a00000000c001&mn=141&MK=" + Harbor);
         Assert.Equal("Kick-off", value(html, Field + "p_notes_title"));
+    }
+
+    [Fact]
+    public void Note_OpenedAndSavedUnchanged_KeepsItsText()
+    {
+        SiteClient site = signIn("planner");
+        string text = "Crane booked.\r\nSecond crew from May.";
+        string key = addNote(site, "Text " + Guid.NewGuid().ToString("N").Substring(0, 6), text);
+        site.Get("DynamicScreen.aspx?pgs_id=ps_notes&PK=" + key + "&mn=141&MK=" + Library);
+        site.PostBack(note(site.Html, value(site.Html, Field + "p_notes_title"), null), null);
+        Assert.Equal(text, SiteClient.Query("select notes from sy_notes where af_row_id = @value", key).Rows[0][0]);
+    }
+
+    [Fact]
+    public void CopiedNote_IsListedAmongItsRecordsNotes()
+    {
+        SiteClient site = signIn("planner");
+        string title = "Copy " + Guid.NewGuid().ToString("N").Substring(0, 6);
+        string key = addNote(site, title, "Lift inspected.");
+        site.Get("DynamicScreen.aspx?pgs_id=ps_notes&PK=" + key + "&mn=141&CPY=0&MK=" + Library);
+        site.PostBack(note(site.Html, title + " again", null), null);
+        Assert.Contains(title + " again", site.Get("viewAllNotes.aspx?PK=" + Library + "&mn=141"));
     }
 }
