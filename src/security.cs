@@ -212,6 +212,12 @@ public class security
                             return false;
                         }
 
+                        validUser = doDBUpgrade(drServerInfo["company_version"].ToString(), strMasterDBConn, strComConn, drServerInfo["af_row_id"].ToString());
+                        if (!validUser)
+                        {
+                            return false;
+                        }
+
                         //Change the Session Values
 
                         HttpContext.Current.Session["dbcon"] = strComConn;
@@ -226,9 +232,6 @@ public class security
 
                         HttpContext.Current.Session["Theme"] = strTheme;
                         HttpContext.Current.Session["user_name"] = "";
-
-                        validUser = doDBUpgrade(drServerInfo["company_version"].ToString(), strMasterDBConn, strComConn, drServerInfo["af_row_id"].ToString());
-
                     }
                     else
                     {

@@ -15,7 +15,11 @@ public class CompanyTests
 {
     private static SiteClient signIn(string company, string user, string password)
     {
-        SiteClient site = new SiteClient();
+        return signIn(new SiteClient(), company, user, password);
+    }
+
+    private static SiteClient signIn(SiteClient site, string company, string user, string password)
+    {
         site.Get("");
         Dictionary<string, string> fields = new Dictionary<string, string>();
         fields["txtCompanyId"] = company;
@@ -71,6 +75,23 @@ public class CompanyTests
 
         site.Get("welcome.aspx");
         Assert.Equal("/index.aspx", site.Url.AbsolutePath);
+    }
+
+    [Fact]
+    public void RefusedCompanySignIn_LeavesTheSessionSignedOut()
+    {
+        // oldco below the oldest upgradable version (2.0.1.18) for this sign-in only
+        const string version = "update ngcompanyserver set company_version=@value where af_row_id='cc00000000000012'";
+        string seeded = SiteClient.Query("select company_version from ngcompanyserver where dbname=@value", "oldco_data").Rows[0][0].ToString();
+        SiteClient.Query(version, "2.0.1.5");
+        SiteClient site = signIn("oldco", "afadmin", "Admin#Pass1");
+        SiteClient.Query(version, seeded);
+        Assert.Contains("Organizational data is not upgradable.", site.Html);
+
+        site.Get("welcome.aspx");
+        Assert.Equal("/index.aspx", site.Url.AbsolutePath);
+        signIn(site, "acme", "afadmin", "Admin#Pass1");
+        Assert.Equal("/welcome.aspx", site.Url.AbsolutePath);
     }
 
     [Fact]
