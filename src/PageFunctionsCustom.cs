@@ -173,32 +173,32 @@ public class PageFunctionsCustom
 
         foreach (DataRow dr in dtDbServer.Select())
         {
-            HDDatabase localHDD = new HDDatabase();
-
-            strSQL = "insert into ngcompanyuser (company_id, user_id, password,af_row_id) values "
-                    + "('" + dr["company_id"].ToString().Replace("'", "''") + "','admin','N5w7Za26AuG20ROGIu6vKg==','650a333596bbf348')";
-            insCmdObj = new SqlCommand(strSQL);
-            localHDD.ExecuteCmdObj(insCmdObj);
-
-            strSQL = "insert into ngcompanyuser (company_id, user_id, password,af_row_id) values "
-                    + "('" + dr["company_id"].ToString().Replace("'", "''") + "','update_user','TOKyKKg7RwlZkZFbmYlTCw==','ea5ab41af276215a')";
-            insCmdObj = new SqlCommand(strSQL);
-            localHDD.ExecuteCmdObj(insCmdObj);
-
-            strSQL = "insert into ngcompanyuser (company_id, user_id, password,af_row_id) values "
-                    + "('" + dr["company_id"].ToString().Replace("'", "''") + "','view_user','TOKyKKg7RwlZkZFbmYlTCw==','322d53926d947f73')";
-            insCmdObj = new SqlCommand(strSQL);
-            localHDD.ExecuteCmdObj(insCmdObj);
-
-            strSQL = "insert into ngcompanyuser (company_id, user_id, password,af_row_id) values "
-                    + "('" + dr["company_id"].ToString().Replace("'", "''") + "','afadmin','N5w7Za26AuG20ROGIu6vKg==','e51e0327224a2eb9')";
-            insCmdObj = new SqlCommand(strSQL);
-            localHDD.ExecuteCmdObj(insCmdObj);
-
             conn_str = BuildConnectionString(dr["server"].ToString(), null, dr["dbuser"].ToString(), security.decrypt(dr["dbpassword"].ToString()));            
             cHDD = new HDDatabase(conn_str);
             if (cHDD.isValidConnection())
             {                                
+                HDDatabase localHDD = new HDDatabase();
+
+                strSQL = "insert into ngcompanyuser (company_id, user_id, password,af_row_id) values "
+                        + "('" + dr["company_id"].ToString().Replace("'", "''") + "','admin','N5w7Za26AuG20ROGIu6vKg==','650a333596bbf348')";
+                insCmdObj = new SqlCommand(strSQL);
+                localHDD.ExecuteCmdObj(insCmdObj);
+
+                strSQL = "insert into ngcompanyuser (company_id, user_id, password,af_row_id) values "
+                        + "('" + dr["company_id"].ToString().Replace("'", "''") + "','update_user','TOKyKKg7RwlZkZFbmYlTCw==','ea5ab41af276215a')";
+                insCmdObj = new SqlCommand(strSQL);
+                localHDD.ExecuteCmdObj(insCmdObj);
+
+                strSQL = "insert into ngcompanyuser (company_id, user_id, password,af_row_id) values "
+                        + "('" + dr["company_id"].ToString().Replace("'", "''") + "','view_user','TOKyKKg7RwlZkZFbmYlTCw==','322d53926d947f73')";
+                insCmdObj = new SqlCommand(strSQL);
+                localHDD.ExecuteCmdObj(insCmdObj);
+
+                strSQL = "insert into ngcompanyuser (company_id, user_id, password,af_row_id) values "
+                        + "('" + dr["company_id"].ToString().Replace("'", "''") + "','afadmin','N5w7Za26AuG20ROGIu6vKg==','e51e0327224a2eb9')";
+                insCmdObj = new SqlCommand(strSQL);
+                localHDD.ExecuteCmdObj(insCmdObj);
+
                 strSQL = "select * from master..syslogins where name='" + dr["company_id"].ToString().Replace("'", "''") + "'";
                 if (!(cHDD.isDataRecordExists(strSQL)))
                 {

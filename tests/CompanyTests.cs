@@ -168,10 +168,20 @@ public class CompanyTests
         fields[prefix + "company_id"] = Regex.Match(html, "<option value=\"([0-9a-f]+)\">" + company + "<").Groups[1].Value;
         fields[prefix + "dbname"] = company + "_db";
         fields[prefix + "dbuser"] = server("").UserID;
-        fields[prefix + "dbpassword"] = server("").Password;
         fields["ctl00$ContentPlaceHolder3$btnSave"] = "Save";
+
+        // refused for a wrong password: no company user written
+        const string users = "select user_id from ngcompanyuser where company_id=@value";
+        fields[prefix + "dbpassword"] = "Wrong#" + DateTime.Now.Ticks;
+        admin.PostBack(fields, null);
+        Assert.Contains("Error in connecting the server, database information mismatch", admin.Html);
+        Assert.Empty(SiteClient.Query(users, company).Rows);
+
+        fields[prefix + "dbpassword"] = server("").Password;
+        admin.Get("DynamicScreen.aspx?pgs_id=ps_company_server&mn=116");
         admin.PostBack(fields, null);
         Assert.Equal("/DisplayGrid.aspx", admin.Url.AbsolutePath);
+        Assert.Equal(4, SiteClient.Query(users, company).Rows.Count);
         Assert.Single(SiteClient.Query("select name from master..sysdatabases where name=@value", company + "_db").Rows);
 
         SiteClient user = signIn(company, "admin", "Admin#Pass1");
