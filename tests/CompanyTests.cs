@@ -15,7 +15,11 @@ public class CompanyTests
 {
     private static SiteClient signIn(string company, string user, string password)
     {
-        SiteClient site = new SiteClient();
+        return signIn(new SiteClient(), company, user, password);
+    }
+
+    private static SiteClient signIn(SiteClient site, string company, string user, string password)
+    {
         site.Get("");
         Dictionary<string, string> fields = new Dictionary<string, string>();
         fields["txtCompanyId"] = company;
@@ -71,6 +75,23 @@ public class CompanyTests
 
         site.Get("welcome.aspx");
         Assert.Equal("/index.aspx", site.Url.AbsolutePath);
+    }
+
+    [Fact]
+    public void RefusedCompanySignIn_LeavesTheSessionSignedOut()
+    {
+        // oldco below the oldest upgradable version (2.0.1.18) for this sign-in only
+        const string version = "update ngcompanyserver set company_version=@value where af_row_id='cc00000000000012'";
+        string seeded = SiteClient.Query("select company_version from ngcompanyserver where dbname=@value", "oldco_data").Rows[0][0].ToString();
+        SiteClient.Query(version, "2.0.1.5");
+        SiteClient site = signIn("oldco", "afadmin", "Admin#Pass1");
+        SiteClient.Query(version, seeded);
+        Assert.Contains("Organizational data is not upgradable.", site.Html);
+
+        site.Get("welcome.aspx");
+        Assert.Equal("/index.aspx", site.Url.AbsolutePath);
+        signIn(site, "acme", "afadmin", "Admin#Pass1");
+        Assert.Equal("/welcome.aspx", site.Url.AbsolutePath);
     }
 
     [Fact]
@@ -147,10 +168,20 @@ public class CompanyTests
         fields[prefix + "company_id"] = Regex.Match(html, "<option value=\"([0-9a-f]+)\">" + company + "<").Groups[1].Value;
         fields[prefix + "dbname"] = company + "_db";
         fields[prefix + "dbuser"] = server("").UserID;
-        fields[prefix + "dbpassword"] = server("").Password;
         fields["ctl00$ContentPlaceHolder3$btnSave"] = "Save";
+
+        // refused for a wrong password: no company user written
+        const string users = "select user_id from ngcompanyuser where company_id=@value";
+        fields[prefix + "dbpassword"] = "Wrong#" + DateTime.Now.Ticks;
+        admin.PostBack(fields, null);
+        Assert.Contains("Error in connecting the server, database information mismatch", admin.Html);
+        Assert.Empty(SiteClient.Query(users, company).Rows);
+
+        fields[prefix + "dbpassword"] = server("").Password;
+        admin.Get("DynamicScreen.aspx?pgs_id=ps_company_server&mn=116");
         admin.PostBack(fields, null);
         Assert.Equal("/DisplayGrid.aspx", admin.Url.AbsolutePath);
+        Assert.Equal(4, SiteClient.Query(users, company).Rows.Count);
         Assert.Single(SiteClient.Query("select name from master..sysdatabases where name=@value", company + "_db").Rows);
 
         SiteClient user = signIn(company, "admin", "Admin#Pass1");
