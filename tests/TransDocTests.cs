@@ -32,9 +32,10 @@ public class TransDocTests
         return SiteClient.Query("select l.* from ap_invoice_line l inner join ap_invoice i on i.af_row_id = l.invoice_id where i.customer_name = @value order by l.item", customer);
     }
 
-    // The user's steps (element id, value or null, event to fire) run by the page's scripts; the fields
-    // a browser posts afterwards, keyed by name.
-    private static Dictionary<string, string> browse(SiteClient site, params string[][] steps)
+    // The user's steps (element id, value or null, event to fire) run by the page's scripts, with their
+    // timers, up to the first that posts back (__doPostBack, then __EVENTTARGET is among the fields);
+    // the steps run are taken off the list. The fields a browser posts afterwards, keyed by name.
+    private static Dictionary<string, string> browse(SiteClient site, List<string[]> steps)
     {
         List<Dictionary<string, object>> elements = new List<Dictionary<string, object>>();
         Dictionary<string, string> names = new Dictionary<string, string>();
@@ -75,8 +76,9 @@ public class TransDocTests
         string harness = Path.GetTempFileName();
         File.WriteAllText(harness, @"
 const vm = require('vm'), input = JSON.parse(require('fs').readFileSync(0, 'utf8'));
-const loads = [], els = {};
-const ctx = { addEventListener: (e, f) => loads.push(f), setTimeout: () => 0, __doPostBack: () => 0 };
+const loads = [], els = {}, timers = [];
+let postback = null, done = 0;
+const ctx = { addEventListener: (e, f) => loads.push(f), setTimeout: f => timers.push(f), __doPostBack: target => postback = target };
 ctx.window = ctx;
 ctx.document = { getElementById: id => els[id] || null };
 vm.createContext(ctx);
@@ -92,10 +94,13 @@ for (const [id, value, event] of input.steps) {
     const el = els[id];
     if (value !== null) { if (el.type == 'checkbox') el.checked = value == 'true'; else el.value = value; }
     if (event) el['on' + event]();
+    while (timers.length) { const f = timers.shift(); if (typeof f == 'string') vm.runInContext(f, ctx); else f(); }
+    done++;
+    if (postback) break;
 }
 const out = {};
 for (const id in els) out[id] = els[id].type == 'checkbox' ? (els[id].checked ? 'on' : null) : els[id].type == 'span' ? els[id].innerHTML : els[id].value;
-process.stdout.write(JSON.stringify(out));
+process.stdout.write(JSON.stringify({ values: out, postback: postback, done: done }));
 ");
         ProcessStartInfo psi = new ProcessStartInfo("node", harness);
         psi.UseShellExecute = false;
@@ -117,8 +122,14 @@ process.stdout.write(JSON.stringify(out));
         }
         File.Delete(harness);
 
+        Dictionary<string, object> result = json.Deserialize<Dictionary<string, object>>(output);
+        steps.RemoveRange(0, (int)result["done"]);
         Dictionary<string, string> fields = new Dictionary<string, string>();
-        foreach (KeyValuePair<string, object> value in json.Deserialize<Dictionary<string, object>>(output))
+        if (result["postback"] != null)
+        {
+            fields["__EVENTTARGET"] = result["postback"].ToString();
+        }
+        foreach (KeyValuePair<string, object> value in (Dictionary<string, object>)result["values"])
         {
             if (names.ContainsKey(value.Key) && value.Value != null)
             {
@@ -134,7 +145,8 @@ process.stdout.write(JSON.stringify(out));
         return value.Success ? WebUtility.HtmlDecode(value.Groups[1].Value) : null;
     }
 
-    // Clicks the Save button, or a link: its onclick, then its post back.
+    // Clicks the Save button, or a link: its onclick, then its post back. A step that posts back
+    // (a quantity list) sends the page first; the steps after it run on the page that comes back.
     private static void click(SiteClient site, string control, params string[][] steps)
     {
         List<string[]> all = new List<string[]>(steps);
@@ -142,7 +154,12 @@ process.stdout.write(JSON.stringify(out));
         {
             all.Add(new string[] { Prefix + control, null, "click" });
         }
-        Dictionary<string, string> form = browse(site, all.ToArray());
+        Dictionary<string, string> form = browse(site, all);
+        while (form.ContainsKey("__EVENTTARGET"))
+        {
+            site.PostBack(form, null);
+            form = browse(site, all);
+        }
         if (control == "btnSave")
         {
             form["ctl00$ContentPlaceHolder3$btnSave"] = "Save";
@@ -165,10 +182,10 @@ process.stdout.write(JSON.stringify(out));
         Assert.Equal(3, Regex.Matches(site.Html, "name=\"ctl00\\$ContentPlaceHolder3\\$p_invline_item_\\d\"").Count);
         click(site, "btnSave",
             type(Header + "customer_name", customer, null), type(Header + "invoice_date", "05/02/2024", null),
-            type(Lines + "item_1", "Bolt", null), type(Lines + "quantity_1", "2", null), type(Lines + "unit_price_1", "10", "blur"),
-            type(Lines + "item_2", "Nut", null), type(Lines + "quantity_2", "3", null), type(Lines + "unit_price_2", "10", "blur"),
+            type(Lines + "item_1", "Bolt", null), type(Lines + "quantity_1", "2", "change"), type(Lines + "unit_price_1", "10", "blur"),
+            type(Lines + "item_2", "Nut", null), type(Lines + "quantity_2", "3", "change"), type(Lines + "unit_price_2", "10", "blur"),
             type(Lines + "taxable_2", "false", "click"),
-            type(Lines + "item_3", "Gear", null), type(Lines + "quantity_3", "1", null), type(Lines + "unit_price_3", "70", "blur"),
+            type(Lines + "item_3", "Gear", null), type(Lines + "quantity_3", "1", "change"), type(Lines + "unit_price_3", "70", "blur"),
             type(Header + "tax_rate", "10", "change"));
         Assert.Equal("/DisplayGrid.aspx", site.Url.AbsolutePath);
         return SiteClient.Query("select af_row_id from ap_invoice where customer_name = @value", customer).Rows[0][0].ToString();
@@ -206,30 +223,30 @@ process.stdout.write(JSON.stringify(out));
     }
 
     [Fact]
-    public void Edit_RemovesALineAndAddsAnother()
+    public void Edit_RemovesAMiddleAndTheLastLine_AndAddsAnother()
     {
         SiteClient site = signIn();
         string customer = "Yew " + Guid.NewGuid().ToString("N").Substring(0, 8);
         string key = addInvoice(site, customer);
-        string gear = lines(customer).Rows[1]["af_row_id"].ToString();
 
+        // Bolt, Gear, Nut: Gear goes, then Nut, now the last line; the line added takes no removed key.
         site.Get(DocUrl + "&PK=" + key);
-        Assert.Contains("value=\"Gear\"", site.Html);
         click(site, "btn_p_invline_Remove_2");
         Assert.DoesNotContain("value=\"Gear\"", site.Html);
         Assert.Matches("total_p_invline_amount\"[^>]*>50.00<", site.Html);
+        click(site, "btn_p_invline_Remove_2");
+        Assert.DoesNotContain("value=\"Nut\"", site.Html);
         click(site, "btn_p_invline_Transdoc_Add_1");
         click(site, "btnSave",
-            type(Lines + "item_3", "Spring", null), type(Lines + "quantity_3", "4", null), type(Lines + "unit_price_3", "5", "blur"),
-            type(Lines + "taxable_3", "true", "click"));
+            type(Lines + "item_2", "Spring", null), type(Lines + "quantity_2", "4", "change"), type(Lines + "unit_price_2", "5", "blur"),
+            type(Lines + "taxable_2", "true", "click"));
         Assert.Equal("/DisplayGrid.aspx", site.Url.AbsolutePath);
 
         DataTable saved = lines(customer);
-        Assert.Equal(new object[] { "Bolt", "Nut", "Spring" }, new object[] { saved.Rows[0]["item"], saved.Rows[1]["item"], saved.Rows[2]["item"] });
-        Assert.Equal(20m, Convert.ToDecimal(saved.Rows[2]["amount"]));
-        Assert.Empty(SiteClient.Query("select * from ap_invoice_line where af_row_id = @value", gear).Rows);
+        Assert.Equal(new object[] { "Bolt", "Spring" }, new object[] { saved.Rows[0]["item"], saved.Rows[1]["item"] });
+        Assert.Equal(20m, Convert.ToDecimal(saved.Rows[1]["amount"]));
         DataRow invoice = SiteClient.Query("select * from ap_invoice where af_row_id = @value", key).Rows[0];
         Assert.Equal(4m, Convert.ToDecimal(invoice["tax_amount"]));
-        Assert.Equal(74m, Convert.ToDecimal(invoice["grand_total"]));
+        Assert.Equal(44m, Convert.ToDecimal(invoice["grand_total"]));
     }
 }
