@@ -140,3 +140,20 @@ INSERT INTO sy_obj_acc (af_row_id, role_id, object_id, [read], [create], [edit],
     ('b7ee000000000092', 'e7029dafbe379f85', 'task', 1, 1, 1, 1, 1, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
     ('b7ee000000000093', 'c1e5a0b2d3f40e02', 'department', 1, 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
 GO
+
+-- System columns of the department and task pages, as for the customer pages (seed_grid.sql)
+INSERT INTO sy_pg_ctr (af_row_id, page_id, control_id, control_attrib_id, control_name, control_html, control_attrib_type,
+    control_bind_id, control_visible, control_seq, control_width, is_section, is_seq_control, read_only, is_search, owner_id, created_by, created_at, modified_by, modified_at) VALUES
+    ('260000000000010d', 'b7ee000000000021', 'af_row_id', 'af_row_id', 'Row id', 'TB', 'TX', NULL, 0, 4, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('260000000000010e', 'b7ee000000000021', 'owner_id', 'owner_id', 'Owner', 'TB', 'TX', 1, 1, 5, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('260000000000010f', 'b7ee000000000021', 'created_by', 'created_by', 'Created by', 'TB', 'TX', NULL, 0, 6, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2600000000000110', 'b7ee000000000021', 'created_at', 'created_at', 'Created at', 'TB', 'DT', NULL, 0, 7, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2600000000000111', 'b7ee000000000021', 'modified_by', 'modified_by', 'Modified by', 'TB', 'TX', NULL, 0, 8, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2600000000000112', 'b7ee000000000021', 'modified_at', 'modified_at', 'Modified at', 'TB', 'DT', NULL, 0, 9, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2600000000000113', 'b7ee000000000022', 'af_row_id', 'af_row_id', 'Row id', 'TB', 'TX', NULL, 0, 4, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2600000000000114', 'b7ee000000000022', 'owner_id', 'owner_id', 'Owner', 'TB', 'TX', 1, 1, 5, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2600000000000115', 'b7ee000000000022', 'created_by', 'created_by', 'Created by', 'TB', 'TX', NULL, 0, 6, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2600000000000116', 'b7ee000000000022', 'created_at', 'created_at', 'Created at', 'TB', 'DT', NULL, 0, 7, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2600000000000117', 'b7ee000000000022', 'modified_by', 'modified_by', 'Modified by', 'TB', 'TX', NULL, 0, 8, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2600000000000118', 'b7ee000000000022', 'modified_at', 'modified_at', 'Modified at', 'TB', 'DT', NULL, 0, 9, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
+GO

@@ -129,26 +129,24 @@ public class GridTests
         Assert.Contains("Search results for <b>\"ber\"</b>", site.Html);
     }
 
+    // a customer added on the form gets its key and owner (the page's system-column controls) and
+    // is deleted from the list by that key
     [Fact]
-    public void Delete_RemovesTheRecord()
+    public void Delete_RemovesTheRecordAddedOnTheForm()
     {
-        const string id = "a5c0c05799999999";
-        try
-        {
-            SiteClient.Query("insert into ap_customer (af_row_id, customer_name, city, owner_id, created_at, modified_at) "
-                + "values (@value, 'Short Lived', 'Oslo', 'e51e0327224a2eb9', '2023-01-01 00:00:00', '2023-01-01 00:00:00')", id);
-            SiteClient site = Open("afadmin", "Admin#Pass1");
-            Assert.Contains("Short Lived", Rows(MovePage(site, 4)));
+        string name = "Short Lived " + Guid.NewGuid().ToString("N").Substring(0, 8);
+        SiteClient site = new SiteClient();
+        site.SignIn("afadmin", "Admin#Pass1");
+        site.Get("DynamicScreen.aspx?pgs_id=ps_customer&mn=101");
+        site.PostBack(Fields(Field + "p_customer_customer_name", name, Field + "p_customer_city", "Oslo", Field + "btnSave", "Save"), null);
+        System.Data.DataRow row = SiteClient.Query("select af_row_id, owner_id from ap_customer where customer_name=@value", name).Rows[0];
+        Assert.Equal("e51e0327224a2eb9", row["owner_id"]);
+        Assert.Contains("DeleteClick(&#39;" + row["af_row_id"] + "&#39;", site.Get(List));
 
-            site.PostBack(Fields("DPK", id), null);
-            Assert.Contains("Deleted Successfully", site.Html);
-            Assert.DoesNotContain("Short Lived", Rows(site.Html));
-            Assert.Empty(SiteClient.Query("select af_row_id from ap_customer where af_row_id=@value", id).Rows);
-        }
-        finally
-        {
-            SiteClient.Query("delete from ap_customer where af_row_id=@value", id);
-        }
+        site.PostBack(Fields("DPK", row["af_row_id"].ToString()), null);
+        Assert.Contains("Deleted Successfully", site.Html);
+        Assert.DoesNotContain(name, Rows(site.Html));
+        Assert.Empty(SiteClient.Query("select af_row_id from ap_customer where customer_name=@value", name).Rows);
     }
 
     [Fact]
