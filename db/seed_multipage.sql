@@ -2,7 +2,8 @@
 -- ap_risk) with its milestones (page p_milestone of db/seed_detail.sql); both are details of the
 -- object "project" by their key column project_id. It is the project edit page's child grid of
 -- risks (DynamicScreen.aspx?pgs_id=ps_project&PK=<project>), each page's rows filtered by the
--- project's key, and a list of its own (menu "Risks and milestones").
+-- project's key. It has no menu: a list of its own would join the pages by no key
+-- (GenerateGrid.GetJoins joins them by the master key only) and pair every risk with every milestone.
 
 CREATE TABLE ap_risk (
     af_row_id nvarchar(16), project_id nvarchar(16), risk_name nvarchar(100), impact int,
@@ -49,12 +50,6 @@ INSERT INTO sy_pgs_srh (af_row_id, pageset_id, page_id, search_attrib_id, search
 INSERT INTO ap_risk (af_row_id, project_id, risk_name, impact) VALUES
     ('7e1100000000a001', 'de7a00000000a001', 'Storm season', 3),
     ('7e1100000000a002', 'de7a00000000a002', 'Late shelving', 1);
-
--- Menu "Risks and milestones" under Projects, for the administrator role
-INSERT INTO sy_mnu (af_row_id, menu_id, parent_menu_id, menu_seq, menu_name, pageset_id, pageset_url, pageset_url_type, menu_click, is_active) VALUES
-    ('7e11000000001201', 143, 140, 3, 'Risks and milestones', 'ps_project_risk', NULL, '1', '1', 1);
-INSERT INTO sy_rol_acc (af_row_id, role_id, menu_id, is_accessible) VALUES
-    ('7e11000000001211', 'e7029dafbe379f85', 143, 1);
 
 -- Audit columns of the rows above
 UPDATE sy_obj SET owner_id = 'e51e0327224a2eb9', created_by = 'e51e0327224a2eb9', modified_by = 'e51e0327224a2eb9',

@@ -108,12 +108,12 @@ public class DetailTests
     {
         SiteClient site = signIn("planner");
         string name = "Pair " + Guid.NewGuid().ToString("N").Substring(0, 6);
-        site.Get("DynamicScreen.aspx?pgs_id=ps_project_risk&mn=143");
+        site.Get("DynamicScreen.aspx?pgs_id=ps_project_risk&mn=141&MK=" + Library);
         site.PostBack(lines("City Library", new[] { name }, Field + "txt_p_risk_project_id", "City Library", Field + "p_risk_risk_name", name, Field + "btnSave", "Save"), null);
         string key = SiteClient.Query("select af_row_id from ap_risk where risk_name = @value", name).Rows[0][0] + "|"
             + SiteClient.Query("select af_row_id from ap_milestone where milestone_name = @value", name).Rows[0][0];
 
-        site.Get("DynamicScreen.aspx?pgs_id=ps_project_risk&mn=143&PK=" + key);
+        site.Get("DynamicScreen.aspx?pgs_id=ps_project_risk&mn=141&MK=" + Library + "&PK=" + key);
         Assert.Equal(name, value(site.Html, Field + "p_risk_risk_name"));
         Assert.Equal("11", value(site.Html, Field + "p_milestone_hours_1"));
         site.PostBack(lines("City Library", new[] { name }, Field + "txt_p_risk_project_id", "City Library", Field + "p_risk_risk_name", name,

@@ -174,15 +174,4 @@ public class GridTests
         Assert.Contains("ps_project_risk&amp;PK=7e1100000000a002%7cde7a00000000b004", html);
         Assert.DoesNotContain("Storm season", html);
     }
-
-    // its own list comes sorted by the first page's modified_at, the latest risk first
-    [Fact]
-    public void PageSetOfTwoPages_ListShowsTheLatestRiskFirst()
-    {
-        SiteClient site = new SiteClient();
-        site.SignIn("afadmin", "Admin#Pass1");
-        string[] rows = Rows(site.Get("DisplayGrid.aspx?mn=143&pgs_id=ps_project_risk"));
-        Assert.NotEmpty(rows);
-        Assert.Equal(SiteClient.Query("select risk_name from ap_risk where risk_name <> @value order by modified_at desc, af_row_id", "").Rows[0][0], rows[0]);
-    }
 }

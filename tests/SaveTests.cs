@@ -192,8 +192,8 @@ public class SaveTests
         query("insert into ap_milestone (af_row_id, project_id, milestone_name, hours, owner_id) values (@value, 'de7a00000000a002', 'Pumps', 5, 'e51e0327224a2eb9')", milestone);
         SiteClient site = new SiteClient();
         site.SignIn("afadmin", "Admin#Pass1");
-        site.Get("DisplayGrid.aspx?pgs_id=ps_project_risk&mn=143");
-        site.PostBack(new Dictionary<string, string> { { "DPK", risk + "|" + milestone } }, null);
+        site.Get("DynamicScreen.aspx?pgs_id=ps_project&mn=141&PK=de7a00000000a002");
+        site.PostBack(new Dictionary<string, string> { { "DPK", risk + "|" + milestone }, { "DeletePageset", "ps_project_risk" } }, null);
         Assert.Empty(query("select * from ap_risk where af_row_id = @value", risk).Rows);
         Assert.Empty(query("select * from ap_milestone where af_row_id = @value", milestone).Rows);
 
