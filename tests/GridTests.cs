@@ -149,6 +149,25 @@ public class GridTests
         Assert.Empty(SiteClient.Query("select af_row_id from ap_customer where customer_name=@value", name).Rows);
     }
 
+    // db/seed_rowlevel.sql: the clerk's role is limited to the city Oslo in the quick search, the
+    // customer's child grid of contacts and the contact form's bound list of customers
+    [Fact]
+    public void RowLevelRule_LimitsTheClerksQuickSearchChildGridAndBoundList()
+    {
+        SiteClient clerk = Open("clerk", "Clerk#Pass1");
+        clerk.PostBack(Fields(Field + "hffilterclick", "1", Field + "btnfilter", "Filter"), null);
+        Assert.Contains("<option value=\"Oslo\">Oslo</option>", clerk.Html);
+        Assert.DoesNotContain("<option value=\"Bergen\">Bergen</option>", clerk.Html);
+
+        string html = clerk.Get("DynamicScreen.aspx?pgs_id=ps_customer&mn=101&PK=a5c0c05700000005");
+        Assert.Contains("Olav Strand", html);
+        Assert.DoesNotContain("Berit Dahl", html);
+
+        html = clerk.Get("DynamicScreen.aspx?pgs_id=ps_contact&mn=101&MK=a5c0c05700000005");
+        Assert.Contains(">Quay Marine</option>", html);
+        Assert.DoesNotContain(">Alder Foods</option>", html);
+    }
+
     [Fact]
     public void Rights_WithoutCreateAndDeleteNoAddButtonAndNoDelete()
     {
