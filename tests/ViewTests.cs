@@ -89,7 +89,7 @@ public class ViewTests
     }
 
     [Fact]
-    public void EditOverrideRule_SendsOnlyTheMatchingRecordsToNoAccessWithTheRuleId()
+    public void EditOverrideRule_SendsOnlyTheMatchingRecordsToNoAccessWhichShowsTheRulesMessage()
     {
         SiteClient site = new SiteClient();
         site.SignIn("afadmin", "Admin#Pass1");
@@ -97,6 +97,7 @@ public class ViewTests
         Assert.Contains("href='NoAccess.aspx?pgs_id=ps_department&PK=b7ee0000000000a1&mn=121'", html);
         Assert.Single(Regex.Matches(html, "NoAccess.aspx"));
         Assert.Contains("href='DynamicScreen.aspx?pgs_id=ps_department&PK=b7ee0d0000000001&mn=121'", html);
+        Assert.Contains(">Production keeps its own records<", site.Get("NoAccess.aspx?pgs_id=ps_department&PK=b7ee0000000000a1&mn=121"));
 
         html = OpenView(site, "mn=122&pgs_id=ps_task", "CV");
         Assert.Equal(10, Regex.Matches(html, "NoAccess.aspx\\?pgs_id=ps_task&amp;PK=b7ee0000000000a2&amp;mn=122").Count);
