@@ -141,9 +141,23 @@ INSERT INTO sy_obj_acc (af_row_id, role_id, object_id, [read], [create], [edit],
     ('b7ee000000000093', 'c1e5a0b2d3f40e02', 'department', 1, 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00');
 GO
 
--- System columns of the department and task pages, as for the customer pages (seed_grid.sql)
+-- System columns of the customer, category, department and task pages, as the object designer gives
+-- a new object's page (the key, audit columns hidden), the owner a user lookup like p_contact's: a
+-- form's save fills them (Master.setDefaultValues)
 INSERT INTO sy_pg_ctr (af_row_id, page_id, control_id, control_attrib_id, control_name, control_html, control_attrib_type,
     control_bind_id, control_visible, control_seq, control_width, is_section, is_seq_control, read_only, is_search, owner_id, created_by, created_at, modified_by, modified_at) VALUES
+    ('2600000000000101', 'a5c0000000000031', 'af_row_id', 'af_row_id', 'Row id', 'TB', 'TX', NULL, 0, 5, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2600000000000102', 'a5c0000000000031', 'owner_id', 'owner_id', 'Owner', 'TB', 'TX', 1, 1, 6, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2600000000000103', 'a5c0000000000031', 'created_by', 'created_by', 'Created by', 'TB', 'TX', NULL, 0, 7, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2600000000000104', 'a5c0000000000031', 'created_at', 'created_at', 'Created at', 'TB', 'DT', NULL, 0, 8, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2600000000000105', 'a5c0000000000031', 'modified_by', 'modified_by', 'Modified by', 'TB', 'TX', NULL, 0, 9, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2600000000000106', 'a5c0000000000031', 'modified_at', 'modified_at', 'Modified at', 'TB', 'DT', NULL, 0, 10, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2600000000000107', 'a5c0000000000032', 'af_row_id', 'af_row_id', 'Row id', 'TB', 'TX', NULL, 0, 2, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2600000000000108', 'a5c0000000000032', 'owner_id', 'owner_id', 'Owner', 'TB', 'TX', 1, 1, 3, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('2600000000000109', 'a5c0000000000032', 'created_by', 'created_by', 'Created by', 'TB', 'TX', NULL, 0, 4, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('260000000000010a', 'a5c0000000000032', 'created_at', 'created_at', 'Created at', 'TB', 'DT', NULL, 0, 5, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('260000000000010b', 'a5c0000000000032', 'modified_by', 'modified_by', 'Modified by', 'TB', 'TX', NULL, 0, 6, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
+    ('260000000000010c', 'a5c0000000000032', 'modified_at', 'modified_at', 'Modified at', 'TB', 'DT', NULL, 0, 7, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
     ('260000000000010d', 'b7ee000000000021', 'af_row_id', 'af_row_id', 'Row id', 'TB', 'TX', NULL, 0, 4, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
     ('260000000000010e', 'b7ee000000000021', 'owner_id', 'owner_id', 'Owner', 'TB', 'TX', 1, 1, 5, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
     ('260000000000010f', 'b7ee000000000021', 'created_by', 'created_by', 'Created by', 'TB', 'TX', NULL, 0, 6, '', 0, 0, 0, 0, 'e51e0327224a2eb9', 'e51e0327224a2eb9', '2024-01-01 00:00:00', 'e51e0327224a2eb9', '2024-01-01 00:00:00'),
