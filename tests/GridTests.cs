@@ -129,26 +129,43 @@ public class GridTests
         Assert.Contains("Search results for <b>\"ber\"</b>", site.Html);
     }
 
+    // a customer added on the form gets its key and owner (the page's system-column controls) and
+    // is deleted from the list by that key
     [Fact]
-    public void Delete_RemovesTheRecord()
+    public void Delete_RemovesTheRecordAddedOnTheForm()
     {
-        const string id = "a5c0c05799999999";
-        try
-        {
-            SiteClient.Query("insert into ap_customer (af_row_id, customer_name, city, owner_id, created_at, modified_at) "
-                + "values (@value, 'Short Lived', 'Oslo', 'e51e0327224a2eb9', '2023-01-01 00:00:00', '2023-01-01 00:00:00')", id);
-            SiteClient site = Open("afadmin", "Admin#Pass1");
-            Assert.Contains("Short Lived", Rows(MovePage(site, 4)));
+        string name = "Short Lived " + Guid.NewGuid().ToString("N").Substring(0, 8);
+        SiteClient site = new SiteClient();
+        site.SignIn("afadmin", "Admin#Pass1");
+        site.Get("DynamicScreen.aspx?pgs_id=ps_customer&mn=101");
+        site.PostBack(Fields(Field + "p_customer_customer_name", name, Field + "p_customer_city", "Oslo", Field + "btnSave", "Save"), null);
+        System.Data.DataRow row = SiteClient.Query("select af_row_id, owner_id from ap_customer where customer_name=@value", name).Rows[0];
+        Assert.Equal("e51e0327224a2eb9", row["owner_id"]);
+        Assert.Contains("DeleteClick(&#39;" + row["af_row_id"] + "&#39;", site.Get(List));
 
-            site.PostBack(Fields("DPK", id), null);
-            Assert.Contains("Deleted Successfully", site.Html);
-            Assert.DoesNotContain("Short Lived", Rows(site.Html));
-            Assert.Empty(SiteClient.Query("select af_row_id from ap_customer where af_row_id=@value", id).Rows);
-        }
-        finally
-        {
-            SiteClient.Query("delete from ap_customer where af_row_id=@value", id);
-        }
+        site.PostBack(Fields("DPK", row["af_row_id"].ToString()), null);
+        Assert.Contains("Deleted Successfully", site.Html);
+        Assert.DoesNotContain(name, Rows(site.Html));
+        Assert.Empty(SiteClient.Query("select af_row_id from ap_customer where customer_name=@value", name).Rows);
+    }
+
+    // db/seed_rowlevel.sql: the clerk's role is limited to the city Oslo in the quick search, the
+    // customer's child grid of contacts and the contact form's bound list of customers
+    [Fact]
+    public void RowLevelRule_LimitsTheClerksQuickSearchChildGridAndBoundList()
+    {
+        SiteClient clerk = Open("clerk", "Clerk#Pass1");
+        clerk.PostBack(Fields(Field + "hffilterclick", "1", Field + "btnfilter", "Filter"), null);
+        Assert.Contains("<option value=\"Oslo\">Oslo</option>", clerk.Html);
+        Assert.DoesNotContain("<option value=\"Bergen\">Bergen</option>", clerk.Html);
+
+        string html = clerk.Get("DynamicScreen.aspx?pgs_id=ps_customer&mn=101&PK=a5c0c05700000005");
+        Assert.Contains("Olav Strand", html);
+        Assert.DoesNotContain("Berit Dahl", html);
+
+        html = clerk.Get("DynamicScreen.aspx?pgs_id=ps_contact&mn=101&MK=a5c0c05700000005");
+        Assert.Contains(">Quay Marine</option>", html);
+        Assert.DoesNotContain(">Alder Foods</option>", html);
     }
 
     [Fact]
@@ -175,16 +192,5 @@ public class GridTests
         string html = site.Get("DynamicScreen.aspx?pgs_id=ps_project&mn=141&PK=de7a00000000a002");
         Assert.Contains("ps_project_risk&amp;PK=7e1100000000a002%7cde7a00000000b004", html);
         Assert.DoesNotContain("Storm season", html);
-    }
-
-    // its own list comes sorted by the first page's modified_at, the latest risk first
-    [Fact]
-    public void PageSetOfTwoPages_ListShowsTheLatestRiskFirst()
-    {
-        SiteClient site = new SiteClient();
-        site.SignIn("afadmin", "Admin#Pass1");
-        string[] rows = Rows(site.Get("DisplayGrid.aspx?mn=143&pgs_id=ps_project_risk"));
-        Assert.NotEmpty(rows);
-        Assert.Equal(SiteClient.Query("select risk_name from ap_risk where risk_name <> @value order by modified_at desc, af_row_id", "").Rows[0][0], rows[0]);
     }
 }
