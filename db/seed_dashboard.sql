@@ -135,4 +135,37 @@ UPDATE sy_mnu SET owner_id = 'e51e0327224a2eb9', created_by = 'e51e0327224a2eb9'
     created_at = '2024-01-01 00:00:00', modified_at = '2024-01-01 00:00:00' WHERE owner_id IS NULL;
 UPDATE sy_rol_acc SET owner_id = 'e51e0327224a2eb9', created_by = 'e51e0327224a2eb9', modified_by = 'e51e0327224a2eb9',
     created_at = '2024-01-01 00:00:00', modified_at = '2024-01-01 00:00:00' WHERE owner_id IS NULL;
+
+-- Administration > Widgets lists the widgets (object "widget" over sy_widgets); a widget's Edit opens
+-- WidgetDesigner.aspx with its key (pageset_url_type 2)
+INSERT INTO sy_obj (af_row_id, object_id, object_table, is_composite, is_child, associate_notes) VALUES
+    ('2200000000000101', 'widget', 'sy_widgets', 0, 0, 0);
+INSERT INTO sy_obj_att (af_row_id, object_id, attrib_id, attrib_name, attrib_data_type, attrib_size, attrib_seq, is_key, is_primary) VALUES
+    ('2200000000000111', '2200000000000101', 'af_row_id', 'af_row_id', 'TX', '16', 1, 1, 0),
+    ('2200000000000112', '2200000000000101', 'name', 'name', 'TX', '255', 2, 0, 0),
+    ('2200000000000113', '2200000000000101', 'source_type', 'source_type', 'TX', '20', 3, 0, 0),
+    ('2200000000000114', '2200000000000101', 'chart_type', 'chart_type', 'TX', '50', 4, 0, 0),
+    ('2200000000000115', '2200000000000101', 'modified_at', 'modified_at', 'DT', NULL, 5, 0, 0);
+INSERT INTO sy_pgs (af_row_id, pageset_id, pageset_name) VALUES ('2200000000000121', 'ps_widget', 'Widgets');
+INSERT INTO sy_pg (af_row_id, page_id, page_name, page_table_name, object_id, page_desc, multiple_recs_page,
+    first_row_caption_only, page_view, control_per_row, is_next_step_enabled, is_rel_info_enabled) VALUES
+    ('2200000000000122', 'p_widget', 'Widget', 'sy_widgets', 'widget', NULL, 0, 0, '1', 2, 0, 0);
+INSERT INTO sy_pgs_mem (af_row_id, pageset_id, page_id, page_seq, object_id, page_name) VALUES
+    ('2200000000000123', '2200000000000121', 'p_widget', 1, 'widget', 'Widget');
+INSERT INTO sy_pg_ctr (af_row_id, page_id, control_id, control_attrib_id, control_name, control_html, control_attrib_type,
+    control_bind_id, control_visible, control_seq, control_width, section_name, is_section, is_seq_control, read_only,
+    input_mask_format, default_value) VALUES
+    ('2200000000000131', '2200000000000122', 'af_row_id', 'af_row_id', 'Row id', 'TB', 'TX', NULL, 0, 1, '', NULL, 0, 0, 0, NULL, NULL),
+    ('2200000000000132', '2200000000000122', 'name', 'name', 'Name', 'TB', 'TX', NULL, 1, 2, '', NULL, 0, 0, 0, NULL, NULL),
+    ('2200000000000133', '2200000000000122', 'source_type', 'source_type', 'Source', 'TB', 'TX', NULL, 1, 3, '', NULL, 0, 0, 0, NULL, NULL),
+    ('2200000000000134', '2200000000000122', 'chart_type', 'chart_type', 'Chart', 'TB', 'TX', NULL, 1, 4, '', NULL, 0, 0, 0, NULL, NULL),
+    ('2200000000000135', '2200000000000122', 'modified_at', 'modified_at', 'Modified at', 'TB', 'DT', NULL, 0, 5, '', NULL, 0, 0, 0, NULL, NULL);
+INSERT INTO sy_pgs_srh (af_row_id, pageset_id, page_id, search_attrib_id, search_attrib_name, list_flag, search_seq, quick_search) VALUES
+    ('2200000000000141', '2200000000000121', 'p_widget', 'name', 'Name', 1, 1, 0),
+    ('2200000000000142', '2200000000000121', 'p_widget', 'source_type', 'Source', 1, 2, 0),
+    ('2200000000000143', '2200000000000121', 'p_widget', 'chart_type', 'Chart', 1, 3, 0);
+INSERT INTO sy_mnu (af_row_id, menu_id, parent_menu_id, menu_seq, menu_name, pageset_id, pageset_url, pageset_url_type,
+    menu_click, is_active)
+VALUES ('2200000000000151', 222, 110, 3, 'Widgets', 'ps_widget', 'WidgetDesigner.aspx', '2', '1', 1);
+INSERT INTO sy_rol_acc (af_row_id, role_id, menu_id, is_accessible) VALUES ('2200000000000152', 'e7029dafbe379f85', 222, 1);
 GO
