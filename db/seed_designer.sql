@@ -232,7 +232,7 @@ INSERT INTO sy_pg_ctr (af_row_id, page_id, control_id, control_attrib_id, contro
     ('d51a07010000000c', 'd51a040100000000', 'modified_at', 'modified_at', 'Modified at', 'TB', 'DT', NULL, 0, 12, '', NULL, 0, 0, 0, NULL, NULL),
     ('d51a070200000001', 'd51a040200000000', 'af_row_id', 'af_row_id', 'Af row id', 'TB', 'TX', NULL, 0, 1, '', NULL, 0, 0, 0, NULL, NULL),
     ('d51a070200000002', 'd51a040200000000', 'object_id', 'object_id', 'Object', 'TB', 'TX', NULL, 1, 2, '', NULL, 0, 0, 0, NULL, NULL),
-    ('d51a070200000003', 'd51a040200000000', 'attrib_id', 'attrib_id', 'Column', 'TB', 'TX', NULL, 1, 3, '', NULL, 0, 0, 0, NULL, NULL),
+    ('d51a070200000003', 'd51a040200000000', 'attrib_id', 'attrib_id', 'Column', 'TB', 'TX', NULL, 1, 3, '', NULL, 0, 0, 0, '2200000000000003', NULL),
     ('d51a070200000004', 'd51a040200000000', 'attrib_name', 'attrib_name', 'Name', 'TB', 'TX', NULL, 1, 4, '', NULL, 0, 0, 0, NULL, NULL),
     ('d51a070200000005', 'd51a040200000000', 'attrib_data_type', 'attrib_data_type', 'Type', 'DD', 'TX', 1701, 1, 5, '', NULL, 0, 0, 0, NULL, NULL),
     ('d51a070200000006', 'd51a040200000000', 'attrib_size', 'attrib_size', 'Size', 'TB', 'TX', NULL, 1, 6, '', NULL, 0, 0, 0, NULL, NULL),
@@ -434,4 +434,16 @@ UPDATE sy_mnu SET owner_id = 'e51e0327224a2eb9', created_by = 'e51e0327224a2eb9'
     created_at = '2024-01-01 00:00:00', modified_at = '2024-01-01 00:00:00' WHERE af_row_id LIKE 'd51a%';
 UPDATE sy_rol_acc SET owner_id = 'e51e0327224a2eb9', created_by = 'e51e0327224a2eb9', modified_by = 'e51e0327224a2eb9',
     created_at = '2024-01-01 00:00:00', modified_at = '2024-01-01 00:00:00' WHERE af_row_id LIKE 'd51a%';
+
+-- Menu "Attributes" under Administration lists every object's attributes; its Add New and Edit open
+-- PageWizard.aspx (pageset_url_type 2)
+INSERT INTO sy_mnu (af_row_id, menu_id, parent_menu_id, menu_seq, menu_name, pageset_id, pageset_url, pageset_url_type, menu_click, is_active) VALUES
+    ('2200000000000001', 221, 110, 15, 'Attributes', 'ps_dobj_att', 'PageWizard.aspx', '2', '1', 1);
+INSERT INTO sy_rol_acc (af_row_id, role_id, menu_id, is_accessible) VALUES
+    ('2200000000000002', 'e7029dafbe379f85', 221, 1);
+
+-- The attribute's column (a column name of its object's table) may not be empty: the mask of its control
+INSERT INTO sy_format_masks (af_row_id, type, mask_string, prompt_character, accept_negative, auto_complete,
+    message_validator_tip, clear_mask_blur, tooltip_message, is_valid_empty, empty_value_message)
+VALUES ('2200000000000003', 'None', '?{128}', ' ', 'None', 0, 1, 1, 'Column name of the table', 0, 'A column name is required');
 GO
