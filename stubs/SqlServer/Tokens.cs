@@ -109,6 +109,7 @@ namespace SqlServerStandIn
                         }
                         sb.Append(sql[i++]);
                     }
+                    if (sb.Length == 0) throw new SqlError(1038, "An object or column name is missing or empty. For SELECT INTO statements, verify each column has a name. For other statements, look for empty alias names. Aliases defined as \"\" or [] are not allowed. Change the alias to a valid name.", 15);
                     list.Add(new Tok(TK.QIdent, sb.ToString()));
                     continue;
                 }
