@@ -136,4 +136,20 @@ public class DashboardTests
 
         Assert.Equal(new[] { "product|amount", "Widgets|200" }, Rows(html, "wgt_" + Region, "</div>"));
     }
+
+    [Fact]
+    public void WidgetEditInTheWidgetList_OpensWidgetDesignerWithTheSourcesColumnsAndAPreview()
+    {
+        SiteClient site = new SiteClient();
+        site.SignIn("afadmin", "Admin#Pass1");
+        string html = site.Get("DisplayGrid.aspx?mn=222&pgs_id=ps_widget");
+        // the edit page the row's Edit button posts the list to: the menu's WidgetDesigner.aspx
+        string edit = Regex.Match(html, "title=\"Edit\"[^>]*&quot;(WidgetDesigner\\.aspx\\?[^&]*&amp;PK=" + Chart + "&amp;mn=222)&quot;").Groups[1].Value;
+        html = site.Get(WebUtility.HtmlDecode(edit));
+
+        Assert.Equal("/WidgetDesigner.aspx", site.Url.AbsolutePath);
+        Assert.Equal(new[] { "total", "region" }, Regex.Matches(Regex.Match(html, "<select[^>]*lstColumns.*?</select>", RegexOptions.Singleline).Value,
+            "<option value=\"([^\"]*)\"").Cast<Match>().Select(option => option.Groups[1].Value).ToArray());
+        Assert.Equal(new[] { "East|75", "North|225", "South|240", "West|300" }, Rows(html, "wgt_" + Chart, "</div>"));
+    }
 }

@@ -8,8 +8,8 @@ using Xunit;
 /// <summary>
 /// Job 14 from the browser's side, signed in as afadmin, with the designer's page sets of
 /// db/seed_designer.sql: objects and their attributes on DynamicScreen.aspx (menu Objects), page
-/// sets, members and search columns, menus and menu rights; PageWizard.aspx saves a whole set of
-/// lines (attributes, controls), opened with the keys of the lines.
+/// sets, members and search columns, menus and menu rights; PageWizard.aspx adds attributes (the
+/// Add New of menu Attributes) and saves a whole set of lines (controls), opened with their keys.
 /// </summary>
 public class DesignerTests
 {
@@ -158,28 +158,26 @@ public class DesignerTests
         Assert.Equal("e51e0327224a2eb9", row["created_by"]);
     }
 
+    // PageWizard.aspx as the Add New of the list of menu Attributes opens it, its one line filled.
+    private static string addOnPageWizard(SiteClient site, string name, string column)
+    {
+        string html = site.Get("DisplayGrid.aspx?mn=221&pgs_id=ps_dobj_att");
+        string button = WebUtility.HtmlDecode(Regex.Match(html, "<input[^>]*btnAddNewTop[^>]*>").Value);
+        site.Get(Regex.Match(button, "href='([^']*)'").Groups[1].Value);
+        Assert.Equal("/PageWizard.aspx", site.Url.AbsolutePath);
+        return site.PostBack(lines("p_dobj_att", "object_id", name,
+            new[] { "attrib_id", column, "attrib_data_type", "TX", "attrib_size", "20", "attrib_seq", "9" }), null);
+    }
+
     [Fact]
-    public void AttributeAddedOnThePageWizard_ReplacesTheAttributesAndAddsTheColumn()
+    public void AttributeAddedOnThePageWizard_KeepsTheAttributesAndAddsTheColumn()
     {
         SiteClient site = signIn();
         string name = defineObject(site);
         string obj = value("select af_row_id from sy_obj where object_id = @value", name);
         List<string> before = keys("select af_row_id from sy_obj_att where object_id = @value order by attrib_seq", obj);
 
-        string url = "PageWizard.aspx?pgs_id=ps_dobj_att&mn=171&MK=" + obj + "&PK=" + string.Join("~", before);
-        site.Get(url);
-        Dictionary<string, string> form = shown(site.Html);
-        form["ctl00$_sysp_dobj_att_RowCount"] = (before.Count + 1).ToString();
-        site.PostBack(form, Field + "btn_p_dobj_att_Add_1");
-        form = shown(site.Html);
-        int row = before.Count + 1;
-        form[Field + "txt_p_dobj_att_object_id_" + row] = name;
-        form[Field + "p_dobj_att_attrib_id_" + row] = "colour";
-        form[Field + "p_dobj_att_attrib_data_type_" + row] = "TX";
-        form[Field + "p_dobj_att_attrib_size_" + row] = "20";
-        form[Field + "p_dobj_att_attrib_seq_" + row] = "9";
-        form[Field + "btnSave"] = "Save";
-        site.PostBack(form, null);
+        addOnPageWizard(site, name, "colour");
         Assert.Equal("/DisplayGrid.aspx", site.Url.AbsolutePath);
 
         List<string> after = keys("select af_row_id from sy_obj_att where object_id = @value order by attrib_seq", obj);
@@ -187,6 +185,21 @@ public class DesignerTests
         Assert.Equal(before, after.GetRange(0, before.Count));
         Assert.Equal("colour", value("select attrib_id from sy_obj_att where af_row_id = @value", after[before.Count]));
         Assert.Contains("colour", columns("ap_" + name));
+    }
+
+    [Fact]
+    public void AttributeWithoutAColumn_IsRefusedOnThePageWizard()
+    {
+        SiteClient site = signIn();
+        string name = defineObject(site);
+        string obj = value("select af_row_id from sy_obj where object_id = @value", name);
+        int before = keys("select af_row_id from sy_obj_att where object_id = @value", obj).Count;
+
+        string html = addOnPageWizard(site, name, "");
+        Assert.Equal("/PageWizard.aspx", site.Url.AbsolutePath);
+        Assert.Contains("A column name is required", html);
+        Assert.Equal(before, keys("select af_row_id from sy_obj_att where object_id = @value", obj).Count);
+        Assert.Equal(before, columns("ap_" + name).Count);
     }
 
     [Fact]
