@@ -399,14 +399,14 @@ public class UpdateInput
                 // Delete sy_obj_att
                 cmdPageSqlCommand = new SqlCommand();
                 strWhereCond = "object_id='" + dtaInputInfo.Rows[0]["object_id"].ToString().Replace("'", "''") + "'";
-                strQuery = "Delete from [sy_obj_att] where " + strWhereCond;
+                strQuery = "Delete from [sy_obj_att] where " + strWhereCond + loadedLines(cmdPageSqlCommand);
                 cmdPageSqlCommand.CommandText = strQuery;
                 lstCommands.Add(cmdPageSqlCommand);
 
                 //Delete  sy_obj_mas_detail
                 cmdPageSqlCommand = new SqlCommand();
                 strWhereCond = "object_id='" + dtaInputInfo.Rows[0]["object_id"].ToString().Replace("'", "''") + "'";
-                strQuery = "Delete from [sy_obj_mas_detail] where " + strWhereCond;
+                strQuery = "Delete from [sy_obj_mas_detail] where " + strWhereCond + loadedLines(cmdPageSqlCommand);
                 cmdPageSqlCommand.CommandText = strQuery;
                 lstCommands.Add(cmdPageSqlCommand);
                 #endregion
@@ -492,6 +492,23 @@ public class UpdateInput
             lstCommands.Add(lstIns[i]);
         }       
         return lstCommands;
+    }
+
+    /// <summary>
+    /// Condition of the lines the page wizard loaded: those of the keys in PK (k1~k2~...)
+    /// </summary>
+    /// <param name="cmdPageSqlCommand">Command that takes the keys as parameters</param>
+    /// <returns></returns>
+    private string loadedLines(SqlCommand cmdPageSqlCommand)
+    {
+        string[] arrKeys = HttpContext.Current.Request.QueryString["PK"].Split('~');
+        string strKeys = "";
+        for (int i = 0; i < arrKeys.Length; i++)
+        {
+            strKeys += (i > 0 ? "," : "") + "@pk" + i;
+            cmdPageSqlCommand.Parameters.Add("@pk" + i, SqlDbType.NVarChar).Value = arrKeys[i];
+        }
+        return " and [af_row_id] in (" + strKeys + ")";
     }
 
     /// <summary>

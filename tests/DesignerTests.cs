@@ -8,8 +8,8 @@ using Xunit;
 /// <summary>
 /// Job 14 from the browser's side, signed in as afadmin, with the designer's page sets of
 /// db/seed_designer.sql: objects and their attributes on DynamicScreen.aspx (menu Objects), page
-/// sets, members and search columns, menus and menu rights; PageWizard.aspx adds attributes (the
-/// Add New of menu Attributes) and saves a whole set of lines (controls), opened with their keys.
+/// sets, members and search columns, menus and menu rights; PageWizard.aspx adds and edits attributes
+/// (the Add New and Edit of menu Attributes) and saves a whole set of lines (controls), opened with their keys.
 /// </summary>
 public class DesignerTests
 {
@@ -185,6 +185,30 @@ public class DesignerTests
         Assert.Equal(before, after.GetRange(0, before.Count));
         Assert.Equal("colour", value("select attrib_id from sy_obj_att where af_row_id = @value", after[before.Count]));
         Assert.Contains("colour", columns("ap_" + name));
+    }
+
+    [Fact]
+    public void AttributeEditedOnThePageWizard_KeepsTheOtherAttributesAndColumns()
+    {
+        SiteClient site = signIn();
+        string name = defineObject(site);
+        string obj = value("select af_row_id from sy_obj where object_id = @value", name);
+        List<string> before = keys("select af_row_id from sy_obj_att where object_id = @value order by attrib_seq", obj);
+        List<string> columnsBefore = columns("ap_" + name);
+
+        // the Edit of column label in the list of menu Attributes, its size changed
+        string html = WebUtility.HtmlDecode(site.Get("DisplayGrid.aspx?mn=221&pgs_id=ps_dobj_att"));
+        site.Get(Regex.Match(html, "title=\"Edit\"[^>]*\"(PageWizard.aspx[^\"]*PK=" + before[0] + "[^\"]*)\"").Groups[1].Value);
+        Dictionary<string, string> form = shown(site.Html);
+        Assert.Equal("label", form[Field + "p_dobj_att_attrib_id_1"]);
+        form[Field + "p_dobj_att_attrib_size_1"] = "60";
+        form[Field + "btnSave"] = "Save";
+        site.PostBack(form, null);
+        Assert.Equal("/DisplayGrid.aspx", site.Url.AbsolutePath);
+
+        Assert.Equal(before, keys("select af_row_id from sy_obj_att where object_id = @value order by attrib_seq", obj));
+        Assert.Equal(columnsBefore, columns("ap_" + name));
+        Assert.Equal("nvarchar(60)", value("select type from syscolumns where name = 'label' and id = @value", "ap_" + name));
     }
 
     [Fact]
