@@ -321,12 +321,15 @@ public class RemovePageRow
         }
         // When the last line itself is removed no pass runs, so its hidden fields (the row id
         // among them) are emptied here as the last pass empties them.
-        for (int j = 0; intDelRowId == intPageRowCount && j < droPageCtrl.Length; j++)
+        if (intDelRowId == intPageRowCount)
         {
-            HiddenField hfld = new DynamicDisplayI().FindControl(frmObj.Controls, strTmpCtrlId + "_" + droPageCtrl[j]["control_attrib_id"] + "_" + intDelRowId) as HiddenField;
-            if (hfld != null)
+            for (int j = 0; j < droPageCtrl.Length; j++)
             {
-                hfld.Value = "";
+                HiddenField hfld = new DynamicDisplayI().FindControl(frmObj.Controls, strTmpCtrlId + "_" + droPageCtrl[j]["control_attrib_id"] + "_" + intDelRowId) as HiddenField;
+                if (hfld != null)
+                {
+                    hfld.Value = "";
+                }
             }
         }
         return blnRow;
