@@ -27,11 +27,12 @@ namespace AFSecurity
 
         private static byte[] Transform(byte[] data, bool encrypt)
         {
-            using (Aes aes = Aes.Create())
-            using (ICryptoTransform transform = encrypt ? aes.CreateEncryptor(Key, IV) : aes.CreateDecryptor(Key, IV))
-            {
-                return transform.TransformFinalBlock(data, 0, data.Length);
-            }
+            Aes aes = Aes.Create();
+            ICryptoTransform transform = encrypt ? aes.CreateEncryptor(Key, IV) : aes.CreateDecryptor(Key, IV);
+            byte[] result = transform.TransformFinalBlock(data, 0, data.Length);
+            transform.Dispose();
+            aes.Dispose();
+            return result;
         }
     }
 }

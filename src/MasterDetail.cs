@@ -85,18 +85,15 @@ public class MasterDetail
         try
         {
             HDDatabase HDD = new HDDatabase();
-            using (SqlConnection objCon = HDD.GetConnection())
-            using (SqlCommand objCmd = new SqlCommand("select * from [" + strTable.Replace("]", "]]") + "]", objCon))
+            SqlCommand objCmd = new SqlCommand("select * from [" + strTable.Replace("]", "]]") + "]", HDD.GetConnection());
+            if (strColumn != null)
             {
-                if (strColumn != null)
-                {
-                    objCmd.CommandText += " where [" + strColumn.Replace("]", "]]") + "] = @value";
-                    objCmd.Parameters.AddWithValue("@value", strValue ?? "");
-                }
-                DataTable dta = new DataTable(strTable);
-                new SqlDataAdapter(objCmd).Fill(dta);
-                return dta;
+                objCmd.CommandText += " where [" + strColumn.Replace("]", "]]") + "] = @value";
+                objCmd.Parameters.AddWithValue("@value", strValue ?? "");
             }
+            DataTable dta = new DataTable(strTable);
+            new SqlDataAdapter(objCmd).Fill(dta);
+            return dta;
         }
         catch (Exception ex)
         {

@@ -49,27 +49,21 @@ public class ComposeEmail : System.Web.UI.Page
     private string getRecordEmail(string strPgsId, string strCnId, string strKeys)
     {
         HDDatabase hdd = new HDDatabase();
-        using (SqlConnection objConn = hdd.GetConnection())
+        SqlCommand objCmd = new SqlCommand("select a.page_table_name from sy_pg a inner join sy_pg_ctr b on b.page_id = a.af_row_id where b.control_attrib_id = @ctr"
+            + " and (a.page_id = @pg or a.page_id in (select c.page_id from sy_pgs_mem c inner join sy_pgs d on d.af_row_id = c.pageset_id where d.pageset_id = @pgs))", hdd.GetConnection());
+        objCmd.Parameters.AddWithValue("@ctr", strCnId);
+        objCmd.Parameters.AddWithValue("@pg", "p_" + strPgsId);
+        objCmd.Parameters.AddWithValue("@pgs", strPgsId);
+        DataTable dta = new DataTable();
+        new SqlDataAdapter(objCmd).Fill(dta);
+        foreach (DataRow drw in dta.Rows)
         {
-            SqlCommand objCmd = new SqlCommand("select a.page_table_name from sy_pg a inner join sy_pg_ctr b on b.page_id = a.af_row_id where b.control_attrib_id = @ctr"
-                + " and (a.page_id = @pg or a.page_id in (select c.page_id from sy_pgs_mem c inner join sy_pgs d on d.af_row_id = c.pageset_id where d.pageset_id = @pgs))", objConn);
-            objCmd.Parameters.AddWithValue("@ctr", strCnId);
-            objCmd.Parameters.AddWithValue("@pg", "p_" + strPgsId);
-            objCmd.Parameters.AddWithValue("@pgs", strPgsId);
-            DataTable dta = new DataTable();
-            new SqlDataAdapter(objCmd).Fill(dta);
-            foreach (DataRow drw in dta.Rows)
+            foreach (string strKey in strKeys.Split('|'))
             {
-                foreach (string strKey in strKeys.Split('|'))
+                DataTable dtaRecord = PageData.getTable("record", "select [" + strCnId + "] from [" + drw["page_table_name"].ToString() + "] where af_row_id = @value", strKey);
+                if (dtaRecord.Rows.Count > 0)
                 {
-                    objCmd = new SqlCommand("select [" + strCnId + "] from [" + drw["page_table_name"].ToString() + "] where af_row_id = @key", objConn);
-                    objCmd.Parameters.AddWithValue("@key", strKey);
-                    DataTable dtaRecord = new DataTable();
-                    new SqlDataAdapter(objCmd).Fill(dtaRecord);
-                    if (dtaRecord.Rows.Count > 0)
-                    {
-                        return dtaRecord.Rows[0][0].ToString();
-                    }
+                    return dtaRecord.Rows[0][0].ToString();
                 }
             }
         }

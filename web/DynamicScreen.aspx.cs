@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Data;
-using System.Data.SqlClient;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -102,13 +101,7 @@ public class DynamicScreen : System.Web.UI.Page
                 htaSysVar.Remove(strName);
             }
         }
-        DataTable dta = new DataTable();
-        using (SqlConnection objCon = new HDDatabase().GetConnection())
-        using (SqlCommand objCmd = new SqlCommand("select * from [" + drwPage["page_table_name"].ToString().Replace("]", "]]") + "] where [af_row_id] = @value", objCon))
-        {
-            objCmd.Parameters.AddWithValue("@value", strKey);
-            new SqlDataAdapter(objCmd).Fill(dta);
-        }
+        DataTable dta = PageData.getTable("record", "select * from [" + drwPage["page_table_name"].ToString().Replace("]", "]]") + "] where [af_row_id] = @value", strKey);
         foreach (DataRow drw in dta.Rows)
         {
             foreach (DataColumn dcl in dta.Columns)

@@ -52,7 +52,8 @@ public class Lookup : System.Web.UI.Page
     {
         HDDatabase objHDD = new HDDatabase();
         string strSql = "select count(*) from sy_obj_mas_detail a inner join sy_obj b on b.object_id = a.master_obj where b.object_table = @table and a.display_att = @fld";
-        using (SqlConnection objConn = objHDD.GetConnection())
+        SqlConnection objConn = objHDD.GetConnection();
+        try
         {
             SqlCommand objCmd = new SqlCommand(strSql, objConn);
             objCmd.Parameters.AddWithValue("@table", strTable ?? "");
@@ -67,6 +68,10 @@ public class Lookup : System.Web.UI.Page
             DataTable dta = new DataTable();
             new SqlDataAdapter(objCmd).Fill(dta);
             return dta;
+        }
+        finally
+        {
+            objConn.Close();
         }
     }
 

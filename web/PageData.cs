@@ -9,21 +9,31 @@ using System.Data.SqlClient;
 /// </summary>
 public static class PageData
 {
-    public static DataTable getTable(string strName, string strSql, string strValue, string strConString = null)
+    public static DataTable getTable(string strName, string strSql, string strValue)
+    {
+        return getTable(strName, strSql, strValue, null);
+    }
+
+    public static DataTable getTable(string strName, string strSql, string strValue, string strConString)
     {
         DataTable dta = new DataTable(strName);
+        SqlCommand objCmd = null;
         try
         {
-            using (SqlConnection objCon = (strConString == null ? new HDDatabase() : new HDDatabase(strConString)).GetConnection())
-            using (SqlCommand objCmd = new SqlCommand(strSql, objCon))
-            {
-                objCmd.Parameters.AddWithValue("@value", strValue);
-                new SqlDataAdapter(objCmd).Fill(dta);
-            }
+            objCmd = new SqlCommand(strSql, (strConString == null ? new HDDatabase() : new HDDatabase(strConString)).GetConnection());
+            objCmd.Parameters.AddWithValue("@value", strValue);
+            new SqlDataAdapter(objCmd).Fill(dta);
         }
         catch (Exception ex)
         {
             LogWriter.WriteLog("Error : PageData.getTable " + strName + " : " + ex.Message);
+        }
+        finally
+        {
+            if (objCmd != null)
+            {
+                objCmd.Connection.Dispose();
+            }
         }
         return dta;
     }

@@ -56,7 +56,12 @@ public class index : Page
     }
 
     // The first column of the first row, "" when there is none.
-    private string getValue(string strSql, string strValue, string strConString = null)
+    private string getValue(string strSql, string strValue)
+    {
+        return getValue(strSql, strValue, null);
+    }
+
+    private string getValue(string strSql, string strValue, string strConString)
     {
         DataTable dta = PageData.getTable("value", strSql, strValue, strConString);
         return dta.Rows.Count > 0 ? dta.Rows[0][0].ToString() : "";
