@@ -152,6 +152,19 @@ public class DetailTests
         Assert.Contains("viewAllNotes.aspx?PK=" + Harbor + "&amp;mn=141", html);
     }
 
+    // A child grid's Edit holds one onclick, with the cross-page post to the line's form.
+    [Fact]
+    public void EditPage_ChildGridEditOpensTheMilestonesForm()
+    {
+        SiteClient site = signIn("planner");
+        string html = site.Get(ProjectUrl + "&PK=" + Harbor);
+        string edit = WebUtility.HtmlDecode(Regex.Match(html, "<input type=\"image\"[^>]*title=\"Edit\"[^>]*PK=de7a00000000b001&amp;[^>]*>").Value);
+        Assert.Single(Regex.Matches(edit, "\\sonclick=", RegexOptions.IgnoreCase));
+        site.Get(Regex.Match(edit, "WebForm_DoPostback\\(\"[^\"]*\",\"\",\"([^\"]+)\"").Groups[1].Value);
+        Assert.Contains("Milestone - Edit", site.Html);
+        Assert.Equal("Survey", value(site.Html, Field + "p_milestone_milestone_name_1"));
+    }
+
     [Fact]
     public void EditPage_ShowsAClerkOnlyTheMilestonesTheClerkOwns()
     {

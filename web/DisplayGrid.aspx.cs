@@ -50,8 +50,9 @@ public class DisplayGrid : Page
     }
 
     //Mono renders an ImageButton's onclick attribute besides the onclick it builds with the cross-page
-    //post (PostBackUrl); browsers keep the first, so Edit and Copy would post back here
-    private void moveOnClick(Control ctrl)
+    //post (PostBackUrl); browsers keep the first, so Edit and Copy would post back here (the list's rows
+    //and the form's child grids)
+    public static void moveOnClick(Control ctrl)
     {
         foreach (Control child in ctrl.Controls)
         {

@@ -43,6 +43,12 @@ public class DynamicScreen : System.Web.UI.Page
         }
     }
 
+    // The child grids' Edit and Copy open their line's form.
+    protected virtual void Page_PreRender(object sender, EventArgs e)
+    {
+        DisplayGrid.moveOnClick(Form);
+    }
+
     /// <summary>
     /// Signed in: the page set's definition in dsePageInfo, the system variables in the session.
     /// </summary>

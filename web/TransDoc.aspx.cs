@@ -59,8 +59,9 @@ public class TransDoc : DynamicScreen
     }
 
     // After the add and remove events: the totals of the lines drawn.
-    protected void Page_PreRender(object sender, EventArgs e)
+    protected override void Page_PreRender(object sender, EventArgs e)
     {
+        base.Page_PreRender(sender, e);
         if (objTD != null)
         {
             objTD.updateTotals(Form);
