@@ -220,6 +220,7 @@ public class CategoryView
                                         }
                                         else //condition for concatanating columns
                                         {
+                                            dr_dsecl[sFldId + "Bind_Storage_Value"] = drcol[l][strBind_value_column].ToString();
                                             try
                                             {
                                                 dr_dsecl[sFldId] = drcol[l]["Column1"].ToString();
@@ -437,7 +438,7 @@ public class CategoryView
         Panel categoryContainer = new Panel();
         categoryContainer.ID = "CATEGORY_CONTAINER";
         string strParentPageid=""; 
-        if (frmObj.Page.Request.QueryString["mn"].ToString() != null)
+        if (frmObj.Page.Request.QueryString["mn"] != null)
         {
             strParentPageid = frmObj.Page.Request.QueryString["mn"].ToString();
         }
@@ -511,7 +512,7 @@ public class CategoryView
             categoryHeader.Attributes.Add("class", "Dynamic_PageSectionHeaderRow");
 
             LiteralControl literalcaption = new LiteralControl();
-            DataRow dr = dtaPageControls.Select("control_id='" + groupingField + "'")[0];
+            DataRow dr = dtaPageControls.Select("control_id='" + groupingField + "' or control_attrib_id='" + groupingField + "'")[0];
             if (strgroupStorageField.Trim() == "")
             {
                 literalcaption.Text = "<B>[--No Category--]</B>";
@@ -620,7 +621,7 @@ public class CategoryView
         bool blnaction = false;
         DataRow[] drractions = null;
         string strParentPageid="";
-        if (frmObj.Page.Request.QueryString["mn"].ToString() != null)
+        if (frmObj.Page.Request.QueryString["mn"] != null)
         {
             strParentPageid = frmObj.Page.Request.QueryString["mn"].ToString();
         }
@@ -854,7 +855,7 @@ public class CategoryView
                             {
                                 strColValue = "&nbsp;";
                             }
-                            strColValue = "<a href=\"" + EditPage + "?pgs_id=" + strPageSetId + "&PK=" + System.Web.HttpUtility.UrlEncode(dtaObj.Rows[i]["keys"].ToString()) + "&MK=" + System.Web.HttpContext.Current.Request.QueryString["PK"] + "&mn=" + strMenuId + "&VMODE=1\"><font color=\"blue\">" + strColValue + "</font></a>";
+                            strColValue = "<a href=\"" + EditPage + "?pgs_id=" + strPageSetId + "&PK=" + System.Web.HttpUtility.UrlEncode(dtaObj.Rows[i]["keys"].ToString()) + "&MK=" + System.Web.HttpUtility.UrlEncode(System.Web.HttpContext.Current.Request.QueryString["PK"]) + "&mn=" + System.Web.HttpUtility.UrlEncode(strMenuId) + "&VMODE=1\"><font color=\"blue\">" + strColValue + "</font></a>";
                         }
                         generateGrid.handleControlType(ref strColValue, ref dsPageInfo, ref dtaObj, c, i);
                         hCell.Controls.Add(new LiteralControl(strColValue));
@@ -885,7 +886,7 @@ public class CategoryView
         {
             categoryField = "NULL";
         }
-        link.Text = "<a href=\"javascript:;\" onclick=\"javascript:DemandMoreRecord(this , 'CVI','CATEGORY"+categoryField+"_','"+groupingField+"','"+iPagingDetails+"',true);\"><font color=\"blue\">More...</font></a>";
+        link.Text = "<a href=\"javascript:;\" onclick=\"javascript:DemandMoreRecord(this , 'CVI','CATEGORY"+HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(categoryField))+"_','"+HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(groupingField))+"','"+iPagingDetails+"',true);\"><font color=\"blue\">More...</font></a>";
         movePage.Controls.Add(link);
         movePage.ID = "CATEGORY" + categoryField + "_MORE";
         htaObj.Parent.Controls.Add(movePage);
