@@ -147,7 +147,7 @@ public class ControlReader {
                                                         // the outer condition admits only NU, AN and FL.
                                                         case "DC":
                                                         case "CU":
-                                                            ValidValue = Convert.ToDouble(inputValue).ToString();
+                                                            ValidValue = Convert.ToDouble(inputValue).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                                             break;
                                                     }
                                                 } catch {
@@ -155,9 +155,9 @@ public class ControlReader {
                                                 }
 
                                                 if (ValidValue != "") {
-                                                    // The trimmed input is only checked; the untrimmed
-                                                    // inputValue is used in the filter.
-                                                    droBindData = dseBindData.Tables[0].Select("fld = " + inputValue.Replace("'", "''"));
+                                                    // The parsed value, in invariant form, is used in
+                                                    // the filter.
+                                                    droBindData = dseBindData.Tables[0].Select("fld = " + ValidValue);
                                                 } else {
                                                     errormessage = "Invalid data for " + droPageCtrl["control_name"].ToString() + ": " + inputValue;
                                                     strCtrlData = hfdControl == null ? "" : hfdControl.Value;
@@ -291,10 +291,11 @@ public class ControlReader {
                                     String masterAttribID = "";
                                     if (dtaPageKeys != null && dtaPageKeys.Rows.Count > 0) {
                                         HDDatabase objHDD = new HDDatabase();
-                                        // Only the first page-key row supplies the master object
+                                        // The matched page-key row supplies the master object
                                         // and its display attribute.
-                                        string masterObjID = dtaPageKeys.Rows[0]["master_obj"].ToString();
-                                        masterAttribID = dtaPageKeys.Rows[0]["display_att"].ToString();
+                                        DataRow droKey = (droPageKey != null && droPageKey.Length > 0) ? droPageKey[0] : dtaPageKeys.Rows[0];
+                                        string masterObjID = droKey["master_obj"].ToString();
+                                        masterAttribID = droKey["display_att"].ToString();
                                         objTable = objHDD.GetColumnValue("sy_obj", "object_table", "object_id='" + masterObjID.Replace("'", "''") + "'");
                                         objHDD = null;
                                     }
