@@ -64,6 +64,10 @@ using System.CodeDom;
                         arlRetCmdObj.Add(arlinstCmd[j]);
                     }
                 }
+                else if (i < strPageKeys.Length)
+                {
+                    strPageKeys[i] = "";
+                }
             }
             ArrayList arlRetCmdObjNew = new ArrayList();
             for (int k = arlRetCmdObj.Count-1; k >= 0; k--)
@@ -196,7 +200,7 @@ using System.CodeDom;
             arlCmdObj.Add(objInCommand);
             if (HttpContext.Current.Session["DPK"] != null)
             {
-                DeleteChildRecords(ref arlCmdObj, dtaPage, strPageKeyValues, HDD);
+                DeleteChildRecords(ref arlCmdObj, new DataRow[] { drPage }.CopyToDataTable(), strPageKeyValues, HDD);
             }
             HDD = null;
             return arlCmdObj;
@@ -218,7 +222,7 @@ using System.CodeDom;
            
             if (HttpContext.Current.Session["DPK"] != null)
             {
-                DeleteChildRecords(ref arlCmdObj, dtaPage, strPageKeyValues, HDD);
+                DeleteChildRecords(ref arlCmdObj, new DataRow[] { drPage }.CopyToDataTable(), strPageKeyValues, HDD);
                 RelationOperation objRelationOp = new RelationOperation();
                 objRelationOp.ApplyRelationOperation(ref  arlCmdObj, strPageKeyValues, new DataRow[] { drPage }.CopyToDataTable(), null, "DELETE");
                 objRelationOp = null;
