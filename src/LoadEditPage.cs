@@ -656,7 +656,7 @@ public class LoadEditPage
                     TextBox ptb = (TextBox)ctrlObj;
                     bool bOriginalValueSaved = changeTextBoxPropertiesBasedOnSettings(ref ptb,recordOwner);
                     string str = security.decrypt(strCtrlValue);
-                    if (bOriginalValueSaved)
+                    if (bOriginalValueSaved && ptb.TextMode == TextBoxMode.SingleLine)
                     {
                         HiddenField hfOrg = (HiddenField)DDI.FindControl(frmObj.Controls, "pwd_org_" + strCtrlId);
                         if (hfOrg != null)

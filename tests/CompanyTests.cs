@@ -128,6 +128,18 @@ public class CompanyTests
         fields[prefix + "company_version"] = "3.0.1.53";
         fields["ctl00$ContentPlaceHolder3$btnSave"] = "Save";
 
+        // with the original password kept, a viewer the settings do not show it to finds it nowhere in the page
+        const string keep = "update sy_acr_mem set mem_value1=@value where af_row_id='f84a123da0c21f70'";
+        SiteClient.Query(keep, "true");
+        try
+        {
+            Assert.DoesNotContain(server("").Password, admin.Get(edit));
+        }
+        finally
+        {
+            SiteClient.Query(keep, "false");
+        }
+
         const string stored = "select dbpassword from ngcompanyserver where af_row_id=@value";
         object before = SiteClient.Query(stored, "cc00000000000011").Rows[0][0];
         fields[prefix + "dbpassword"] = "Wrong#" + DateTime.Now.Ticks;
