@@ -116,15 +116,17 @@ public class Localization
                 {
                     // When storing, the offset's sign is flipped so the shift moves the user's
                     // local time back toward the stored form. For example, "+5.30" becomes
-                    // "-5.30". A bare "0" is left unsigned, and any other unsigned value gets a
-                    // leading "+".
+                    // "-5.30". A bare "0" is left unsigned; any other unsigned value is ahead of UTC
+                    // and gets a leading "-".
                     if (timeZoneOffest.StartsWith("-"))
                         timeZoneOffest = "+" + timeZoneOffest.Substring(1);
                     else if (timeZoneOffest.StartsWith("+"))
                         timeZoneOffest = "-" + timeZoneOffest.Substring(1);
                     else if (timeZoneOffest.Trim() != "0")
-                        timeZoneOffest = "+" + timeZoneOffest;
+                        timeZoneOffest = "-" + timeZoneOffest;
                 }
+                if (!timeZoneOffest.StartsWith("-") && !timeZoneOffest.StartsWith("+"))
+                    timeZoneOffest = "+" + timeZoneOffest;
                 // The first character is skipped as the sign. The text after the dot is read as
                 // whole minutes, not a fraction. So "+5.30" gives hour 5 and minute 30, while
                 // "+5.5" gives 5 hours 5 minutes.
@@ -201,8 +203,10 @@ public class Localization
                     else if (timeZoneOffest.StartsWith("+"))
                         timeZoneOffest = "-" + timeZoneOffest.Substring(1);
                     else if (timeZoneOffest.Trim() != "0")
-                        timeZoneOffest = "+" + timeZoneOffest;
+                        timeZoneOffest = "-" + timeZoneOffest;
                 }
+                if (!timeZoneOffest.StartsWith("-") && !timeZoneOffest.StartsWith("+"))
+                    timeZoneOffest = "+" + timeZoneOffest;
                 // The offset is split the same way as in the overload without isDate.
                 if (timeZoneOffest.IndexOf('.') != -1)
                 {
@@ -238,7 +242,7 @@ public class Localization
                     dt = dt.AddMinutes(Convert.ToDouble(minute));
             }
             if (isForStoring)
-                retVal = dt.ToUniversalTime().ToString(CultureInfo.InvariantCulture);
+                retVal = (isDate ? dt : dt.ToUniversalTime()).ToString(CultureInfo.InvariantCulture);
             else if (!isDate)
                 retVal = isSystem ? dt.ToString(strFormat) : dt.ToLocalTime().ToString(strFormat);
             else

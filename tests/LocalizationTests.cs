@@ -37,5 +37,9 @@ public class LocalizationTests
 
         Assert.Equal(typed.AddHours(-5).AddMinutes(-30).ToUniversalTime(), DateTime.Parse(stored, CultureInfo.InvariantCulture));
         Assert.Equal(typed.ToString("dd.MM.yyyy hh:mm tt"), shown);
+
+        // an offset written without its sign is ahead of UTC
+        Assert.Equal(stored, l.getDateTime4TimeZone("31.12.2023 10:00", "5.30", true, false));
+        Assert.Equal(shown, l.getDateTime4TimeZone(stored, "5.30", false, false));
     }
 }
