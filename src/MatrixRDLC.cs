@@ -74,6 +74,7 @@ public class MatrixRDLC : MyRDLC
         }
         catch (Exception)
         {
+            throw;
         }
         finally
         {
