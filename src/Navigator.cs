@@ -41,8 +41,8 @@ public class Navigator
                 {
                     dtaPageMenu = new System.Data.DataTable();
                     // homepage_menu_id comes from the user's own record and is placed in the query
-                    // as it stands.
-                    dtaPageMenu = dbobj.GetDataTable("select * from sy_mnu where af_row_id='" + homepage_menu_id + "'");
+                    // with its quotes doubled.
+                    dtaPageMenu = dbobj.GetDataTable("select * from sy_mnu where af_row_id='" + homepage_menu_id.Replace("'", "''") + "'");
                     if (dtaPageMenu != null && dtaPageMenu.Rows.Count > 0)
                     {
                         string menuid = dtaPageMenu.Rows[0]["menu_id"].ToString();
