@@ -1882,7 +1882,7 @@ public class PageCommonFunctions
                         }
                         else
                         {
-                            ret.Append("&nbsp;<a href='#' id='hyper_" + controlId + colorCounter.ToString() + "' onClick=\"javascript:document.getElementById('" + prefix + controlId + "').value='" + drb["Val"].ToString() + "';document.getElementById('" + DIVID + "').style.display = 'none';return false;\"><img border='0' id='img_" + controlId + colorCounter.ToString() + "' src='Images/tick4.gif' title='Click to select this'></img></a>");
+                            ret.Append("&nbsp;<a href='#' id='hyper_" + controlId + colorCounter.ToString() + "' onClick=\"javascript:document.getElementById('" + prefix + controlId + "').value='" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(drb["Val"].ToString())) + "';document.getElementById('" + DIVID + "').style.display = 'none';return false;\"><img border='0' id='img_" + controlId + colorCounter.ToString() + "' src='Images/tick4.gif' title='Click to select this'></img></a>");
                         }
 
 
