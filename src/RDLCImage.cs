@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// Holds one report image and writes it as an Image element of report-definition XML.
@@ -83,11 +84,11 @@ public class RDLCImage
     {
         get
         {
-            return Convert.ToDouble(m_Left.Replace("in", ""));
+            return Convert.ToDouble(m_Left.Replace("in", ""), CultureInfo.InvariantCulture);
         }
         set
         {
-            m_Left = Convert.ToString(value);
+            m_Left = Convert.ToString(value, CultureInfo.InvariantCulture);
             m_Left += "in";
         }
     }
@@ -96,11 +97,11 @@ public class RDLCImage
     {
         get
         {
-            return Convert.ToDouble(m_Top.Replace("in", ""));
+            return Convert.ToDouble(m_Top.Replace("in", ""), CultureInfo.InvariantCulture);
         }
         set
         {
-            m_Top = Convert.ToString(value);
+            m_Top = Convert.ToString(value, CultureInfo.InvariantCulture);
             m_Top += "in";
         }
     }
@@ -109,11 +110,11 @@ public class RDLCImage
     {
         get
         {
-            return Convert.ToDouble(m_Width.Replace("in", ""));
+            return Convert.ToDouble(m_Width.Replace("in", ""), CultureInfo.InvariantCulture);
         }
         set
         {
-            m_Width = Convert.ToString(value);
+            m_Width = Convert.ToString(value, CultureInfo.InvariantCulture);
             m_Width += "in";
         }
     }
@@ -122,11 +123,11 @@ public class RDLCImage
     {
         get
         {
-            return Convert.ToDouble(m_Height.Replace("in", ""));
+            return Convert.ToDouble(m_Height.Replace("in", ""), CultureInfo.InvariantCulture);
         }
         set
         {
-            m_Height = Convert.ToString(value);
+            m_Height = Convert.ToString(value, CultureInfo.InvariantCulture);
             m_Height += "in";
         }
     }
