@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Xml;
 
 /// <summary>
@@ -124,17 +125,17 @@ public class RDLCTextBox
 
     /// <summary>
     /// The setter stores the number with an "in" suffix, for example 1.5 becomes "1.5in"; the
-    /// getter removes the suffix again. Both use the current culture's number format.
+    /// getter removes the suffix again. Both use the invariant culture's number format.
     /// </summary>
     public double Left
     {
         get
         {
-            return Convert.ToDouble(m_Left.Replace("in", ""));
+            return Convert.ToDouble(m_Left.Replace("in", ""), CultureInfo.InvariantCulture);
         }
         set
         {
-            m_Left = Convert.ToString(value);
+            m_Left = Convert.ToString(value, CultureInfo.InvariantCulture);
             m_Left += "in";
         }
     }
@@ -143,11 +144,11 @@ public class RDLCTextBox
     {
         get
         {
-            return Convert.ToDouble(m_Top.Replace("in", ""));
+            return Convert.ToDouble(m_Top.Replace("in", ""), CultureInfo.InvariantCulture);
         }
         set
         {
-            m_Top = Convert.ToString(value);
+            m_Top = Convert.ToString(value, CultureInfo.InvariantCulture);
             m_Top += "in";
         }
     }
@@ -157,11 +158,11 @@ public class RDLCTextBox
         get
         {
             // Throws when Width was never set, because m_Width starts out null.
-            return Convert.ToDouble(m_Width.Replace("in", ""));
+            return Convert.ToDouble(m_Width.Replace("in", ""), CultureInfo.InvariantCulture);
         }
         set
         {
-            m_Width = Convert.ToString(value);
+            m_Width = Convert.ToString(value, CultureInfo.InvariantCulture);
             m_Width += "in";
         }
     }
@@ -170,11 +171,11 @@ public class RDLCTextBox
     {
         get
         {
-            return Convert.ToDouble(m_Height.Replace("in", ""));
+            return Convert.ToDouble(m_Height.Replace("in", ""), CultureInfo.InvariantCulture);
         }
         set
         {
-            m_Height = Convert.ToString(value);
+            m_Height = Convert.ToString(value, CultureInfo.InvariantCulture);
             m_Height += "in";
         }
     }
