@@ -685,7 +685,7 @@ public class GenerateGrid
         ht.Border = 0;
 
         string sMenuID = "";
-        if (frmObj.Page.Request.QueryString["mn"].ToString() != null)
+        if (frmObj.Page.Request.QueryString["mn"] != null)
         {
             sMenuID = frmObj.Page.Request.QueryString["mn"].ToString();
         }

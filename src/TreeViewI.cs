@@ -849,7 +849,7 @@ public class TreeViewI
                     strEditPage = strFormatText;
 
 
-                   strEditPage = "<a style='cursor:hand;text-decoration:none;' href=\"" + sEditPage + "?pgs_id=" + strPageSetId + "&PK=" + HttpUtility.UrlEncode(strKey.ToString()) + "&MK=" + HttpContext.Current.Request.QueryString["PK"] + "&mn=" + strMenuId + "&VMODE=1\">" + HttpUtility.HtmlEncode(strEditPage) + "</a>";
+                   strEditPage = "<a style='cursor:hand;text-decoration:none;' href=\"" + sEditPage + "?pgs_id=" + strPageSetId + "&PK=" + HttpUtility.UrlEncode(strKey.ToString()) + "&MK=" + HttpUtility.UrlEncode(HttpContext.Current.Request.QueryString["PK"]) + "&mn=" + HttpUtility.UrlEncode(strMenuId) + "&VMODE=1\">" + HttpUtility.HtmlEncode(strEditPage) + "</a>";
                     strAppend = strAppend + strEditPage;
              
             
