@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Web;
@@ -417,7 +418,7 @@ public class MyRDLC
                     fieldLength = "0.5";
                 }
                 m_FieldLength.Add(fieldLength + "in");
-                dReportWidth += double.Parse(fieldLength);
+                dReportWidth += double.Parse(fieldLength, CultureInfo.InvariantCulture);
             }
             ReportWidth = (float)dReportWidth;
             if (dReportWidth > 30d)
@@ -1099,14 +1100,14 @@ public class MyRDLC
             {
                 headerBox.Name = "f_" + fieldName;
                 headerBox.Value = caption;
-                headerBox.Width = Convert.ToDouble(m_FieldLength[index].ToString().Replace("in", ""));
+                headerBox.Width = Convert.ToDouble(m_FieldLength[index].ToString().Replace("in", ""), CultureInfo.InvariantCulture);
                 left += headerBox.Width;
             }
             else
             {
                 headerBox.Name = "th_" + fieldName;
                 headerBox.Value = fieldName;
-                headerBox.Width = Convert.ToDouble(m_FieldLength[index].ToString().Replace("in", ""));
+                headerBox.Width = Convert.ToDouble(m_FieldLength[index].ToString().Replace("in", ""), CultureInfo.InvariantCulture);
                 left += headerBox.Width;
             }
             headerBox.writeElement(writer, styl);
@@ -1463,7 +1464,7 @@ public class MyRDLC
         writer.WriteElementString("Left", "0.5in");
         writer.WriteElementString("DataSetName", "DataSet1");
         writer.WriteElementString("Top", "0.5in");
-        writer.WriteElementString("Width", (m_fields.Count * 1.5) + "in");
+        writer.WriteElementString("Width", (m_fields.Count * 1.5).ToString(CultureInfo.InvariantCulture) + "in");
         writeDetails();
         writeColumns();
         writer.WriteEndElement();
@@ -1489,7 +1490,7 @@ public class MyRDLC
         writer.WriteElementString("Left", "0.5in");
         writer.WriteElementString("DataSetName", "DataSet1");
         writer.WriteElementString("Top", "0in");
-        writer.WriteElementString("Width", (m_fields.Count * 1.5) + "in");
+        writer.WriteElementString("Width", (m_fields.Count * 1.5).ToString(CultureInfo.InvariantCulture) + "in");
         writeDetails();
         writeColumns();
         writer.WriteEndElement();
@@ -1522,7 +1523,7 @@ public class MyRDLC
         writer.WriteElementString("Left", "0.0in");
         writer.WriteElementString("DataSetName", "DataSet1");
         writer.WriteElementString("Top", "0in");
-        writer.WriteElementString("Width", (m_fields.Count * 1.5) + "in");
+        writer.WriteElementString("Width", (m_fields.Count * 1.5).ToString(CultureInfo.InvariantCulture) + "in");
         writeGrouping(dsReportInput);
         writeDetails(dsReportInput);
         writeHeader(dsReportInput);
@@ -1592,7 +1593,7 @@ public class MyRDLC
         double totalWidth = 0d;
         for (int index = 0; index < m_FieldLength.Count; index++)
         {
-            totalWidth += double.Parse(m_FieldLength[index].ToString().Replace("in", ""));
+            totalWidth += double.Parse(m_FieldLength[index].ToString().Replace("in", ""), CultureInfo.InvariantCulture);
         }
         if (totalWidth > 1d)
         {
@@ -1789,7 +1790,7 @@ public class MyRDLC
                 {
                     totalBox.Value = "";
                 }
-                totalBox.Width = Convert.ToDouble(m_FieldLength[index].ToString().Replace("in", ""));
+                totalBox.Width = Convert.ToDouble(m_FieldLength[index].ToString().Replace("in", ""), CultureInfo.InvariantCulture);
                 left += totalBox.Width;
             }
             else
@@ -1803,7 +1804,7 @@ public class MyRDLC
                 {
                     totalBox.Value = "";
                 }
-                totalBox.Width = Convert.ToDouble(m_FieldLength[index].ToString().Replace("in", ""));
+                totalBox.Width = Convert.ToDouble(m_FieldLength[index].ToString().Replace("in", ""), CultureInfo.InvariantCulture);
                 left += totalBox.Width;
             }
             totalBox.Style = footerStyle;
