@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Jobs 2 and 15 from the browser's side: sign-in with a company id into the company's own catalog,
+/// From the browser's side: sign-in with a company id into the company's own catalog,
 /// the upgrade of an older company at sign-in, and a company provisioned by saving a company server
 /// (companies "acme" and "oldco" of db/seed_company.sql, their catalogs from db/acme_data, db/oldco_data).
 /// </summary>

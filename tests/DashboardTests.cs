@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Job 12 on the running site: afadmin's default dashboard of db/seed_dashboard.sql drawn by
+/// On the running site: afadmin's default dashboard of db/seed_dashboard.sql drawn by
 /// Dashboards on DashboardDesigner.aspx, and one widget's larger view and data view on WidgetsView.aspx.
 /// </summary>
 public class DashboardTests

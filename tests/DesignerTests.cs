@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Job 14 from the browser's side, signed in as afadmin, with the designer's page sets of
+/// From the browser's side, signed in as afadmin, with the designer's page sets of
 /// db/seed_designer.sql: objects and their attributes on DynamicScreen.aspx (menu Objects), page
 /// sets, members and search columns, menus and menu rights; PageWizard.aspx adds and edits attributes
 /// (the Add New and Edit of menu Attributes) and saves a whole set of lines (controls), opened with their keys.

@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Job 8 and 10 from the browser's side (db/seed_detail.sql): the multi-record milestone page,
+/// From the browser's side (db/seed_detail.sql): the multi-record milestone page,
 /// the detail grids and related records on a project's edit page, deleting a project with its
 /// details, and viewAllNotes.aspx. Signed in as "planner" (administrator role) unless said.
 /// </summary>

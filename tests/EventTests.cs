@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Job 16 on the running site: the page events of db/seed_events.sql on the visit form
+/// On the running site: the page events of db/seed_events.sql on the visit form
 /// (DynamicScreen.aspx, page set ps_visit) and its list, signed in as "planner" (first name Paul).
 /// Each test starts with none of planner's visits.
 /// </summary>

@@ -4,7 +4,7 @@ using System.Data;
 using Xunit;
 
 /// <summary>
-/// Job 6 from the browser's side: add, edit, view and copy a contact on DynamicScreen.aspx
+/// From the browser's side: add, edit, view and copy a contact on DynamicScreen.aspx
 /// (page set ps_contact of db/seed_form.sql), signed in as "planner", whose time zone is +5.30.
 /// </summary>
 public class FormTests

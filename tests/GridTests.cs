@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Job 4 on the running site: the customer list of db/seed_grid.sql (34 customers, 10 a page;
+/// On the running site: the customer list of db/seed_grid.sql (34 customers, 10 a page;
 /// clerk sees 30 of them) drawn by GridPaging on DisplayGrid.aspx.
 /// </summary>
 public class GridTests

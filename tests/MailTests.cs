@@ -7,7 +7,7 @@ using System.Web;
 using Xunit;
 
 /// <summary>
-/// Job 11 from the browser's side: the envelope of a contact's e-mail field (db/seed_form.sql) opens
+/// From the browser's side: the envelope of a contact's e-mail field (db/seed_form.sql) opens
 /// ComposeEmail.aspx (setting 62b95ed0102fc1cb of db/seed_mail.sql); Send goes through
 /// CommonFunctions.SendEmailBasedOnConfig to the mail server of scripts/start-site.sh, whose Maildir
 /// is .data/mail.

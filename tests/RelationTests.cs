@@ -4,7 +4,7 @@ using System.Data;
 using Xunit;
 
 /// <summary>
-/// Job 6 and 7 on the running site: the relation of db/seed_relation.sql carries a team's rename
+/// On the running site: the relation of db/seed_relation.sql carries a team's rename
 /// (team form) and delete (team list) over to its members, signed in as "afadmin"; each test adds
 /// its own team.
 /// </summary>

@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Job 13 on the running site: reports opened from the report list (db/seed_report.sql), their
+/// On the running site: reports opened from the report list (db/seed_report.sql), their
 /// RDLC definition and data as the report viewer stand-in shows them, parameters and exports.
 /// </summary>
 public class ReportTests

@@ -4,7 +4,7 @@ using System.Data;
 using Xunit;
 
 /// <summary>
-/// Jobs 1 and 3 from the browser's side: sign-in, sign-out, menu and navigation on the running site
+/// From the browser's side: sign-in, sign-out, menu and navigation on the running site
 /// (users, menus and quick links of db/seed.sql and db/seed_site.sql).
 /// </summary>
 public class SiteTests

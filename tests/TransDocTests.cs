@@ -9,7 +9,7 @@ using System.Web.Script.Serialization;
 using Xunit;
 
 /// <summary>
-/// Job 9 from the browser's side: an invoice with its lines on TransDoc.aspx (page set ps_invoice of
+/// From the browser's side: an invoice with its lines on TransDoc.aspx (page set ps_invoice of
 /// db/seed_transdoc.sql, menu 170), signed in as afadmin. What a browser's scripts do on the page
 /// (form.js, transdoc.js and the handlers in the page's HTML) runs in Node.js over the page's fields.
 /// </summary>

@@ -5,7 +5,7 @@ using System.Web.Script.Serialization;
 using Xunit;
 
 /// <summary>
-/// Job 5 on the running site: the tree and category views of DisplayGrid.aspx (departments and
+/// On the running site: the tree and category views of DisplayGrid.aspx (departments and
 /// tasks of db/seed_views.sql, 10 records a page).
 /// </summary>
 public class ViewTests
