@@ -88,22 +88,22 @@ public class CategoryView
         //hack
         strSQL = "Select top " + GlobalValues.intNoOfRecordsPerPage.ToString() + " " + sFieldAlias + " from ( " + strSQL + ") as tt order by " + sOrderby + " " + OrderBy + " ,[keys] asc ";
 
-        HiddenField catHiddenFieldPaging = (HiddenField)(object)DDI.FindControl(frmObj.Controls, "hdnCategoryPaging");
+        HiddenField catHiddenFieldPaging = (HiddenField)DDI.FindControl(frmObj.Controls, "hdnCategoryPaging");
         if (catHiddenFieldPaging != null)
         {
             catHiddenFieldPaging.Value = CategoryTotalRecordCount.ToString() + "|" + CategoryTotalRecordCount.ToString() + "|" + GlobalValues.intNoOfRecordsPerPage.ToString() + "|1";
         }
-        HiddenField hiddenFieldPermissions = (HiddenField)(object)DDI.FindControl(frmObj.Controls, "hdnPagePermission");
+        HiddenField hiddenFieldPermissions = (HiddenField)DDI.FindControl(frmObj.Controls, "hdnPagePermission");
         if (hiddenFieldPermissions != null)
         {
             hiddenFieldPermissions.Value = bRead.ToString() + "|" + bCreate.ToString() + "|" + bEdit.ToString() + "|" + bDelete.ToString() + "|" + blnaction.ToString();
         }
-        HiddenField groupingFieldType = (HiddenField)(object)DDI.FindControl(frmObj.Controls, "hdngroupingField");
+        HiddenField groupingFieldType = (HiddenField)DDI.FindControl(frmObj.Controls, "hdngroupingField");
         if (groupingFieldType != null)
         {
             groupingFieldType.Value = groupingField.ToString();
         }
-        HtmlGenericControl panelDynamicCategory = (HtmlGenericControl)(object)DDI.FindControl(frmObj.Controls, "panelDynamicCategory");
+        HtmlGenericControl panelDynamicCategory = (HtmlGenericControl)DDI.FindControl(frmObj.Controls, "panelDynamicCategory");
         
         if (strSQL != "")
         {
@@ -432,7 +432,7 @@ public class CategoryView
     {
         string strgroupDisplayField="";
         string strgroupStorageField = "";
-        HtmlGenericControl panelDynamicCategory = (HtmlGenericControl)(object)DDI.FindControl(frmObj.Controls, "panelDynamicCategory");
+        HtmlGenericControl panelDynamicCategory = (HtmlGenericControl)DDI.FindControl(frmObj.Controls, "panelDynamicCategory");
         GenerateGrid generategrid = new GenerateGrid();
 
         Panel categoryContainer = new Panel();
@@ -443,7 +443,7 @@ public class CategoryView
             strParentPageid = frmObj.Page.Request.QueryString["mn"].ToString();
         }
 
-        HiddenField catHiddenFieldEditPage = (HiddenField)(object)DDI.FindControl(frmObj.Controls, "hdnCategoryEditPage");
+        HiddenField catHiddenFieldEditPage = (HiddenField)DDI.FindControl(frmObj.Controls, "hdnCategoryEditPage");
         string editPage = generategrid.getEditPage(HDD, strParentPageid);
         if (catHiddenFieldEditPage != null)
         {
