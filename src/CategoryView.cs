@@ -213,14 +213,13 @@ public class CategoryView
                                 {
                                     for (int l = 0; l < drcol.Length; l++)
                                     {
+                                        dr_dsecl[sFldId + "Bind_Storage_Value"] = drcol[l][strBind_value_column].ToString();
                                         if (!strBind_Text_column.Contains("+"))
                                         {
                                             dr_dsecl[sFldId] = drcol[l][strBind_Text_column].ToString();
-                                            dr_dsecl[sFldId + "Bind_Storage_Value"] = drcol[l][strBind_value_column].ToString();
                                         }
                                         else //condition for concatanating columns
                                         {
-                                            dr_dsecl[sFldId + "Bind_Storage_Value"] = drcol[l][strBind_value_column].ToString();
                                             try
                                             {
                                                 dr_dsecl[sFldId] = drcol[l]["Column1"].ToString();
