@@ -222,9 +222,10 @@ using System.CodeDom;
            
             if (HttpContext.Current.Session["DPK"] != null)
             {
-                DeleteChildRecords(ref arlCmdObj, new DataRow[] { drPage }.CopyToDataTable(), strPageKeyValues, HDD);
+                DataTable dtaCurPage = new DataRow[] { drPage }.CopyToDataTable();
+                DeleteChildRecords(ref arlCmdObj, dtaCurPage, strPageKeyValues, HDD);
                 RelationOperation objRelationOp = new RelationOperation();
-                objRelationOp.ApplyRelationOperation(ref  arlCmdObj, strPageKeyValues, new DataRow[] { drPage }.CopyToDataTable(), null, "DELETE");
+                objRelationOp.ApplyRelationOperation(ref  arlCmdObj, strPageKeyValues, dtaCurPage, null, "DELETE");
                 objRelationOp = null;
             }
             HDD = null;
