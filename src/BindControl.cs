@@ -462,6 +462,7 @@ public class BindControl
         catch (Exception ex) 
         {
             LogWriter.WriteLog("Error : GetSearchSQLBySearchValue :" + ex.Message);
+            strSearchSQL = "";
         }
         return strSearchSQL;
     }
@@ -507,6 +508,7 @@ public class BindControl
         catch(Exception ex) 
         {
             LogWriter.WriteLog("Error : getCustodianfilter :" + ex.Message);
+            sqlBindSQl = sqlBindSQl + " and 1=0";
         }
         return sqlBindSQl;
     }

@@ -42,12 +42,12 @@ public class HDDatabase
             }
             else
             {
-                this.strConString = "Data Source=dbserver.example;Initial Catalog=ngmodel;User Id=sa;Password=<password>";
+                this.strConString = "Data Source=dbserver.example;" + System.Configuration.ConfigurationManager.AppSettings["ModelDBLogin"];
                 HttpContext.Current.Session["servercon"] = this.strConString;
             }
             if (this.strConString == "")
             {
-                this.strConString = "Data Source=dbserver.example;Initial Catalog=ngmodel;User Id=sa;Password=<password>";
+                this.strConString = "Data Source=dbserver.example;" + System.Configuration.ConfigurationManager.AppSettings["ModelDBLogin"];
                 HttpContext.Current.Session["servercon"] = this.strConString;
             }
         }
@@ -378,7 +378,7 @@ public class HDDatabase
         catch (Exception ex)
         {
             LogWriter.WriteLog("Error in FilterDataset function : " + ex.Message);
-            return dseObj;
+            return dseObj.Clone();
         }
     }
     
@@ -389,7 +389,7 @@ public class HDDatabase
         {
             if (error.ToLower().IndexOf("invalid object name") > -1)
             {
-                strConString = connectionString.Substring(0, connectionString.IndexOf(";")) + ";Initial Catalog=ngmodel;User Id=sa;Password=<password>";
+                strConString = connectionString.Substring(0, connectionString.IndexOf(";")) + ";" + System.Configuration.ConfigurationManager.AppSettings["ModelDBLogin"];
                 objCmd = new SqlCommand(strSql, GetConnection());
                 SqlDataAdapter objAdp = new SqlDataAdapter(objCmd);
                 objAdp.Fill(ds);

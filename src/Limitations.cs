@@ -167,6 +167,7 @@ public class Limitations
         catch (Exception ex)
         {
             LogWriter.WriteLog("ApplyLimitations : Error : " + ex.Message);
+            apply_limit = false;
         }
         return apply_limit;
     }

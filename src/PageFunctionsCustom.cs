@@ -209,7 +209,7 @@ public class PageFunctionsCustom
                         cHDD.ExecuteCmdObj(insCmdObj);
                     }
 
-                    insCmdObj = new SqlCommand("sp_addlogin '" + dr["company_id"].ToString().Replace("'", "''") + "','" + dr["company_id"].ToString().Replace("'", "''") + "_123','" + dr["dbname"].ToString().Replace("'", "''") + "'");
+                    insCmdObj = new SqlCommand("sp_addlogin '" + dr["company_id"].ToString().Replace("'", "''") + "','" + dr["company_id"].ToString().Replace("'", "''") + System.Configuration.ConfigurationManager.AppSettings["CompanyDBPasswordSuffix"].Replace("'", "''") + "','" + dr["dbname"].ToString().Replace("'", "''") + "'");
                     cHDD.ExecuteCmdObj(insCmdObj);
 
                     conn_str = BuildConnectionString(dr["server"].ToString(), dr["dbname"].ToString(), dr["dbuser"].ToString(), security.decrypt(dr["dbpassword"].ToString()));
@@ -221,7 +221,7 @@ public class PageFunctionsCustom
                     insCmdObj = new SqlCommand("sp_addrolemember 'db_ddladmin','" + dr["company_id"].ToString().Replace("'", "''") + "'");
                     cHDD.ExecuteCmdObj(insCmdObj);
 
-                    conn_str = BuildConnectionString(dr["server"].ToString(), dr["dbname"].ToString(), dr["company_id"].ToString(), dr["company_id"].ToString() + "_123");
+                    conn_str = BuildConnectionString(dr["server"].ToString(), dr["dbname"].ToString(), dr["company_id"].ToString(), dr["company_id"].ToString() + System.Configuration.ConfigurationManager.AppSettings["CompanyDBPasswordSuffix"]);
                     HDDatabase hdd_cmp_db = new HDDatabase(conn_str);
                     ExecuteDBScript(hdd_cmp_db);
                     hdd_cmp_db.ExecuteCmdObj(new SqlCommand("update sy_usr set last_name='" + dr["company_id"].ToString().Replace("'", "''") + "'"));

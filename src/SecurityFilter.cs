@@ -45,6 +45,9 @@ public class SecurityFilter
             l1 = "";
             foreach (DataRow d in dr)
             {
+                // An id already found is not walked again, so a loop in the reporting chain ends.
+                if (lstrUsers.Contains("'" + d["AFID"].ToString() + "',"))
+                    continue;
                 lstrUsers = lstrUsers + "'" + d["AFID"].ToString() + "',";
                 l1 = l1 + "'" + d["AFID"].ToString() + "',";
             }
@@ -127,7 +130,7 @@ public class SecurityFilter
         catch (Exception ex)
         {
             LogWriter.WriteLog("Error in FilterDataset function : " + ex.Message);
-            return dseObj;
+            return dseObj.Clone();
         }
     }
 
@@ -367,8 +370,8 @@ public class SecurityFilter
     }
 
     /// <summary>
-    /// Returns a clause keeping rows not owned by the administrator-role users, or an empty string
-    /// for those users themselves or on any error.
+    /// Returns a clause keeping rows not owned by the administrator-role users, an empty string
+    /// for those users themselves, or "1=0", keeping no rows, on any error.
     /// </summary>
     public string QueryForAFAdmin()
     {
@@ -394,6 +397,7 @@ public class SecurityFilter
         }
         catch
         {
+            cond = "1=0";
         }
 
         return cond;
@@ -401,8 +405,8 @@ public class SecurityFilter
     }
 
     /// <summary>
-    /// Returns an owner clause, or an empty string for administrators or on error. With filter "ar"
-    /// the clause begins with "or", and callers check for that prefix.
+    /// Returns an owner clause, an empty string for administrators, or "1=0", keeping no rows, on
+    /// error. With filter "ar" the clause begins with "or", and callers check for that prefix.
     /// </summary>
     public string QueryForCustodianFilter()
     {
@@ -438,6 +442,7 @@ public class SecurityFilter
         }
         catch
         {
+            cond = "1=0";
         }
 
         return cond;
