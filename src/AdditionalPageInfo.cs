@@ -935,7 +935,7 @@ public class AdditionalPageInfo
                         SetRelatedRecordsAlignments(ref mytablecell, dt.Columns[j].DataType.ToString());
                         string strvalue = ApplyUserLocaleSettings(dt.Rows[i][j].ToString(),dt.Columns[j].DataType.ToString(), sUTC_Offset, culture);
                         Label lblvalue = new Label();
-                        lblvalue.Text = "&nbsp;" + strvalue + "&nbsp;";
+                        lblvalue.Text = "&nbsp;" + HttpUtility.HtmlEncode(strvalue) + "&nbsp;";
                         mytablecell.Controls.Add(lblvalue);
                         mytablerow.Controls.Add(mytablecell);
                     }
@@ -1330,7 +1330,7 @@ public class AdditionalPageInfo
             sec.getPagesetRights(pagesetid, ref hasedit, ref hascopy, ref hasdelete);
 
 
-            if (hasedit || hascopy)
+            if (hasedit)
             {
                 indirectlink = fullPath + dynamicscreenlink + "?pgs_id=" + pagesetid + "&PK=" + dr["af_row_id"].ToString() + "&mn=" + SmarttasksMenuKey + "" + "&MK=" + dr["related_af_row_id"].ToString();
 
@@ -1345,7 +1345,7 @@ public class AdditionalPageInfo
                 httopcell.Controls.Add(imbedittop);
                 httopcell.Controls.Add(new LiteralControl("&nbsp;"));
             }
-            if (hasedit)
+            if (hascopy)
             {
                 indirectlink = fullPath + dynamicscreenlink + "?pgs_id=" + pagesetid + "&PK=" + dr["af_row_id"].ToString() + "&mn=" + SmarttasksMenuKey + "&CPY=0" + "&MK=" + dr["related_af_row_id"].ToString();
                 ImageButton imbcopytop = new ImageButton();

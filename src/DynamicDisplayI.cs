@@ -565,7 +565,8 @@ public class DynamicDisplayI
             attribs = null;
             rlFld = isRelationalField(drPage["object_id"].ToString().Replace("'", "''"));
 
-            bool bAllowEdit = objSec.getObjectRightsForUser(drPage["object_id"].ToString(), "Edit") || objSec.getObjectRightsForUser(drPage["object_id"].ToString(), "Create");
+            bool bEditRights = objSec.getObjectRightsForUser(drPage["object_id"].ToString(), "Edit") || objSec.getObjectRightsForUser(drPage["object_id"].ToString(), "Create");
+            bool bAllowEdit = bEditRights;
             //Add Caption row
             DataRow[] drTotalFields=null;
 
@@ -622,8 +623,9 @@ public class DynamicDisplayI
                     if (rlFld.ToLower().IndexOf("," + control_attrib.ToLower() + ",") > -1)
                         strIsrltf = "true";
 
+                    bAllowEdit = bEditRights;
                     if ((drPageCtrl.Table.Columns.Contains("read_only")) && (drPageCtrl["read_only"] != System.DBNull.Value))
-                        bAllowEdit = !(System.Convert.ToBoolean(drPageCtrl["read_only"].ToString()));
+                        bAllowEdit = bEditRights && !(System.Convert.ToBoolean(drPageCtrl["read_only"].ToString()));
 
                     if (Multiple_Recs)
                     {

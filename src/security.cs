@@ -182,7 +182,7 @@ public class security
                 if (dtbl.Rows.Count > 0)
                 {
                     DataRow drServerInfo = dtbl.Rows[0];
-                    string strComConn = "Data Source=\"" + drServerInfo["server"] + "\";User Id=\"" + strCompanyId + "\";Password=\"" + strCompanyId + "_123\";Initial Catalog=\"" + drServerInfo["dbname"].ToString() + "\"";
+                    string strComConn = "Data Source=\"" + drServerInfo["server"] + "\";User Id=\"" + strCompanyId + "\";Password=\"" + strCompanyId + System.Configuration.ConfigurationManager.AppSettings["CompanyDBPasswordSuffix"] + "\";Initial Catalog=\"" + drServerInfo["dbname"].ToString() + "\"";
                     HDDatabase org_HDDB = new HDDatabase(strComConn);
 
                     if (org_HDDB.isValidConnection())
@@ -1655,6 +1655,7 @@ public class security
         catch (Exception ex)
         {
             LogWriter.WriteLog("Error : checkRecordAccess :" + ex.Message);
+            isAccessible = false;
         }
         finally
         {
