@@ -752,11 +752,11 @@ public class CategoryView
                                 Boolean has_children = HasChild;
                                 if (has_children == true)
                                 {
-                                    manRequired = "<a href='javascript:;' onclick=\" DeleteCategoryRow(this,'" + generateGrid.includeJavascriptEscapes(HttpUtility.HtmlEncode(dtaObj.Rows[i][1].ToString())) + "','" + PK + "','" + strPageSetId + "','Img_" + PK + "_Id'); \"><img border=0 style='cursor:pointer' id = 'Img_" + PK + "_Id'  title='Delete'  src='images/Delete.gif'></a>";
+                                    manRequired = "<a href='javascript:;' onclick=\" DeleteCategoryRow(this,'" + HttpUtility.HtmlEncode(generateGrid.includeJavascriptEscapes(dtaObj.Rows[i][1].ToString())) + "','" + PK + "','" + strPageSetId + "','Img_" + PK + "_Id'); \"><img border=0 style='cursor:pointer' id = 'Img_" + PK + "_Id'  title='Delete'  src='images/Delete.gif'></a>";
                                 }
                                 else
                                 {
-                                    manRequired = "<a href='javascript:;' onclick=\" DeleteCategoryRow(this,'" + generateGrid.includeJavascriptEscapes(HttpUtility.HtmlEncode(dtaObj.Rows[i][1].ToString())) + "','" + PK + "','" + strPageSetId + "','Img_" + PK + "_Id'); \"><img border=0 style='cursor:pointer' id = 'Img_" + PK + "_Id'  title='Delete'  src='images/Delete.gif'></a>";
+                                    manRequired = "<a href='javascript:;' onclick=\" DeleteCategoryRow(this,'" + HttpUtility.HtmlEncode(generateGrid.includeJavascriptEscapes(dtaObj.Rows[i][1].ToString())) + "','" + PK + "','" + strPageSetId + "','Img_" + PK + "_Id'); \"><img border=0 style='cursor:pointer' id = 'Img_" + PK + "_Id'  title='Delete'  src='images/Delete.gif'></a>";
                                 }
 
                                 LiteralControl lt = new LiteralControl();

@@ -468,6 +468,7 @@ public class CommonFunctions
         catch (Exception ex)
         {
             LogWriter.WriteLog("Error : AddAddressToMail :" + ex.Message);
+            throw;
         }
     }
 
@@ -1048,9 +1049,8 @@ public class CommonFunctions
         }
         finally
         {
-            // Disposing in finally relies on tblVar never being null. A failed GetDataTable that
-            // returned null would throw here.
-            tblVar.Dispose();
+            if (tblVar != null)
+                tblVar.Dispose();
             ds.Dispose();
             hDDatabase = null;
             myHashTable.Clear();
@@ -1087,8 +1087,8 @@ public class CommonFunctions
         }
     }
     /// <summary>
-    /// HTML-encodes only the exact bare tags in the list, ignoring case. "&lt;script&gt;" becomes
-    /// "&amp;lt;script&amp;gt;", but a tag with attributes is left as it is.
+    /// HTML-encodes the tags in the list, ignoring case, and any tag with an event-handler attribute.
+    /// "&lt;script&gt;" becomes "&amp;lt;script&amp;gt;"; other markup is left as it is.
     /// </summary>
     public static string SafeEncode(string strValue)
     {
@@ -1110,6 +1110,8 @@ public class CommonFunctions
                     strValue = System.Text.RegularExpressions.Regex.Replace(strValue, tag, System.Web.HttpUtility.HtmlEncode(tag), System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                 }
             }
+            // The same tags with attributes, and tags with an on... handler, are encoded whole.
+            strValue = System.Text.RegularExpressions.Regex.Replace(strValue, @"</?(script|object|applet|embed|form)\b[^>]*>|<[^>]*\son\w+\s*=[^>]*>", m => System.Web.HttpUtility.HtmlEncode(m.Value), System.Text.RegularExpressions.RegexOptions.IgnoreCase);
         }
         catch (Exception ex)
         {

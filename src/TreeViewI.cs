@@ -837,10 +837,10 @@ public class TreeViewI
                        
                         uriPath = uriPath + HttpContext.Current.Request.Url.AbsolutePath.Substring(HttpContext.Current.Request.Url.AbsolutePath.LastIndexOf("/"), HttpContext.Current.Request.Url.AbsolutePath.Length - HttpContext.Current.Request.Url.AbsolutePath.LastIndexOf("/"));
 
-                        strDeletePage = uriPath + "?pgs_id=" + strPageSetId + "&DPK=" + strKey + "&mn=" + strMenuId + "&cp=" + cp;
+                        strDeletePage = uriPath + "?pgs_id=" + strPageSetId + "&DPK=" + HttpUtility.UrlEncode(strKey) + "&mn=" + HttpUtility.UrlEncode(strMenuId) + "&cp=" + cp;
                         strDeletePage = objgg.addMasterPrimaryKey(strDeletePage);
 
-                        strEditPage = "<img src='Images/Delete.gif' border='0' title='Delete' style='vertical-align:middle;cursor:pointer;'  onclick= \"DeleteTreeNode(this,'" +strDeletePage  +"','" + HttpUtility.HtmlEncode(DPK) + "');\" >";
+                        strEditPage = "<img src='Images/Delete.gif' border='0' title='Delete' style='vertical-align:middle;cursor:pointer;'  onclick= \"DeleteTreeNode(this,'" + HttpUtility.HtmlEncode(objgg.includeJavascriptEscapes(strDeletePage)) + "','" + HttpUtility.HtmlEncode(objgg.includeJavascriptEscapes(DPK)) + "');\" >";
 
                         strAppend = strAppend + strEditPage;
 
