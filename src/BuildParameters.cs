@@ -746,7 +746,7 @@ public class BuildParameters
                         }
                         else
                         {
-                            ht.Add(curr_param, txtParam.Text == null ? "" : txtParam.Text);
+                            ht.Add(curr_param, "'" + (txtParam.Text == null ? "" : txtParam.Text) + "'");
                         }
 
                         i = i + 1;
@@ -796,7 +796,7 @@ public class BuildParameters
                 {
                     parName = key;
                     paramval = this.checkSingleQuote(parName, hsParam[key].ToString(), sql);
-                    paramval = paramval.Replace("'", "''");
+                    paramval = this.escapeLiteralValue(paramval);
                     sql = sql.Replace(parName, paramval);
 
                     parName = key;
@@ -808,7 +808,7 @@ public class BuildParameters
                 {
                     parNameN = "$" + key.Substring(0, key.LastIndexOf("[")).Replace("[", "").Replace("]", "") + "$";
                     newval = checkSingleQuote(parNameN, hsParam[key].ToString(), sql);
-                    newval = (newval.Replace("'", "''"));
+                    newval = escapeLiteralValue(newval);
                     sql = sql.Replace(parNameN, newval);
 
 

@@ -198,6 +198,10 @@ public class MyRDLC
         catch (Exception ex)
         {
             LogWriter.WriteLog("ReplaceDateTime : Error : " + ex.Message);
+            if (value != null)
+            {
+                value = value.Replace("'", "''");
+            }
         }
         return value;
     }
@@ -1070,7 +1074,8 @@ public class MyRDLC
         writer.WriteStartElement("Style");
         writer.WriteElementString("PaddingRight", "0pt");
         writer.WriteElementString("VerticalAlign", "Middle");
-        writer.WriteElementString("BackgroundColor", headerStyle["BackgroundColor"].ToString());
+        if (headerStyle["BackgroundColor"] != null)
+            writer.WriteElementString("BackgroundColor", headerStyle["BackgroundColor"].ToString());
         writer.WriteEndElement();
         writer.WriteEndElement();
         writer.WriteEndElement();

@@ -81,6 +81,20 @@ public class ReportTests
         Assert.Contains("SO-1002\tSouth\t800.00", report);
         Assert.Contains("SO-1004\tSouth\t450.00", report);
         Assert.DoesNotContain("North", report);
+
+        // The same query with the placeholder not in quotes takes the typed text as a value too
+        const string Sql = "select order_no, region, order_amount from ap_order where region = $region$";
+        try
+        {
+            SiteClient.Query("update sy_report_sql set report_base_sql = @value where af_row_id = 'b13e000000000091'", Sql);
+            report = Viewer(site.PostBack(fields, null));
+            Assert.Contains("SO-1004\tSouth\t450.00", report);
+            Assert.DoesNotContain("North", report);
+        }
+        finally
+        {
+            SiteClient.Query("update sy_report_sql set report_base_sql = @value where af_row_id = 'b13e000000000091'", Sql.Replace("$region$", "'$region$'"));
+        }
     }
 
     [Fact]
