@@ -186,6 +186,20 @@ public class DetailTests
         html = site.Get(ProjectUrl + "&PK=" + Library);
         Assert.Contains("&nbsp;Fit-out&nbsp;", html);
         Assert.DoesNotContain("&nbsp;Deck&nbsp;", html);
+
+        // A value holding markup is shown as the text it is
+        string key = Guid.NewGuid().ToString("N").Substring(0, 16);
+        try
+        {
+            SiteClient.Query("insert into ap_project (af_row_id, project_name, budget) values (@value, 'Markup', 1)", key);
+            SiteClient.Query("insert into ap_milestone (af_row_id, project_id, milestone_name, hours) values (@value, @value, 'Roof <b>and</b> walls', 50)", key);
+            Assert.Contains("&nbsp;Roof &lt;b&gt;and&lt;/b&gt; walls&nbsp;", site.Get(ProjectUrl + "&PK=" + key));
+        }
+        finally
+        {
+            SiteClient.Query("delete from ap_milestone where project_id = @value", key);
+            SiteClient.Query("delete from ap_project where af_row_id = @value", key);
+        }
     }
 
     [Fact]

@@ -87,6 +87,11 @@ public class MailTests
             string subject = "Both " + Guid.NewGuid().ToString("N").Substring(0, 8);
             Assert.Equal("success", send(site, Email + ";;otto@example.com", "", subject, "Two of us."));
             Assert.Contains("X-RcptTo: " + Email + ", otto@example.com", Assert.Single(received(subject)));
+
+            // A mistyped entry fails the send, rather than going out without the entries after it
+            subject = "Typo " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Assert.NotEqual("success", send(site, Email + ";otto at example.com;otto@example.com", "", subject, "Two of us."));
+            Assert.Empty(received(subject));
         }
         finally
         {
