@@ -1327,7 +1327,7 @@ public class AdditionalPageInfo
             string pagesetid = getPagesetId(dr["related_object_id"].ToString());
             string SmarttasksMenuKey = HttpContext.Current.Request.QueryString["mn"].ToString();
             string indirectlink = "";
-            sec.getPagesetRights(pagesetid, ref hasedit, ref hascopy, ref hasdelete);
+            sec.getPagesetRights(pagesetid, ref hascopy, ref hasedit, ref hasdelete);
 
 
             if (hasedit)
