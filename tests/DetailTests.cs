@@ -97,6 +97,7 @@ public class DetailTests
         Assert.Equal(names[2], stored.Rows[1]["milestone_name"]);
         Assert.Equal(Harbor, stored.Rows[1]["project_id"]);
         Assert.Equal(22, Convert.ToInt32(stored.Rows[1]["hours"]));
+        SiteClient.Query("delete from ap_milestone where milestone_name like @value", "% " + tag);
     }
 
     [Fact]
@@ -115,6 +116,7 @@ public class DetailTests
         Assert.Single(stored.Rows);
         Assert.Equal(key, stored.Rows[0]["af_row_id"]);
         Assert.Equal(70, Convert.ToInt32(stored.Rows[0]["hours"]));
+        SiteClient.Query("delete from ap_milestone where milestone_name = @value", name);
     }
 
     // db/seed_multipage.sql: the two pages of a page set (a risk, then milestone lines) drawn on one
@@ -136,6 +138,8 @@ public class DetailTests
             Field + "p_risk_impact", "4", Field + "p_milestone_hours_1", "70", Field + "btnSave", "Save"), null);
         Assert.Equal(4, Convert.ToInt32(SiteClient.Query("select impact from ap_risk where risk_name = @value", name).Rows[0][0]));
         Assert.Equal(70, Convert.ToInt32(SiteClient.Query("select hours from ap_milestone where milestone_name = @value", name).Rows[0][0]));
+        SiteClient.Query("delete from ap_milestone where milestone_name = @value", name);
+        SiteClient.Query("delete from ap_risk where risk_name = @value", name);
     }
 
     [Fact]

@@ -200,5 +200,6 @@ public class FormTests
         site.Get("DynamicScreen.aspx?pgs_id=ps_milestone&mn=141&MK=de7a00000000a002&PK=" + row["af_row_id"]);
         site.PostBack(form, null);
         Assert.Equal(row["created_at"], SiteClient.Query("select created_at from ap_milestone where milestone_name = @value", name).Rows[0][0]);
+        SiteClient.Query("delete from ap_milestone where milestone_name = @value", name);
     }
 }

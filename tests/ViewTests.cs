@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Net;
 using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
 using Xunit;
@@ -86,6 +87,27 @@ public class ViewTests
         }
         Assert.Equal(new[] { "Call supplier/clerk", "Check invoices/afadmin" }, tasks);
         Assert.Equal("12|2|10|2", ((Dictionary<string, object>)((object[])data["PAGEINFO"])[0])["PAGEDETAILS"]);
+    }
+
+    [Fact]
+    public void DeleteLinks_PassANameWithQuotesAsOneScriptString()
+    {
+        SiteClient site = new SiteClient();
+        site.SignIn("afadmin", "Admin#Pass1");
+        try
+        {
+            SiteClient.Query("insert into ap_department (af_row_id, dept_name, dept_code) values (@value, 'O''Neil \"Lab\"', 'ONL')", "b7ee0d00000000f2");
+            SiteClient.Query("insert into ap_task (af_row_id, task_name, status, modified_at) values (@value, 'Bob''s \"big\" task', 'Open', '2030-01-01 00:00:00')", "b7ee7a00000000f2");
+            string tree = WebUtility.HtmlDecode(OpenView(site, "mn=121&pgs_id=ps_department", "TV"));
+            Assert.Contains("&DPK=b7ee0d00000000f2&mn=121&cp=0','O\\'Neil \\\"Lab\\\"');", tree);
+            string category = WebUtility.HtmlDecode(OpenView(site, "mn=122&pgs_id=ps_task", "CV"));
+            Assert.Contains("DeleteCategoryRow(this,'Bob\\'s \\\"big\\\" task','b7ee7a00000000f2'", category);
+        }
+        finally
+        {
+            SiteClient.Query("delete from ap_department where af_row_id = @value", "b7ee0d00000000f2");
+            SiteClient.Query("delete from ap_task where af_row_id = @value", "b7ee7a00000000f2");
+        }
     }
 
     [Fact]
