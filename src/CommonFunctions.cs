@@ -425,7 +425,7 @@ public class CommonFunctions
                     int len = emailInfo.GetLength(0);
                     for (int i = 0; i < len; i++)
                     {
-                        // Entries that had no parseable address are skipped.
+                        // Empty entries are skipped; a malformed address throws, and the send fails.
                         if (emailInfo[i, 1] != null && emailInfo[i, 1].ToString().Trim() != "")
                         {
                             // An unknown type string adds nothing.
