@@ -566,7 +566,6 @@ public class DynamicDisplayI
             rlFld = isRelationalField(drPage["object_id"].ToString().Replace("'", "''"));
 
             bool bEditRights = objSec.getObjectRightsForUser(drPage["object_id"].ToString(), "Edit") || objSec.getObjectRightsForUser(drPage["object_id"].ToString(), "Create");
-            bool bAllowEdit = bEditRights;
             //Add Caption row
             DataRow[] drTotalFields=null;
 
@@ -623,7 +622,7 @@ public class DynamicDisplayI
                     if (rlFld.ToLower().IndexOf("," + control_attrib.ToLower() + ",") > -1)
                         strIsrltf = "true";
 
-                    bAllowEdit = bEditRights;
+                    bool bAllowEdit = bEditRights;
                     if ((drPageCtrl.Table.Columns.Contains("read_only")) && (drPageCtrl["read_only"] != System.DBNull.Value))
                         bAllowEdit = bEditRights && !(System.Convert.ToBoolean(drPageCtrl["read_only"].ToString()));
 
