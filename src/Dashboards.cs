@@ -2603,7 +2603,7 @@ public class Dashboards
                 {
                     value = HttpContext.Current.Request.Form["ctl00$ContentPlaceHolder3$" + id].ToString();
                 }
-                System.Web.UI.WebControls.ListItem selLI = objddl.Items.FindByText(value);
+                System.Web.UI.WebControls.ListItem selLI = objddl.Items.FindByValue(value);
                 if (selLI != null)
                 {
                     objddl.Items[objddl.Items.IndexOf(selLI)].Selected = true;
@@ -3456,11 +3456,11 @@ public class Dashboards
                                 sCond = sCond + "[" + sTableName + "].[" + dr2["control_id"].ToString().Replace("'", "''") + "] " + dr1["mem_value1"].ToString() + " '" + s.Replace("'", "''") + "' and ";
                             }
                             sCond = sCond.Substring(0, sCond.Length - 4);
-                            sCond = sCond + "or [" + sTableName + "].[" + dr2["control_id"].ToString().Replace("'", "''") + "] is null";
+                            sCond = "(" + sCond + "or [" + sTableName + "].[" + dr2["control_id"].ToString().Replace("'", "''") + "] is null)";
                         }
                         else
                         {
-                            sCond = "[" + sTableName + "].[" + dr2["control_id"].ToString().Replace("'", "''") + "] " + dr1["mem_value1"].ToString() + " '" + sVal.Replace("'", "''") + "' or [" + sTableName + "].[" + dr2["control_id"].ToString().Replace("'", "''") + "] is null";
+                            sCond = "([" + sTableName + "].[" + dr2["control_id"].ToString().Replace("'", "''") + "] " + dr1["mem_value1"].ToString() + " '" + sVal.Replace("'", "''") + "' or [" + sTableName + "].[" + dr2["control_id"].ToString().Replace("'", "''") + "] is null)";
                         }
                         break;
                     //in
@@ -3502,7 +3502,7 @@ public class Dashboards
                             {
                                 sCond = sCond + "[" + sTableName + "].[" + dr2["control_id"].ToString().Replace("'", "''") + "] " + dr1["mem_value1"].ToString() + " '" + s.Replace("'", "''") + "' or ";
                             }
-                            sCond = sCond.Substring(0, sCond.Length - 4);
+                            sCond = "(" + sCond.Substring(0, sCond.Length - 4) + ")";
                         }
                         else
                         {

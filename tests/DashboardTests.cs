@@ -111,11 +111,17 @@ public class DashboardTests
             SiteClient.Query("update sy_report_source_filter set field = 'f17e000000000000' where af_row_id = @value", "70409f89126c5deb");
             html = site.Get("WidgetsView.aspx?pk=" + Filtered + "&Action=data");
             Assert.Equal(9, Rows(html, "wgt_GridView", "</table>").Length);
+
+            // "not South" grouped with "and North": the not-equal filter's "or is null" stays inside it
+            SiteClient.Query("update sy_report_source_filter set field = 'd568085bb89384c6', condition = 'NEQ' where af_row_id = @value", "70409f89126c5deb");
+            SiteClient.Query("update sy_report set source_filter_grouping = @value where af_row_id = '677c37bde44e625a'", "10 and 1");
+            html = site.Get("WidgetsView.aspx?pk=" + Filtered + "&Action=data");
+            Assert.Equal(new[] { "Region|Amount", "North|120", "North|80", "North|25" }, Rows(html, "wgt_GridView", "</table>"));
         }
         finally
         {
             SiteClient.Query("delete from sy_report_source_filter where af_row_id like @value", "f17e%");
-            SiteClient.Query("update sy_report_source_filter set sequence = 2, field = 'd568085bb89384c6' where af_row_id = @value", "70409f89126c5deb");
+            SiteClient.Query("update sy_report_source_filter set sequence = 2, field = 'd568085bb89384c6', condition = 'EQ' where af_row_id = @value", "70409f89126c5deb");
             SiteClient.Query("update sy_report set source_filter_grouping = @value where af_row_id = '677c37bde44e625a'", "1 or 2");
         }
     }
