@@ -810,8 +810,8 @@ public class PageInfoLoad
                             FunctionName = FunctionName.Remove(FunctionName.Length - 1);
                         }
                         result = sc.Run(p.Name, ref evntpara);
-                        sc = null;
                     }
+                    sc = null;
                 }
             }
         }

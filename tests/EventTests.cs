@@ -66,6 +66,24 @@ public class EventTests
     }
 
     [Fact]
+    public void FunctionCodeWithASecondProcedure_RunsBothAndTheLastGivesTheReference()
+    {
+        SiteClient site = signIn();
+        string code = SiteClient.Query("select fn_code from my_function where af_row_id = @value", "e4e0000000000702").Rows[0][0].ToString();
+        try
+        {
+            SiteClient.Query("update my_function set fn_code = @value where af_row_id = 'e4e0000000000702'",
+                "Function ev_prefix(prefix)\n    ev_prefix = prefix\nEnd Function\n" + code);
+            save(site, "Cedar Mills");
+            Assert.Equal("VIS-planner-1", visits().Rows[0]["reference"]);
+        }
+        finally
+        {
+            SiteClient.Query("update my_function set fn_code = @value where af_row_id = 'e4e0000000000702'", code);
+        }
+    }
+
+    [Fact]
     public void ThirdVisit_IsRefusedWithTheValidationsMessage()
     {
         SiteClient site = signIn();
