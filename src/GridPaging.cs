@@ -186,7 +186,7 @@ public class GridPaging
 
                     sPageSelect = sPageSelect + sObjectSearchSql;
                     
-                    if (Order.Trim() == "asc")
+                    if (Order.Trim().ToLower() != "desc")
                     {
                         sPageSelect = sPageSelect.TrimEnd(new char[] { }) + " order by "
                         + PageSortField + "  desc ,[keys] desc ";
@@ -280,6 +280,7 @@ public class GridPaging
                         if (tempId != drw[columnName].ToString())
                         {
                             tempId = drw[columnName].ToString();
+                            tempValue = "";
                             DataRow[] arrTemp = dta.Select("af_row_id='" + tempId.Replace("'", "''") + "'");
                             if (arrTemp.Length > 0)
                                 tempValue = arrTemp[0]["display_name"].ToString();

@@ -45,7 +45,7 @@ public class TreeViewI
         string sortColumnName = gpobj.getSortField(dtaPageControls, ref sortingorder);
         string finalQuery;
 
-        if (sortingorder.Trim() == "asc")
+        if (sortingorder.Trim().ToLower() != "desc")
         {
             strFinalQuery = strFinalQuery.TrimEnd() + " order by " + sortColumnName + "  desc ,[keys] desc ";
         }
@@ -526,7 +526,7 @@ public class TreeViewI
                 string sCondStr2 = "";
                 if (sFirstParam == "PARENT_NODE")
                 {
-                    sCondStr2 = "[" + first_page_id.Replace("]", "]]") + "].[" + strfield.Replace("]", "]]") + "] is null ";
+                    sCondStr2 = "([" + first_page_id.Replace("]", "]]") + "].[" + strfield.Replace("]", "]]") + "] is null or [" + first_page_id.Replace("]", "]]") + "].[" + strfield.Replace("]", "]]") + "] = '') ";
                 }
                 else
                 {
@@ -542,7 +542,7 @@ public class TreeViewI
                 msortingOrder = " desc";
                 string sortColumnName = gpobj.getSortField(ST_HDR_PGS_CTLS, ref msortingOrder);
 
-                if (msortingOrder.Trim() == "asc")
+                if (msortingOrder.Trim().ToLower() != "desc")
                 {
                     strFinalQuery = strFinalQuery.TrimEnd() + " order by " + sortColumnName + "  desc ,[keys] desc ";
                 }
@@ -567,11 +567,12 @@ public class TreeViewI
                         }
                         else if (sFirstParam == "MORE_NODE")
                         {
-                            if (e.Node.Parent != null)
+                            Node parentNode = e.Node.Parent;
+                            if (parentNode != null)
                             {
-                                e.Node.Parent.Nodes.Remove(e.Node);
+                                parentNode.Nodes.Remove(e.Node);
                             }
-                            BuildChildNodes(dsfinal, totalRecord, e.Node.Parent, bsecCreate, bsecEdit, bsecDelete, strchildfield,strpagesetid,sSecondParam,ThirdParam, ref hsDatatype);
+                            BuildChildNodes(dsfinal, totalRecord, parentNode, bsecCreate, bsecEdit, bsecDelete, strchildfield,strpagesetid,sSecondParam,ThirdParam, ref hsDatatype);
                         }
                         else
                         {

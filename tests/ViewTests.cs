@@ -64,6 +64,33 @@ public class ViewTests
     }
 
     [Fact]
+    public void Tree_MoreRootsKeepTheRootsWithAnEmptyParent()
+    {
+        SiteClient site = new SiteClient();
+        site.SignIn("afadmin", "Admin#Pass1");
+        try
+        {
+            // eight roots with an empty parent, older than the seeded ones: the last two go to "More.."
+            for (int i = 1; i <= 8; i++)
+            {
+                SiteClient.Query("insert into ap_department (af_row_id, dept_name, dept_code, parent_code, modified_at) values ('b7ee0dd00000000" + i
+                    + "', @value, 'DEP" + i + "', '', '2020-01-0" + i + " 00:00:00')", "Depot " + i);
+            }
+            string html = OpenView(site, "mn=121&pgs_id=ps_department", "TV");
+            Assert.Contains(">Depot 3</a>", html);
+            Assert.DoesNotContain(">Depot 2</a>", html);
+
+            html = Expand(site, "More..");
+            Assert.Contains(">Depot 2</a>", html);
+            Assert.Contains(">Depot 1</a>", html);
+        }
+        finally
+        {
+            SiteClient.Query("delete from ap_department where af_row_id like @value", "b7ee0dd%");
+        }
+    }
+
+    [Fact]
     public void Category_ShowsOneGroupPerValueAndThePagingReturnsTheNextItems()
     {
         SiteClient site = new SiteClient();
