@@ -601,7 +601,8 @@ public class AdditionalPageInfo
                                 LogWriter.WriteLog("Error displaygrid loadpagenextstep " + ex.Message);
                             }
                         }
-                        mytable.Controls.Add(mytablerow);
+                        if (mytablerow.Parent == null)
+                            mytable.Controls.Add(mytablerow);
                         mytable.CellPadding = 0;
                         mytable.CellSpacing = 0;
                         mytable.Width = "100%";
@@ -1022,7 +1023,7 @@ public class AdditionalPageInfo
                 else if (datatype.ToLower().Trim() == "system.decimal")
                 {
                     Convert.ToDecimal(retval);
-                    retval = decimal.Parse(retval, cul).ToString();
+                    retval = decimal.Parse(retval).ToString(cul);
                 }
 
             }

@@ -39,6 +39,7 @@ public class BindControl
         bool bBind = true;
         try
         {
+            isDDE = false;
             if (drpgctr != null && drpgctr["control_html"].ToString().ToUpper() == "DDE") {
                 isDDE = true;
             }
@@ -543,7 +544,7 @@ public class BindControl
             if (HttpContext.Current.Session["roleid"] != null)
             {
                 security objSec = new security();
-                string strPObjectId = HttpContext.Current.Request.QueryString["pgs_id"].ToString();
+                string strPObjectId = Convert.ToString(HttpContext.Current.Request.QueryString["pgs_id"]);
                 bool bShowForm = objSec.getRightsForMRUObjects(strPObjectId, "change_owner");
                 objSec = null;
                 if (bShowForm)

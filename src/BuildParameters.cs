@@ -66,7 +66,7 @@ public class BuildParameters
                     if (Variable.IndexOf("=") == -1)
                     {
                         hsParam.Add(Variable.Trim(),
-                            getDefaultValue(Variable.Substring(Variable.IndexOf("]") + 1).Trim()));
+                            getDefaultValue(Variable.Substring(Variable.LastIndexOf("[") + 1).Trim()));
                         Variables.Add(Variable.Trim());
                     }
                     else
@@ -231,7 +231,7 @@ public class BuildParameters
                                         if (dtResults.Rows.Count > 0)
                                         {
                                             System.Web.UI.WebControls.Image imglookup = new System.Web.UI.WebControls.Image();
-                                            imglookup.ID = "imglookup";
+                                            imglookup.ID = "imglookup_" + Param + widgetAfRowId;
                                             imglookup.ImageUrl = "~/Images/search.gif";
                                             imglookup.ToolTip = "Click here for Lookup Window";
                                             imglookup.CssClass = "searchPopup";
@@ -595,7 +595,7 @@ public class BuildParameters
 
                     if (Variable.IndexOf("=") == -1)
                     {
-                        hsParam.Add(Variable.Trim(), getDefaultValue(Variable.Substring(Variable.IndexOf("]") + 1).Trim()));
+                        hsParam.Add(Variable.Trim(), getDefaultValue(Variable.Substring(Variable.LastIndexOf("[") + 1).Trim()));
                     }
                     else
                     {
@@ -903,7 +903,7 @@ public class BuildParameters
                     if (Variable.IndexOf("=") == -1)
                     {
                         hsParam.Add(Variable.Trim(),
-                            getDefaultValue(Variable.Substring(Variable.IndexOf("]") + 1).Trim()));
+                            getDefaultValue(Variable.Substring(Variable.LastIndexOf("[") + 1).Trim()));
                     }
                     else
                     {

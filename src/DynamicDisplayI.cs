@@ -662,7 +662,7 @@ public class DynamicDisplayI
                         }
                     }
 
-                    if (drPageCtrl["control_html"].ToString() == "HI" && System.Convert.ToBoolean(drPageCtrl["control_visible"].ToString()))
+                    if (drPageCtrl["control_html"].ToString() == "HI" && System.Convert.ToBoolean(drPageCtrl["control_visible"].ToString() == "" ? "false" : drPageCtrl["control_visible"].ToString()))
                     {
                      
 
@@ -794,7 +794,7 @@ public class DynamicDisplayI
                 for (int i = 0; i < dr.Length; i++)
                 {
                     htcGrandTotalCell = new HtmlTableCell();
-                    if (System.Convert.ToBoolean(dr[i]["control_visible"].ToString()))
+                    if (System.Convert.ToBoolean(dr[i]["control_visible"].ToString() == "" ? "false" : dr[i]["control_visible"].ToString()))
                     {
                         totpos++;
                     }
@@ -818,7 +818,7 @@ public class DynamicDisplayI
                             ret = totpos;
 
                         }
-                        if (System.Convert.ToBoolean(dr[i]["control_visible"].ToString()))
+                        if (System.Convert.ToBoolean(dr[i]["control_visible"].ToString() == "" ? "false" : dr[i]["control_visible"].ToString()))
                         {
                             htcGrandTotalCell.ID = "td_trans_doc_sub_total_" + totpos;
                             htrTotalsRow.Controls.Add(htcGrandTotalCell);
@@ -1345,10 +1345,10 @@ public class DynamicDisplayI
 
             DateTime dt = DateTime.Parse(Value);
 
-            dt = dt.AddHours(System.Convert.ToDouble("-" + strUTCHourOffset));               //because GMT value is first converted to its server value & then to user's timezone
+            dt = dt.AddHours(-System.Convert.ToDouble(strUTCHourOffset));               //because GMT value is first converted to its server value & then to user's timezone
             if (strUTCMinOffset != "")
             {
-                dt = dt.AddMinutes(System.Convert.ToDouble("-" + strUTCMinOffset));             //because GMT value is first converted to its server value & then to user's timezone
+                dt = dt.AddMinutes(-System.Convert.ToDouble(strUTCMinOffset));             //because GMT value is first converted to its server value & then to user's timezone
             }
             returnVal = dt.ToString();
 

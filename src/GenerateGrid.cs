@@ -250,7 +250,8 @@ public class GenerateGrid
                                 string strsql = "";
                                 DataTable dtBind = new DataTable();
                                 strsql = "select " + strDispCol + "," + strIdCol + " from " + strTableName + " where " + strIdCol + " in (" + resultdistinct + ")";
-                                dtBind = HDD.GetDataTable(strsql, strTableName);
+                                if (resultdistinct != "")
+                                    dtBind = HDD.GetDataTable(strsql, strTableName);
 
                                 foreach (DataRow dr in dseObj.Tables[0].Rows)
                                 {

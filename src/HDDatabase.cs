@@ -988,9 +988,15 @@ public class HDDatabase
         }
         
         SqlCommand  cmd = new SqlCommand(strSQL, con);  
-        if (strSQL != "")
-            cmd.ExecuteNonQuery();
-        con.Close();
+        try
+        {
+            if (strSQL != "")
+                cmd.ExecuteNonQuery();
+        }
+        finally
+        {
+            con.Close();
+        }
         con.Dispose();
         con = null;
         cmd.Dispose();

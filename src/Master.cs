@@ -284,9 +284,10 @@ public class Master
             }
             return true;
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-            return true;
+            LogWriter.WriteLog("validatePrimaryValues : Error : " + ex.Message);
+            return false;
         }
     }
     private bool check4CompositeColumns(ref ArrayList primaryFields,DataTable dt, ref bool updateMode,string object_table)

@@ -260,11 +260,11 @@ public class MyRDLC
                 }
                 if (sUTC_Offset.StartsWith("-"))
                 {
-                    hours = "-" + hours;
+                    hours = "-" + hours.TrimStart('-');
                 }
                 else
                 {
-                    hours = "+" + hours;
+                    hours = "+" + hours.TrimStart('+');
                 }
             }
         }
@@ -281,7 +281,7 @@ public class MyRDLC
         string minutes = "+0";
         try
         {
-            if (sUTC_Offset != "")
+            if (sUTC_Offset != "" && sUTC_Offset.IndexOf('.') != -1)
             {
                 minutes = sUTC_Offset.Substring(sUTC_Offset.IndexOf('.') + 1, sUTC_Offset.Length - sUTC_Offset.IndexOf('.') - 1);
                 if (sUTC_Offset.StartsWith("-"))
@@ -1718,7 +1718,8 @@ public class MyRDLC
         writer.WriteStartElement("Style");
         writer.WriteElementString("PaddingRight", "0pt");
         writer.WriteElementString("VerticalAlign", "Middle");
-        writer.WriteElementString("BackgroundColor", footerStyle["BackgroundColor"].ToString());
+        if (footerStyle["BackgroundColor"] != null)
+            writer.WriteElementString("BackgroundColor", footerStyle["BackgroundColor"].ToString());
         writer.WriteEndElement();
         writer.WriteEndElement();
         writer.WriteEndElement();
