@@ -1337,7 +1337,7 @@ public class AdditionalPageInfo
 
                 ImageButton imbedittop = new ImageButton();
                 imbedittop = new ImageButton();
-                imbedittop.ID = "btnEditTop";
+                imbedittop.ID = "btnEditTop" + dr["af_row_id"].ToString();
                 imbedittop.ImageUrl = "images/mb_button_edit.gif";
                 imbedittop.ToolTip = "Edit";
                 imbedittop.AlternateText = "Edit";
@@ -1351,7 +1351,7 @@ public class AdditionalPageInfo
                 indirectlink = fullPath + dynamicscreenlink + "?pgs_id=" + pagesetid + "&PK=" + dr["af_row_id"].ToString() + "&mn=" + SmarttasksMenuKey + "&CPY=0" + "&MK=" + dr["related_af_row_id"].ToString();
                 ImageButton imbcopytop = new ImageButton();
                 imbcopytop = new ImageButton();
-                imbcopytop.ID = "btnCpyTop";
+                imbcopytop.ID = "btnCpyTop" + dr["af_row_id"].ToString();
                 imbcopytop.ToolTip = "Copy";
                 imbcopytop.AlternateText = "Copy";
                 imbcopytop.PostBackUrl = indirectlink;

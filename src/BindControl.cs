@@ -453,7 +453,7 @@ public class BindControl
                 {
                      strSearchSQL = getCustodianfilter(strSearchSQL, strBindAFrowid, strBindTable);
                 }
-                if (strBindField.Contains("+"))
+                if (strBindField.Contains("+") || strBindTable.Contains(","))
                     strSearchSQL = strSearchSQL + " order by " + strBindField;
                 else
                     strSearchSQL = strSearchSQL + " order by " + strBindTable + "." + strBindField;

@@ -223,7 +223,11 @@ public class PageFunctionsCustom
 
                     conn_str = BuildConnectionString(dr["server"].ToString(), dr["dbname"].ToString(), dr["company_id"].ToString(), dr["company_id"].ToString() + System.Configuration.ConfigurationManager.AppSettings["CompanyDBPasswordSuffix"]);
                     HDDatabase hdd_cmp_db = new HDDatabase(conn_str);
-                    ExecuteDBScript(hdd_cmp_db);
+                    if (!ExecuteDBScript(hdd_cmp_db))
+                    {
+                        bRes = false;
+                        strErrMessage = "Error in creating the tables of the company database";
+                    }
                     hdd_cmp_db.ExecuteCmdObj(new SqlCommand("update sy_usr set last_name='" + dr["company_id"].ToString().Replace("'", "''") + "'"));
 
                 }                
@@ -263,7 +267,7 @@ public class PageFunctionsCustom
         bRes = hdObj.ExecuteTransaction(insCmdObjArray);
 
         insCmdObjArray = pc.GetCmdObj(path_str + "\\ngschema_data.sql", false);
-        bRes = hdObj.ExecuteTransaction(insCmdObjArray);
+        bRes = hdObj.ExecuteTransaction(insCmdObjArray) && bRes;
 
         SqlCommand aInsCommand = pc.GetHelpCmdObj(path_str + "\\help_data.txt",true);
         hdObj.ExecuteCmdObj(aInsCommand);

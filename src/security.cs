@@ -1494,7 +1494,7 @@ public class security
     public bool GetUserActiveStatus(string userid, HDDatabase HDD)
     {
         bool Useractive = false;
-        Useractive = Convert2Bool(HDD.GetColumnValue("select active from sy_usr where user_id ='" + (user_id ?? "").Replace("'", "''") + "'"));
+        Useractive = Convert2Bool(HDD.GetColumnValue("select active from sy_usr where user_id ='" + (userid ?? "").Replace("'", "''") + "'"));
         return Useractive;
     }
 

@@ -200,5 +200,17 @@ public class CompanyTests
         Assert.Equal("/welcome.aspx", user.Url.AbsolutePath);
         Assert.Matches("Showing record\\(s\\) 1 to \\d+ of \\d+", user.Get("DisplayGrid.aspx?mn=101&pgs_id=ps_customer"));
         Assert.Equal(company, query(company + "_db", "select last_name from sy_usr where user_id='admin'").Rows[0][0]);
+
+        // refused when the catalog's tables cannot be created: a catalog that already holds one of them
+        query("", "create database [" + company + "b_db]");
+        query(company + "b_db", "create table ngcompany (af_row_id nvarchar(16))");
+        admin.Get("DynamicScreen.aspx?pgs_id=ps_company&mn=115");
+        admin.PostBack(new Dictionary<string, string> { { "ctl00$ContentPlaceHolder3$p_ngcompany_company_id", company + "b" }, { "ctl00$ContentPlaceHolder3$btnSave", "Save" } }, null);
+        html = admin.Get("DynamicScreen.aspx?pgs_id=ps_company_server&mn=116");
+        fields[prefix + "company_id"] = Regex.Match(html, "<option value=\"([0-9a-f]+)\">" + company + "b<").Groups[1].Value;
+        fields[prefix + "dbname"] = company + "b_db";
+        admin.PostBack(fields, null);
+        Assert.Contains("Error in creating the tables of the company database", admin.Html);
+        Assert.Empty(SiteClient.Query("select * from ngcompanyserver where company_id=@value", fields[prefix + "company_id"]).Rows);
     }
 }

@@ -255,6 +255,14 @@ public class DetailTests
         Assert.DoesNotContain("Oak shelving", html);
         Assert.Contains("DynamicScreen.aspx?pgs_id=ps_notes&amp;PK=de7a00000000c001&amp;mn=141&amp;MK=" + Harbor, html);
         Assert.Contains("DynamicScreen.aspx?pgs_id=ps_notes&amp;PK=de7a00000000c001&amp;mn=141&amp;CPY=0&amp;MK=" + Harbor, html);
+        // each note's Edit and Copy have their own IDs
+        List<string> ids = new List<string>();
+        foreach (Match id in Regex.Matches(html, "id=\"(ctl00_ContentPlaceHolder3_btn(Edit|Cpy)Top[^\"]*)\""))
+        {
+            Assert.DoesNotContain(id.Value, ids);
+            ids.Add(id.Value);
+        }
+        Assert.True(ids.Count >= 4);
 
         html = site.Get("DynamicScreen.aspx?pgs_id=ps_notes&PK=de7a00000000c001&mn=141&MK=" + Harbor);
         Assert.Equal("Kick-off", value(html, Field + "p_notes_title"));

@@ -183,6 +183,24 @@ public class FormTests
         Assert.Equal(DBNull.Value, contact(name).Rows[0]["budget"]);
     }
 
+    // A lookup whose bind joins two tables (bind_table "a,b") lists its rows
+    [Fact]
+    public void LookupOfABindOnTwoTables_ListsItsRows()
+    {
+        string key = Guid.NewGuid().ToString("N").Substring(0, 16);
+        SiteClient.Query("insert into sy_bnd (af_row_id, bind_id, bind_text, bind_value, bind_table, include_empty_value, is_security_applied) "
+            + "values (@value, 97001, 'timezone_id', 'sy_timezone.af_row_id', 'sy_timezone,sy_currency', 1, 0)", key);
+        try
+        {
+            string html = signIn().Get("Lookup.aspx?bind=97001&hf=h&tb=t");
+            Assert.Contains("<td>IST</td>", html);
+        }
+        finally
+        {
+            SiteClient.Query("delete from sy_bnd where af_row_id = @value", key);
+        }
+    }
+
     // A multi-record page (db/seed_detail.sql) keeps created_at in a hidden field per line
     [Fact]
     public void EditOnAMultiRecordPage_KeepsCreatedAt()
