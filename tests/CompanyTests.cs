@@ -155,6 +155,17 @@ public class CompanyTests
         Assert.Equal(server("").Password, security.decrypt(SiteClient.Query(stored, "cc00000000000011").Rows[0][0].ToString()));
     }
 
+    // Saves a new company on its form, then opens the company server form, which lists it.
+    private static string addCompany(SiteClient admin, string company)
+    {
+        admin.Get("DynamicScreen.aspx?pgs_id=ps_company&mn=115");
+        Dictionary<string, string> fields = new Dictionary<string, string>();
+        fields["ctl00$ContentPlaceHolder3$p_ngcompany_company_id"] = company;
+        fields["ctl00$ContentPlaceHolder3$btnSave"] = "Save";
+        admin.PostBack(fields, null);
+        return admin.Get("DynamicScreen.aspx?pgs_id=ps_company_server&mn=116");
+    }
+
     [Fact]
     public void NewCompanyServer_CreatesACatalogWhoseUserCanSignIn()
     {
@@ -162,15 +173,9 @@ public class CompanyTests
         SiteClient admin = new SiteClient();
         admin.SignIn("afadmin", "Admin#Pass1");
 
-        admin.Get("DynamicScreen.aspx?pgs_id=ps_company&mn=115");
-        Dictionary<string, string> fields = new Dictionary<string, string>();
-        fields["ctl00$ContentPlaceHolder3$p_ngcompany_company_id"] = company;
-        fields["ctl00$ContentPlaceHolder3$btnSave"] = "Save";
-        admin.PostBack(fields, null);
-
         // the company server form as a browser posts it: its defaults (server setting, current version) and the entries
-        string html = admin.Get("DynamicScreen.aspx?pgs_id=ps_company_server&mn=116");
-        fields.Clear();
+        string html = addCompany(admin, company);
+        Dictionary<string, string> fields = new Dictionary<string, string>();
         foreach (Match input in Regex.Matches(html, "<input type=\"text\" value=\"([^\"]*)\"[^>]*name=\"([^\"]*)\""))
         {
             fields[input.Groups[2].Value] = input.Groups[1].Value;
@@ -204,9 +209,7 @@ public class CompanyTests
         // refused when the catalog's tables cannot be created: a catalog that already holds one of them
         query("", "create database [" + company + "b_db]");
         query(company + "b_db", "create table ngcompany (af_row_id nvarchar(16))");
-        admin.Get("DynamicScreen.aspx?pgs_id=ps_company&mn=115");
-        admin.PostBack(new Dictionary<string, string> { { "ctl00$ContentPlaceHolder3$p_ngcompany_company_id", company + "b" }, { "ctl00$ContentPlaceHolder3$btnSave", "Save" } }, null);
-        html = admin.Get("DynamicScreen.aspx?pgs_id=ps_company_server&mn=116");
+        html = addCompany(admin, company + "b");
         fields[prefix + "company_id"] = Regex.Match(html, "<option value=\"([0-9a-f]+)\">" + company + "b<").Groups[1].Value;
         fields[prefix + "dbname"] = company + "b_db";
         admin.PostBack(fields, null);
